@@ -1,0 +1,67 @@
+[System.Serializable]
+[UnityEngine.AddComponentMenu("Shooter Engine/Misc/Deactivate On Distance")]
+public class DeactivateOnDistance : UnityEngine.MonoBehaviour
+{
+    public DeactivateOnDistance() {
+        activeDistance = 100;
+        updateInterval = 1;
+    }
+
+    public UnityEngine.GameObject objectToDeactivate;
+    public float activeDistance;
+    public float updateInterval;
+    public bool checkOnEnable;
+
+    public virtual void OnEnable()
+    {
+        float t;
+        if(checkOnEnable) {
+            StartCoroutine(CheckOnEnable());
+        }
+        else { 
+            objectToDeactivate.SetActive(false);
+        }
+        t = UnityEngine.Random.Range(0, updateInterval);
+        InvokeRepeating("CheckLOD", t, updateInterval);
+    }
+
+    public virtual System.Collections.IEnumerator CheckOnEnable()
+    {
+        if (LevelStatus.currCamera == null)
+        {
+            yield return LevelStatus.currCamera != null;
+        }
+        if (UnityEngine.Application.isLoadingLevel)
+        {
+            yield return !UnityEngine.Application.isLoadingLevel;
+        }
+        CheckLOD();
+    }
+
+    public virtual void CheckLOD()
+    {
+        float dist;
+
+        if (objectToDeactivate == null)
+        {
+            this.enabled = false;
+            return;
+        }
+        dist = UnityEngine.Vector3.Distance(objectToDeactivate.transform.position, LevelStatus.currCamera.position);
+        objectToDeactivate.SetActive(dist < activeDistance);
+    }
+
+    public virtual void OnDisable()
+    {
+        CancelInvoke();
+    }
+
+    public virtual void OnDrawGizmosSelected()
+    {
+        if (objectToDeactivate != null)
+        {
+            UnityEngine.Gizmos.color = UnityEngine.Color.yellow;
+            UnityEngine.Gizmos.DrawWireSphere(objectToDeactivate.transform.position, activeDistance);
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+[System.Serializable]
+[RequireComponent (typeof(GUITexture))]
+[AddComponentMenu("Shooter Engine/GUI/Fullscreen GUITexture")]
+
+public class FullscreenGUITexture : MonoBehaviour{
+	public bool inscribed = true;
+	public Camera onlySpecificCamera;
+	
+	private GUITexture gui;
+	private float tK;
+	
+	public virtual void Start (){
+		transform.position = new Vector3(0.5F,0.5F,-1);
+		transform.localScale = new Vector3(0,0,1);
+	
+		gui = GetComponent<GUITexture>();
+		
+		if(gui.texture != null){
+			var pixelInset = gui.pixelInset;
+			pixelInset.width = gui.texture.width;
+			pixelInset.height = gui.texture.height;
+			gui.pixelInset = pixelInset;
+		}
+		tK = gui.pixelInset.width/gui.pixelInset.height;
+		
+		SetTexture();
+	}
+
+	public virtual void Update (){
+		if(onlySpecificCamera != null)
+			gui.enabled = onlySpecificCamera == Camera.main;
+		
+		if(gui.enabled) SetTexture();
+	}
+
+	public virtual void SetTexture (){
+		float tX = Screen.width;
+		float tY = Screen.height;
+		float tRes = tX/tY;
+		gui.pixelInset = (inscribed ? tRes > tK : tRes < tK) ? new Rect(-gui.pixelInset.width*0.5F,-gui.pixelInset.height*0.5F, Screen.height * tK, Screen.height) : new Rect(-gui.pixelInset.width*0.5F,-gui.pixelInset.height*0.5F, Screen.width, Screen.width / tK);
+	}
+}
