@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Targets list
-public enum Target {CameraAimTarget,CameraFixedTarget,CustomTarget,EnemyWeapon}
 // Options for the custom target
 [System.Serializable]
 public class CustomTargetSettings {

@@ -1,6 +1,5 @@
 using System;
 using Boo.Lang.Runtime;
-using Boo.Lang;
 using UnityScript.Lang;
 using System.Collections.Generic;
 using System.Linq;

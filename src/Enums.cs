@@ -209,13 +209,6 @@ public enum QuestState
 }
 
 [System.Serializable]
-public enum RadarSnap
-{
-  Top,
-  Bottom
-}
-
-[System.Serializable]
 public enum Recognition
 {
   Auto,
