@@ -13,7 +13,7 @@ public class LevelStatus : MonoBehaviour
 	public static QuestStatus questStatus;
 
 	[NonSerialized]
-	public static PauseMenu pauseMenu;
+	public static PauseMenuGUI pauseMenu;
 
 	[NonSerialized]
 	public static MobileSkySystem skySystem;
@@ -166,7 +166,7 @@ public class LevelStatus : MonoBehaviour
 
 		playerObject = GameObject.FindWithTag("Player");
 		gameStatus = FindObjectOfType(typeof(GameStatus)) as GameStatus;
-		pauseMenu = FindObjectOfType(typeof(PauseMenu)) as PauseMenu;
+		pauseMenu = FindObjectOfType(typeof(PauseMenuGUI)) as PauseMenuGUI;
 		skySystem = FindObjectOfType(typeof(MobileSkySystem)) as MobileSkySystem;
 		underwaterScript = FindObjectOfType(typeof(UnderwaterEffects)) as UnderwaterEffects;
 		player = FindObjectOfType(typeof(Player)) as Player;

@@ -485,7 +485,7 @@ public class PauseMenuGUI : MonoBehaviour
 			}
 			else
 			{
-				FPSCamera.downsight = true;
+				FPSCamera.downSight = true;
 			}
 		}
 		else if (((player.tpsCam != null) ? TPSCamera.downSight : FPSCamera.downSight) && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.inSight), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
@@ -496,7 +496,7 @@ public class PauseMenuGUI : MonoBehaviour
 			}
 			else
 			{
-				FPSCamera.downsight = false;
+				FPSCamera.downSight = false;
 			}
 		}
 		if (((player.tpsAnim != null) ? !player.tpsAnim.crouch : !player.fpsAnim.crouch) && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.standing), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))

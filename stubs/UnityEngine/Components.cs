@@ -157,7 +157,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f, time;
-		public bool loop, playOnAwake = true, mute;
+		public bool loop, playOnAwake = true, mute, ignoreListenerVolume;
 		bool playing, paused;
 		internal readonly List<AudioClip> oneShots = new List<AudioClip>();
 		public bool isPlaying { get { return playing && !paused; } }

@@ -1,0 +1,13 @@
+/*
+ * Holds the guns of an NPC and the one in use: SelectWeapon activates the gun of an index and puts
+ * the others away, and the NPC's behaviour fires the gun in use.
+ */
+using UnityEngine;
+
+[System.Serializable]
+[AddComponentMenu("Shooter Engine/Enemy/AI Weapons")]
+public class AIWeapons : MonoBehaviour
+{
+	public UniversalGun[] universalWeapons = new UniversalGun[0];
+	[HideInInspector] public int weaponIndex = 0;
+}

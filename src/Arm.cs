@@ -1,0 +1,12 @@
+/*
+ * One arm of ArmIK: the weapon its hand snaps to, and how strongly (0 is the animation alone, 1 is
+ * the hand on the weapon).
+ */
+using UnityEngine;
+
+[System.Serializable]
+public class Arm
+{
+	public Transform aimWeapon;
+	public float adjustment = 0.0f;
+}

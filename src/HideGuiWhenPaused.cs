@@ -1,0 +1,14 @@
+/*
+ * Hides the GUI elements of its object while the pause menu hides the HUD (pause, dialogs, shop,
+ * cut-scene cameras, death) and shows them again afterwards. PauseMenuGUI calls DidPause.
+ */
+using UnityEngine;
+
+[System.Serializable]
+[AddComponentMenu("Shooter Engine/GUI/Hide GUI When Paused")]
+public class HideGuiWhenPaused : MonoBehaviour
+{
+	public virtual void DidPause(bool hide)
+	{
+	}
+}
