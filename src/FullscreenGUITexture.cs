@@ -39,6 +39,7 @@ public class FullscreenGUITexture : MonoBehaviour{
 		float tX = Screen.width;
 		float tY = Screen.height;
 		float tRes = tX/tY;
-		gui.pixelInset = (inscribed ? tRes > tK : tRes < tK) ? new Rect(-gui.pixelInset.width*0.5F,-gui.pixelInset.height*0.5F, Screen.height * tK, Screen.height) : new Rect(-gui.pixelInset.width*0.5F,-gui.pixelInset.height*0.5F, Screen.width, Screen.width / tK);
+		Vector2 size = (inscribed ? tRes > tK : tRes < tK) ? new Vector2(Screen.height * tK, Screen.height) : new Vector2(Screen.width, Screen.width / tK);
+		gui.pixelInset = new Rect(-size.x*0.5F,-size.y*0.5F, size.x, size.y);
 	}
 }
