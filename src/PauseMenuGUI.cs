@@ -251,6 +251,7 @@ public class PauseMenuGUI : MonoBehaviour
 					{
 						ShowInGameMenu();
 					}
+					if (!hideGUI && LevelStatus.recruitFriend != null) ShowRecruits();
 					if (showDialog)
 					{
 						ShowDialog(recruitNumber);

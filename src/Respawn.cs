@@ -1,6 +1,8 @@
 /*
- * A respawn point. The one the player reached last is currentRespawn, where the dead player and
- * NPCs come back; FireEffect plays the respawn effect there.
+ * A respawn point (checkpoint). The first point of the level that starts becomes currentRespawn, and
+ * the player makes a point current by walking into its trigger: the dead player and NPCs come back at
+ * currentRespawn. FireEffect is run by whoever respawns there: it plays the point's sound and lets its
+ * particle emitters burst for effectTime seconds.
  */
 using UnityEngine;
 using System.Collections;
@@ -9,10 +11,39 @@ using System.Collections;
 [AddComponentMenu("Shooter Engine/Level/Respawn")]
 public class Respawn : MonoBehaviour
 {
-	public static Respawn currentRespawn;
-
+	public static Respawn currentRespawn;								//the checkpoint the player reached last
+	
+	private const float effectTime = 1.0f;								//how long the emitters burst
+	
+	public virtual void Start()
+	{
+		//a point left from the previous level is destroyed, so it reads as null here
+		if (currentRespawn == null)
+			currentRespawn = this;
+	}
+	
+	//the player reached this checkpoint
+	
+	public virtual void OnTriggerEnter(Collider col)
+	{
+		if (col.GetComponent<Player>() != null)
+			currentRespawn = this;
+	}
+	
+	//runs on the respawned character's script, so it does not depend on this object's coroutines
+	
 	public virtual IEnumerator FireEffect()
 	{
-		yield break;
+		if (audio != null)
+			audio.Play();
+		
+		ParticleEmitter[] emitters = GetComponentsInChildren<ParticleEmitter>();
+		foreach (ParticleEmitter pe in emitters)
+			pe.emit = true;
+		
+		yield return new WaitForSeconds(effectTime);
+		
+		foreach (ParticleEmitter pe in emitters)
+			pe.emit = false;
 	}
 }

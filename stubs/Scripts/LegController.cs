@@ -1,5 +1,5 @@
-// Stands in for the leg controller of the Locomotion System for Unity: it holds the character's legs
-// (hip, ankle and toe bones), which the leg animator steps and the footprints read.
+// Stands in for the leg controller of the Locomotion System for Unity: it holds the character's legs,
+// each with its ankle bone, which the leg animator steps and the footprints read.
 using UnityEngine;
 
 public class LegController : MonoBehaviour

@@ -110,6 +110,10 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
+			// Unity's serializer leaves no script array null: one that nobody filled is empty.
+			if (c is MonoBehaviour)
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+					if (f.FieldType.IsArray && !f.IsNotSerialized && !f.IsInitOnly && f.GetValue(c) == null) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
 			components.Add(c);
 			return c;
 		}
