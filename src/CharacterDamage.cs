@@ -491,14 +491,14 @@ public class CharacterDamage : MonoBehaviour
 		if (hide == true)
 			coms = GetComponents<Behaviour>();
 		
+		//set objects off
+		for (int i = 0; i < t.childCount; i++)
+			t.GetChild(i).gameObject.SetActive(!hide);
+		
 		//for each component which is not this script	
 		foreach(Behaviour uaa in coms)
 			if (uaa != this)
 				uaa.enabled = !hide;
-		
-		//set objects off
-		for (int i = 0; i < t.childCount; i++)
-			t.GetChild(i).gameObject.SetActive(!hide);
 	}
 	
 	//recursive method to copy all transforms on the chains

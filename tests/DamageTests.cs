@@ -38,6 +38,24 @@ public class DamageTests : SceneTest
 
 	static List<string> Said(Component c) { return c.GetComponent<Heard>().said; }
 
+	// The player's scripts, kept asleep: the score goes through its LevelStatus.
+	internal static Player DormantPlayer()
+	{
+		GameObject scripts = new GameObject("Player scripts");
+		scripts.SetActive(false);
+		LevelStatus.player = scripts.AddComponent<Player>();
+		LevelStatus.player.levelStateMachine = scripts.AddComponent<LevelStatus>();
+		GameStatus.levelScore = 0;
+		return LevelStatus.player;
+	}
+
+	static GameObject Sounding(string clip)
+	{
+		foreach (AudioSource a in Object.FindObjectsOfType(typeof(AudioSource)) as AudioSource[])
+			if (a.clip != null && a.clip.name == clip && a.isPlaying) return a.gameObject;
+		return null;
+	}
+
 	[Fact]
 	public void NPC_damage_pain_and_drowning()
 	{
@@ -75,6 +93,227 @@ public class DamageTests : SceneTest
 		Assert.Contains(gasp, sound.oneShots);
 		Assert.False(npc);
 		Assert.Equal(1, GameStatus.enemiesKilled);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void NPC_death_ragdoll_replacement_and_respawn()
+	{
+		CharacterDamage soldier = null, guard = null;
+		GameObject ragdoll = Host.Prefab("Ragdoll");
+		new GameObject("Head").transform.parent = ragdoll.transform;
+		Respawn checkpoint = null;
+		Load(() =>
+		{
+			Level(new Vector3(20, 0, 0));
+			DormantPlayer();
+			checkpoint = new GameObject("Checkpoint", typeof(Respawn), typeof(AudioSource)).GetComponent<Respawn>();
+			checkpoint.audio.clip = new AudioClip("whoosh", 2);
+			checkpoint.transform.position = new Vector3(0, 0, 30);
+			checkpoint.transform.rotation = Quaternion.Euler(0, 90, 0);
+			soldier = Npc("Soldier", new Vector3(5, 0, 0));
+			soldier.score = 100;
+			soldier.deathTime = 1;
+			soldier.deadReplacement = ragdoll.transform;
+			soldier.dieSound = new[] { new AudioClip("scream", 1) };
+			GameObject head = new GameObject("Head");
+			head.transform.parent = soldier.transform;
+			head.transform.localPosition = new Vector3(0, 1.7f, 0);
+			guard = Npc("Guard", new Vector3(-5, 0, 0));
+			guard.respawn = true; guard.lives = 2; guard.respawnTime = 1;
+		});
+		Host.Frames(1);
+		Assert.Same(checkpoint, Respawn.currentRespawn);
+		soldier.SendMessage("ApplyDamage", new DamageInfo(150, Vector3.forward, DamageType.Bullet, false));
+		Assert.Equal(new[] { "PlayDamageAnim Bullet" }, Said(soldier));
+		Assert.Equal(1, GameStatus.enemiesKilled);
+		Assert.Equal(100, GameStatus.levelScore);
+		Assert.NotNull(Sounding("scream"));
+		Host.Frames(45);
+		Assert.True(soldier);
+		Host.Frames(10);
+		Assert.False(soldier);
+		Transform body = GameObject.Find("Ragdoll(Clone)").transform;
+		Assert.Equal(new Vector3(5, 1.7f, 0), body.Find("Head").position);
+
+		guard.SendMessage("ApplyDamage", new DamageInfo(150, Vector3.zero, DamageType.Explosion, false));
+		Host.Frames(1);
+		Assert.False(guard.GetComponent<Heard>().enabled);
+		Assert.Equal(new Vector3(0, 0, 30), guard.transform.position);
+		Assert.Equal(90, guard.transform.eulerAngles.y, 1);
+		Host.Frames(50);
+		Assert.True(guard.GetComponent<Heard>().enabled);
+		Assert.Equal(100, guard.hitPoints);
+		Assert.False(guard.isDead);
+		Assert.Equal(new[] { "IsDead" }, Said(guard));
+		Assert.True(checkpoint.audio.isPlaying);
+		guard.SendMessage("ApplyDamage", new DamageInfo(150, Vector3.zero, DamageType.Explosion, false));
+		Host.Frames(1);
+		Assert.False(guard);
+		Assert.Equal(3, GameStatus.enemiesKilled);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Respawned_NPC_keeps_its_outfit()
+	{
+		CharacterDamage citizen = null;
+		Load(() =>
+		{
+			Level(new Vector3(20, 0, 0));
+			new GameObject("Checkpoint", typeof(Respawn));
+			citizen = Npc("Citizen", Vector3.zero);
+			citizen.respawn = true; citizen.respawnTime = 1;
+			RandomCharacter outfit = citizen.gameObject.AddComponent<RandomCharacter>();
+			outfit.faces = new GameObject[3];
+			for (int i = 0; i < 3; i++) { outfit.faces[i] = new GameObject("face" + i); outfit.faces[i].transform.parent = citizen.transform; }
+		});
+		Host.Frames(1);
+		citizen.SendMessage("ApplyDamage", new DamageInfo(150, Vector3.zero, DamageType.Bullet, false));
+		Host.Frames(60);
+		Assert.False(citizen.isDead);
+		Assert.Single(citizen.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("face"));
+		NoExceptions();
+	}
+
+	[Fact]
+	public void NPC_anti_overlap_on_spawn()
+	{
+		CharacterDamage npc = null;
+		GameObject player = null, comrade = null, friend = null;
+		Load(() =>
+		{
+			player = Level(new Vector3(0.5f, 0, 0));
+			comrade = new GameObject("Comrade", typeof(BoxCollider)) { tag = "Enemy" };
+			comrade.transform.position = new Vector3(0, 3, 0.8f);
+			friend = new GameObject("Friend", typeof(BoxCollider)) { tag = "Friend" };
+			friend.transform.position = new Vector3(2, 0, 0);
+			npc = Npc("Soldier", Vector3.zero);
+		});
+		bool Ignored(GameObject o) { return Physics.ignored.Contains(new KeyValuePair<Collider, Collider>(o.collider, npc.collider)); }
+		Assert.True(Ignored(player) && Ignored(comrade));
+		Assert.False(Ignored(friend));
+		player.transform.position = new Vector3(3, 0, 0);
+		Host.Frames(16);
+		Assert.False(Ignored(player));
+		Assert.True(Ignored(comrade));
+		NoExceptions();
+	}
+
+	static DamageReceiver Vehicle(Vector3 at)
+	{
+		GameObject go = new GameObject("Jeep", typeof(BoxCollider), typeof(AudioSource), typeof(DamageReceiver), typeof(Heard));
+		go.transform.position = at;
+		DamageReceiver jeep = go.GetComponent<DamageReceiver>();
+		jeep.brokenParticleEffect = new GameObject("Smoke");
+		jeep.brokenParticleEffect.transform.parent = go.transform;
+		jeep.brokenParticleEffect.AddComponent<ParticleEmitter>().emit = false;
+		return jeep;
+	}
+
+	[Fact]
+	public void Destructible_damage_and_crew_bail_out()
+	{
+		DamageReceiver jeep = null;
+		AudioClip creak = new AudioClip("creak", 1);
+		Load(() =>
+		{
+			Level(new Vector3(50, 0, 0));
+			DormantPlayer();
+			jeep = Vehicle(new Vector3(10, 0, 0));
+			jeep.brokenSound = creak;
+			jeep.brokenDelay = 2;
+			jeep.crewPrefabs = new[] { Host.Prefab("Driver").transform, Host.Prefab("Gunner").transform };
+			jeep.crewSpawnPoints = new[] { new Vector3(-2, 0, 0), new Vector3(2, 0, 0) };
+		});
+		Host.Frames(1);
+		jeep.SendMessage("ApplyDamage", new DamageInfo(80, Vector3.forward, DamageType.Bullet, false));
+		Assert.Empty(jeep.audio.oneShots);
+		jeep.SendMessage("ApplyDamage", new DamageInfo(15, Vector3.forward, DamageType.Bullet, false));
+		Assert.Equal(new[] { creak }, jeep.audio.oneShots);
+		Assert.True(jeep.GetComponentInChildren<ParticleEmitter>().emit);
+		Assert.Equal(new[] { "Disable" }, Said(jeep));
+		Host.Frames(145);
+		Assert.Null(GameObject.Find("Driver(Clone)"));
+		Host.Frames(10);
+		Assert.Equal(new Vector3(8, 0, 0), GameObject.Find("Driver(Clone)").transform.position);
+		Assert.Equal(new Vector3(12, 0, 0), GameObject.Find("Gunner(Clone)").transform.position);
+		Host.Frames(90);
+		Assert.True(jeep);
+		Host.Frames(10);
+		Assert.False(jeep);
+		Assert.Equal(1, GameStatus.enemiesKilled);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Crew_stays_inside_when_the_side_is_full()
+	{
+		DamageReceiver jeep = null, truck = null;
+		Load(() =>
+		{
+			Level(new Vector3(50, 0, 0));
+			DormantPlayer();
+			jeep = Vehicle(Vector3.zero);
+			truck = Vehicle(Vector3.zero);
+			truck.isEnemy = false;
+			jeep.crewPrefabs = new[] { Host.Prefab("Driver").transform };
+			truck.crewPrefabs = new[] { Host.Prefab("Citizen").transform };
+			jeep.crewSpawnPoints = truck.crewSpawnPoints = new[] { Vector3.zero };
+		});
+		LevelStatus.maxEnemies = LevelStatus.enemyAliveCount = 4;
+		jeep.SendMessage("ApplyDamage", new DamageInfo(95, Vector3.zero, DamageType.Bullet, false));
+		truck.SendMessage("ApplyDamage", new DamageInfo(95, Vector3.zero, DamageType.Bullet, false));
+		Host.Frames(160);
+		Assert.Null(GameObject.Find("Driver(Clone)"));
+		Assert.NotNull(GameObject.Find("Citizen(Clone)"));
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Destructible_detonation_and_dead_replacement()
+	{
+		DamageReceiver tank = null;
+		GameObject wreck = Host.Prefab("Wreck"), explosion = Host.Prefab("Explosion");
+		GameObject turret = new GameObject("Turret");
+		turret.transform.parent = wreck.transform;
+		new GameObject("Hatch").transform.parent = turret.transform;
+		Load(() =>
+		{
+			Level(new Vector3(50, 0, 0));
+			DormantPlayer();
+			tank = Vehicle(new Vector3(0, 0, 10));
+			tank.isBoss = true; tank.score = 500;
+			tank.detonationDelay = 1;
+			tank.dieSound = new AudioClip("boom", 3);
+			tank.explosion = explosion.transform;
+			tank.deadReplacement = wreck.transform;
+			GameObject top = new GameObject("Turret");
+			top.transform.parent = tank.transform;
+			top.transform.localRotation = Quaternion.Euler(0, 45, 0);
+			tank.SendMessage("SelectWeapon", 2);
+		});
+		Host.Frames(1);
+		tank.GetComponentInChildren<ParticleEmitter>().emit = true;
+		tank.SendMessage("ApplyDamage", new DamageInfo(150, Vector3.zero, DamageType.Explosion, false));
+		Assert.NotNull(Sounding("boom"));
+		Host.Frames(45);
+		Assert.True(tank);
+		Assert.Equal(0, GameStatus.bossesKilled);
+		ParticleEmitter smoke = tank.GetComponentInChildren<ParticleEmitter>();
+		Host.Frames(10);
+		Assert.False(tank);
+		Assert.False(smoke.emit);
+		Assert.Equal(1, GameStatus.enemiesKilled);
+		Assert.Equal(1, GameStatus.bossesKilled);
+		Assert.Equal(500, GameStatus.levelScore);
+		Assert.Equal(new Vector3(0, 0, 10), GameObject.Find("Explosion(Clone)").transform.position);
+		Transform body = GameObject.Find("Wreck(Clone)").transform;
+		Assert.Equal(0, body.childCount);
+		Transform top = GameObject.Find("Turret").transform;
+		Assert.Equal(45, top.eulerAngles.y, 1);
+		Assert.Null(top.parent);
+		Assert.Null(GameObject.Find("Hatch").transform.parent);
 		NoExceptions();
 	}
 }
