@@ -281,8 +281,8 @@ public class CharacterDamage : MonoBehaviour
 		//we are dead
 		isDead = true;
 		
-		//remove from respawn objects list
-		if (respawnObject != null)
+		//remove from respawn objects list, unless we will respawn
+		if (respawnObject != null && (!respawn || lives <= 1))
 			respawnObject.SendMessage("RemoveEnemy", gameObject, SendMessageOptions.DontRequireReceiver);
 		
 		//increment enemies killed in game status

@@ -300,9 +300,9 @@ public class EnemyRespawn : MonoBehaviour
         var s = false;
 
         if (counter > 0)
-            s = LevelStatus.maxEnemies > 0 && LevelStatus.enemyAliveCount + numberOfEnemies > LevelStatus.maxEnemies;
+            s = LevelStatus.maxEnemies > 0 && LevelStatus.enemyAliveCount + (spawnInGrid ? gridX * gridY : numberOfEnemies) > LevelStatus.maxEnemies;
         else if (counter < 0)
-            s = LevelStatus.maxFriends > 0 && LevelStatus.friendAliveCount + numberOfEnemies > LevelStatus.maxFriends;
+            s = LevelStatus.maxFriends > 0 && LevelStatus.friendAliveCount + (spawnInGrid ? gridX * gridY : numberOfEnemies) > LevelStatus.maxFriends;
 
         if (wasOutside && !s)
         {

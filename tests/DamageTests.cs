@@ -10,6 +10,7 @@ public class Heard : MonoBehaviour
 	void Danger() { said.Add("Danger"); }
 	void IsDead() { said.Add("IsDead"); }
 	void Disable() { said.Add("Disable"); }
+	void SelectWeapon(int index) { said.Add("SelectWeapon " + index); }
 }
 
 public class DamageTests : SceneTest
