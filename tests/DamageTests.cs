@@ -146,7 +146,7 @@ public class DamageTests : SceneTest
 		Assert.True(guard.GetComponent<Heard>().enabled);
 		Assert.Equal(100, guard.hitPoints);
 		Assert.False(guard.isDead);
-		Assert.Equal(new[] { "IsDead" }, Said(guard));
+		Assert.Equal(new[] { "IsDead", "SelectWeapon 0" }, Said(guard));
 		Assert.True(checkpoint.audio.isPlaying);
 		guard.SendMessage("ApplyDamage", new DamageInfo(150, Vector3.zero, DamageType.Explosion, false));
 		Host.Frames(1);
