@@ -317,4 +317,152 @@ public class DamageTests : SceneTest
 		Assert.Null(GameObject.Find("Hatch").transform.parent);
 		NoExceptions();
 	}
+
+	[Fact]
+	public void Blood_pool()
+	{
+		BloodPool bleeding = null;
+		Rigidbody body = null;
+		GameObject pool = Host.Prefab("Pool");
+		GameObject decal = new GameObject("Decal", typeof(Projector));
+		decal.transform.parent = pool.transform;
+		decal.GetComponent<Projector>().orthographicSize = 0.1f;
+		Load(() =>
+		{
+			new GameObject("Ground", typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(10, 1, 10);
+			body = new GameObject("Ragdoll", typeof(Rigidbody)).rigidbody;
+			body.transform.position = new Vector3(1, 2, 0);
+			bleeding = body.gameObject.AddComponent<BloodPool>();
+			bleeding.bloodPoolOrigin = body;
+			bleeding.bloodPoolPrefab = pool.transform;
+			bleeding.raycastLayerMask = Physics.AllLayers;
+		});
+		GameStatus.projectorsAllowed = true;
+		GameStatus.projectors = 0;
+		Host.Frames(95);
+		Assert.Null(GameObject.Find("Pool(Clone)"));
+		Host.Frames(10);
+		Transform spilled = GameObject.Find("Pool(Clone)").transform;
+		Assert.Equal(new Vector3(1, 0.5f, 0), spilled.position);
+		Assert.Equal(1, GameStatus.projectors);
+		Projector projector = spilled.GetComponentInChildren<Projector>();
+		Host.Frames(250);
+		float size = projector.orthographicSize;
+		Assert.InRange(size, 0.2f, 0.9f);
+		body.velocity = Vector3.up;
+		Host.Frames(2);
+		body.velocity = Vector3.zero;
+		Host.Frames(100);
+		Assert.Equal(size, projector.orthographicSize, 2);
+		Assert.Equal(1, GameStatus.projectors);
+		NoExceptions();
+	}
+
+	// A walker over tagged ground, with the sounds of its steps and, when legged, the leg scripts.
+	static FootPrints Walker(string ground, bool legged, float x, bool legs = true)
+	{
+		GameObject floor = new GameObject("Floor", typeof(BoxCollider));
+		floor.tag = ground;
+		floor.transform.position = new Vector3(x, -1.5f, 0);
+		floor.GetComponent<BoxCollider>().size = new Vector3(4, 1, 40);
+		GameObject go = new GameObject("Walker", typeof(CharacterController), typeof(AudioSource));
+		go.transform.position = new Vector3(x, 0, 0);
+		if (legs)
+		{
+			LegController lc = go.AddComponent<LegController>();
+			lc.legs = new LegController.LegInfo[2];
+			for (int i = 0; i < 2; i++)
+			{
+				lc.legs[i] = new LegController.LegInfo { ankle = new GameObject(i == 0 ? "Left" : "Right").transform };
+				lc.legs[i].ankle.parent = go.transform;
+				lc.legs[i].ankle.localPosition = new Vector3(i == 0 ? -0.2f : 0.2f, -0.9f, 0);
+			}
+			if (legged) go.AddComponent<LegAnimator>();
+		}
+		FootPrints feet = go.AddComponent<FootPrints>();
+		feet.alternative = legged;
+		feet.footAudioSource = go.audio;
+		feet.runAudioSource = new GameObject("Run", typeof(AudioSource)).audio;
+		feet.dirtSteps = new[] { new AudioClip("dirt", 0.2f) };
+		feet.metalSteps = new[] { new AudioClip("metal", 0.2f) };
+		feet.runSounds = new[] { new AudioClip("run", 0.2f) };
+		feet.soundLayers = Physics.AllLayers;
+		feet.footprintLayers = Physics.AllLayers;
+		return feet;
+	}
+
+	static void Walk(Component c, float speed, int frames)
+	{
+		for (int i = 0; i < frames; i++) { c.GetComponent<CharacterController>().Move(Vector3.forward * speed * 0.02f); Host.Frames(1); }
+	}
+
+	static List<string> Steps(AudioSource a) { return a.oneShots.ConvertAll(c => c.name); }
+
+	[Fact]
+	public void Footstep_sounds()
+	{
+		FootPrints feet = null, legged = null;
+		Load(() =>
+		{
+			feet = Walker("Metal", false, 0, false);
+			legged = Walker("Wood", true, 10);
+		});
+		Host.Frames(2);
+		feet.SendMessage("OnFootStrike");
+		Walk(feet, 1, 1);
+		feet.SendMessage("OnFootStrike");
+		Walk(feet, 3, 1);
+		feet.SendMessage("OnFootStrike");
+		feet.inWater = true;
+		feet.SendMessage("OnFootStrike");
+		Assert.Equal(new[] { "metal", "metal" }, Steps(feet.footAudioSource));
+		Assert.Equal(new[] { "run", "run" }, Steps(feet.runAudioSource));
+		Walk(legged, 1, 110);
+		legged.SendMessage("OnFootStrike");
+		Assert.Equal(new[] { "dirt", "dirt", "dirt" }, Steps(legged.footAudioSource));
+		Assert.Empty(legged.runAudioSource.oneShots);
+		NoExceptions();
+	}
+
+	static int Count(string name)
+	{
+		return System.Array.FindAll(Object.FindObjectsOfType(typeof(Transform)) as Transform[], t => t.name == name).Length;
+	}
+
+	[Fact]
+	public void Footprint_decals_after_blood_or_water()
+	{
+		FootPrints legged = null, still = null;
+		GameObject blood = null, puddle = null;
+		Load(() =>
+		{
+			Level(new Vector3(50, 0, 0));
+			legged = Walker("Dirt", true, 0);
+			still = Walker("Dirt", false, 10);
+			foreach (FootPrints f in new[] { legged, still })
+			{
+				f.numberOfFootprints = 2;
+				f.bloodFootprintL = Host.Prefab("BloodL"); f.bloodFootprintR = Host.Prefab("BloodR");
+				f.waterFootprintL = Host.Prefab("WetL"); f.waterFootprintR = Host.Prefab("WetR");
+			}
+			blood = new GameObject("Blood", typeof(BoxCollider), typeof(FootPrintsStarter));
+			puddle = new GameObject("Puddle", typeof(BoxCollider), typeof(FootPrintsStarter));
+			puddle.GetComponent<FootPrintsStarter>().footprintsType = FootprintsType.Water;
+		});
+		Host.Frames(2);
+		Host.Trigger(blood, legged.gameObject, "Exit");
+		Walk(legged, 1, 200);
+		Assert.Equal(2, Count("BloodL(Clone)"));
+		Assert.Equal(2, Count("BloodR(Clone)"));
+		Assert.Equal(-1, GameObject.Find("BloodL(Clone)").transform.position.y, 3);
+		Host.Trigger(puddle, still.gameObject, "Exit");
+		Host.Frames(2);
+		Transform left = still.GetComponent<LegController>().legs[0].ankle;
+		still.BroadcastMessage("FootPrint", left);
+		still.inWater = true;
+		still.BroadcastMessage("FootPrint", left);
+		Assert.Equal(1, Count("WetL(Clone)"));
+		Assert.Equal(new Vector3(9.8f, -1, 0), GameObject.Find("WetL(Clone)").transform.position);
+		NoExceptions();
+	}
 }
