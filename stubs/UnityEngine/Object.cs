@@ -385,6 +385,17 @@ namespace UnityEngine
 				Debug.LogError("Failed to call function " + name + " of class " + mb.GetType().Name + ": calling function " + name + " with no parameters but the function requires 1.");
 				return true;
 			}
+			Type want = ps.Length == 1 ? ps[0].ParameterType : null;
+			if (want != null && value != null && !want.IsInstanceOfType(value))
+			{
+				// A number is passed on to a parameter of another number type; anything else is refused.
+				if (!value.GetType().IsPrimitive || !want.IsPrimitive)
+				{
+					Debug.LogError("Failed to call function " + name + " of class " + mb.GetType().Name + ": the parameter is not a " + want.Name + ".");
+					return true;
+				}
+				value = Convert.ChangeType(value, want);
+			}
 			try
 			{
 				result = m.Invoke(mb, ps.Length == 0 ? null : new object[] { value });
