@@ -29,6 +29,7 @@ public class TimedObjectDestructor : MonoBehaviour
 
     public void Start()
     {
+        CancelInvoke("DestroyNow");
         Invoke("DestroyNow", timeOut);
     }
 
