@@ -1,5 +1,6 @@
 /*
- * Holds the first-person player's jump state: doJump is true when the player jumps.
+ * Holds the first-person player's jump state: doJump is a jump asked for other than by the "Jump"
+ * button (a touch button), kept for one frame so that the motor and the water splashes see it.
  */
 using UnityEngine;
 

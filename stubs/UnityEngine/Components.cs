@@ -276,6 +276,14 @@ namespace UnityEngine
 		public Texture texture;
 		public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 		public Rect pixelInset;
+		// Screen pixels: the viewport position, the scale as a share of the screen around it, plus the inset.
+		public Rect GetScreenRect()
+		{
+			Vector3 p = transform.position, s = transform.localScale;
+			float w = s.x * Screen.width, h = s.y * Screen.height;
+			return new Rect(p.x * Screen.width - w * 0.5f + pixelInset.x, p.y * Screen.height - h * 0.5f + pixelInset.y, w + pixelInset.width, h + pixelInset.height);
+		}
+		public bool HitTest(Vector3 screenPosition) { return enabled && GetScreenRect().Contains(screenPosition); }
 	}
 	public class GUIText : GUIElement
 	{

@@ -148,7 +148,7 @@ namespace UnityEngine
 		internal override Vector3 LocalCenter { get { return center; } }
 		internal override Vector3 LocalSize { get { return new Vector3(radius * 2f, Mathf.Max(height, radius * 2f), radius * 2f); } }
 
-		// Moves by the motion; when falling onto a solid collider's top it stands on it.
+		// Moves by the motion; when falling onto a solid collider's top it stands on it, when rising into one it stops under it.
 		public CollisionFlags Move(Vector3 motion)
 		{
 			Vector3 start = transform.position;
@@ -170,6 +170,24 @@ namespace UnityEngine
 						foot = b.max.y;
 						grounded = true;
 						collisionFlags = CollisionFlags.Below;
+					}
+				}
+			}
+			else
+			{
+				// Rising into a solid collider's underside stops at it.
+				Bounds me = bounds;
+				float head = me.max.y;
+				foreach (Collider c in Physics.All())
+				{
+					if (c == this || c.isTrigger || c.transform.IsChildOf(transform)) continue;
+					Bounds b = c.bounds;
+					if (me.center.x < b.min.x || me.center.x > b.max.x || me.center.z < b.min.z || me.center.z > b.max.z) continue;
+					if (head >= b.min.y - 0.01f && head - motion.y <= b.min.y + 0.01f)
+					{
+						transform.position -= new Vector3(0f, head - b.min.y, 0f);
+						head = b.min.y;
+						collisionFlags = CollisionFlags.Above;
 					}
 				}
 			}
