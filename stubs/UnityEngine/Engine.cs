@@ -295,6 +295,7 @@ namespace UnityEngine
 		public static void LoadLevel(int index) { LoadLevel(Name(index)); }
 		public static void LoadLevelAdditive(string name) { Engine.RequestLoad(name, true, null); }
 		public static void LoadLevelAdditive(int index) { LoadLevelAdditive(Name(index)); }
+		public static AsyncOperation LoadLevelAdditiveAsync(string name) { AsyncOperation op = new AsyncOperation(); Engine.RequestLoad(name, true, op); return op; }
 		public static AsyncOperation LoadLevelAsync(string name) { AsyncOperation op = new AsyncOperation(); Engine.RequestLoad(name, false, op); return op; }
 		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(Name(index)); }
 		public static bool CanStreamedLevelBeLoaded(string name) { return Engine.builders.ContainsKey(name); }

@@ -87,7 +87,7 @@ namespace UnityEngine
 			Log.Clear();
 			Exceptions.Clear();
 			QuitRequested = false;
-			Screen.width = 1024; Screen.height = 768; Screen.fullScreen = false; Screen.lockCursor = false;
+			Screen.width = 1024; Screen.height = 768; Screen.fullScreen = false; Screen.lockCursor = false; Screen.dpi = 0f;
 			AudioListener.volume = 1f; AudioListener.pause = false;
 			Application.platform = RuntimePlatform.WindowsPlayer;
 			UnityEngine.Random.seed = 0;

@@ -16,6 +16,7 @@ namespace UnityEngine
 	{
 		public static int width = 1024, height = 768, sleepTimeout = -2;
 		public static bool fullScreen, lockCursor;
+		public static float dpi;
 		public static Resolution[] resolutions = new Resolution[] {
 			new Resolution { width = 800, height = 600, refreshRate = 60 },
 			new Resolution { width = 1024, height = 768, refreshRate = 60 },
