@@ -1,7 +1,7 @@
 /*
  * Restores collected state for one object. Start waits one frame, builds its PlayerPrefs key and
- * destroys the object if saved data marks it as already used. OnDisable queues the object's keys
- * in GameStatus lists. ResetState deletes every key this object could have written.
+ * destroys the object if saved data marks it as already used. OnDisable queues the object's keys,
+ * once Start has built them, in GameStatus lists. ResetState deletes every key this object could have written.
  */
 using UnityEngine;
 using System.Collections;
@@ -30,6 +30,7 @@ public class SaveLoadState : MonoBehaviour
 
 	public virtual void OnDisable()
 	{
+		if (objectName == null) return;
 		LevelStatus.gameStatus.counterStates.Add("counter" + objectName);
 		LevelStatus.gameStatus.saveStates.Add(objectName);
 	}

@@ -280,6 +280,28 @@ public class GameStatusTests : SceneTest
 	}
 
 	[Fact]
+	public void An_object_switched_off_before_its_state_was_read_saves_nothing()
+	{
+		GameStatus gs = null;
+		Host.Scene("Level01", () =>
+		{
+			new GameObject("Level", typeof(LevelStatus));
+			GameObject cache = new GameObject("Cache", typeof(SaveLoadState));
+			QuestsAndLevelObjects objects = new GameObject("Objects").AddComponent<QuestsAndLevelObjects>();
+			objects.questObjects = new QuestObjects[] { new QuestObjects { objectsToActivate = new GameObject[0], objectsToDeactivate = new GameObject[] { cache } } };
+		});
+		Load(() => gs = Game.Status(1, 1));
+		PlayerPrefs.SetInt("Quest1a", 1);
+		GameStatus.currQuestIndex = 0;
+		GameStatus.LoadLevelWithProgress("Level01", null);
+		Host.Frames(60);
+		gs.QuestCompleted();
+		Assert.Equal(QuestState.Done, gs.levels[0].quests[0].questState);
+		Assert.False(PlayerPrefs.HasKey("counter"));
+		NoExceptions();
+	}
+
+	[Fact]
 	public void Progress_keys_read_back_by_the_Load_Game_page()
 	{
 		string file = Path.GetTempFileName();
