@@ -115,13 +115,13 @@ public class DayNightSounds : MonoBehaviour {
 
 	public void SetupSounds() {
 		if( LevelStatus.skySystem.time > dayStartTime && LevelStatus.skySystem.time < dayEndTime ) {
-			daySoundsSource.volume = origDayVolume;
-			nightSoundsSource.volume = 0;
+			if( daySoundsSource != null ) daySoundsSource.volume = origDayVolume;
+			if( nightSoundsSource != null ) nightSoundsSource.volume = 0;
 			mixDayTimer = Time.time;
 		}
 		else {
-			daySoundsSource.volume = 0;
-			nightSoundsSource.volume = origNightVolume;
+			if( daySoundsSource != null ) daySoundsSource.volume = 0;
+			if( nightSoundsSource != null ) nightSoundsSource.volume = origNightVolume;
 			mixNightTimer = Time.time;
 		}
 	}

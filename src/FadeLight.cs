@@ -11,6 +11,7 @@ public class FadeLight : UnityEngine.MonoBehaviour
     UnityEngine.Light l;
     float fadeSpeed;
     float originalIntensity;
+    float delayLeft;
 
     public virtual void OnEnable()
     {
@@ -31,6 +32,7 @@ public class FadeLight : UnityEngine.MonoBehaviour
         }
         l.enabled = true;
         originalIntensity = l.intensity;
+        delayLeft = delay;
         fadeTime = UnityEngine.Mathf.Abs(fadeTime);
         if (fadeTime > 0)
         {
@@ -52,9 +54,9 @@ public class FadeLight : UnityEngine.MonoBehaviour
 
     public virtual void Update()
     {
-        if (delay > 0)
+        if (delayLeft > 0)
         {
-            delay -= UnityEngine.Time.deltaTime;
+            delayLeft -= UnityEngine.Time.deltaTime;
         }
         else if (l.intensity > 0)
         {

@@ -27,7 +27,7 @@ public class FlickeringLight : UnityEngine.MonoBehaviour
         l = this.light;
         au = this.audio;
         originalColor = l.color;
-        originalVolume = au.volume;
+        if (au) originalVolume = au.volume;
     }
 
     public virtual void Update()
