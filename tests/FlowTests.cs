@@ -122,7 +122,7 @@ public class FlowTests : SceneTest
 	}
 
 	[Fact]
-	public void Additive_section_loader_and_registration()
+	public void Additive_section_loader()
 	{
 		GameStatus gs = null;
 		GameObject player = null, first = null;
@@ -155,10 +155,30 @@ public class FlowTests : SceneTest
 		Assert.NotNull(GameObject.Find("Section02"));
 		Host.Frames(2);
 		Assert.Same(GameObject.Find("Section02"), LevelStatus.addLevelToDestroy);
-		Assert.Equal("North Wing", GameStatus.currentLevelName);
 		Host.Trigger(player, GameObject.Find("Loader"));
 		Host.Frames(3);
 		Assert.Single(Object.FindObjectsOfType(typeof(AdditionalLevelStatus)));
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Additive_section_registration_and_name()
+	{
+		GameObject root = null;
+		Load(() =>
+		{
+			Game.Status(1, 0);
+			root = new GameObject("Section02");
+			AdditionalLevelStatus status = root.AddComponent<AdditionalLevelStatus>();
+			status.levelToDestroy = root;
+			status.levelNameToShow = "North Wing";
+		});
+		Game.Menu();
+		LevelStatus.addLevelToDestroy = null;
+		Host.Frames(2);
+		Assert.Same(root, LevelStatus.addLevelToDestroy);
+		Host.Frames(1);
+		Assert.Equal("North Wing", GameStatus.currentLevelName);
 		NoExceptions();
 	}
 

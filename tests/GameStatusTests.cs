@@ -347,7 +347,7 @@ public class GameStatusTests : SceneTest
 		Host.Frames(60);
 		Assert.Equal(1, gs.completedQuestsCounter);
 		Assert.Equal(new[] { QuestState.Done, QuestState.NotActivated, QuestState.NotActivated }, System.Array.ConvertAll(quests, q => q.questState));
-		Assert.True(LevelStatus.questsCompleted == false);
+		Assert.False(LevelStatus.questsCompleted);
 
 		gs.resume = true;
 		gs.resumeQuestNumber = 2;
