@@ -293,7 +293,6 @@ public class GameStatus : MonoBehaviour
 		levelTime = 0;
 		levelScore = 0;
 		negativeScore = 0;
-		questScore = 0;
 		projectors = 0;
 		currLevelTask = string.Empty;
 		// Objects of the scene left behind were queued as they went; they were not used.
@@ -329,7 +328,8 @@ public class GameStatus : MonoBehaviour
 			nextLevel = gameOverLevel;
 			nextTexture = mainMenu.fadeTexture;
 		}
-		// The next level starts at its beginning.
+		// The next level starts at its beginning; an unfinished quest's reward is dropped.
+		questScore = 0;
 		currQuestIndex = -1;
 		resume = false;
 	}
@@ -346,6 +346,7 @@ public class GameStatus : MonoBehaviour
 		totalItemsFound = 0;
 		totalPlayerDeaths = 0;
 		totalGameTime = 0;
+		questScore = 0;
 		currQuestIndex = -1;
 		completedQuestsCounter = 0;
 		endless = false;
