@@ -147,4 +147,74 @@ public class RadarTests : SceneTest
 		Assert.Equal(new[] { Vector3.zero, new Vector3(0, 0, 40), new Vector3(30, 0, 40) }, line.positions);
 		NoExceptions();
 	}
+
+	static FriendlyAI Friend(string name, Vector3 at)
+	{
+		GameObject go = new GameObject(name, typeof(CharacterController), typeof(AudioSource), typeof(CharacterDamage), typeof(FriendlyAI));
+		go.tag = "Friend";
+		go.transform.position = at;
+		FriendlyAI friend = go.GetComponent<FriendlyAI>();
+		friend.friendName = name;
+		friend.avatar = new Texture2D(8, 8) { name = name + " face" };
+		return friend;
+	}
+
+	static bool Drawn(string text) { return Host.Controls.Exists(c => c.text == text); }
+
+	[Fact]
+	public void Recruit_command_menu()
+	{
+		PauseMenuGUI menu = null;
+		FriendlyAI bob = null, tom = null;
+		GameObject player = null;
+		Load(() =>
+		{
+			GameStatus.isLoading = GameStatus.fade = GameStatus.headsetMode = false;
+			GameStatus.guiMult = 1;
+			GameStatus.gameType = GameType.FirstPerson;
+			LevelStatus.introIsPlaying = false;
+			new GameObject("Game Status", typeof(GameStatus)).GetComponent<GameStatus>().mainMenu.backGuiStyle = "window";
+			new GameObject("Level Status", typeof(LevelStatus)).GetComponent<LevelStatus>().needToKillAllEnemies = true;
+			player = new GameObject("Player", typeof(CharacterController), typeof(AudioSource), typeof(CharacterMotor), typeof(FPSAnimation), typeof(Player), typeof(PlayerSpeech), typeof(RecruitFriend));
+			player.tag = "Player";
+			GameObject cam = new GameObject("FPS Camera", typeof(Camera), typeof(FPSCamera));
+			cam.tag = "MainCamera";
+			cam.transform.parent = player.transform;
+			new GameObject("Weapons", typeof(PlayerWeapons)).transform.parent = cam.transform;
+			player.GetComponent<Player>().weapons = new Weapons[] { new Weapons(), new Weapons() };
+			menu = new GameObject("Menu").AddComponent<PauseMenuGUI>();
+			bob = Friend("Bob", new Vector3(3, 0, 0));
+			tom = Friend("Tom", new Vector3(0, 0, 20));
+		});
+		Host.Frames(2);
+		Assert.Equal(new[] { bob }, LevelStatus.recruitFriend.recruitedFriends);
+		Assert.True(bob.isRecruit && LevelStatus.recruitFriend.activated);
+		Assert.True(Drawn("Bob face") && !Drawn("All"));
+		player.transform.position = new Vector3(0, 0, 17);
+		Host.Frames(2);
+		Assert.True(Drawn("All") && Drawn("Tom face"));
+		Host.Click("Tom face");
+		Host.Frames(2);
+		Assert.True(Drawn("To Tom") && Drawn("Cease Fire") && !Drawn("Bob face"));
+		Host.Click("Dismiss");
+		Host.Frames(2);
+		Assert.False(tom.isRecruit);
+		Assert.Equal(6, tom.playerLostDistance);
+		Assert.Equal(new[] { bob }, LevelStatus.recruitFriend.recruitedFriends);
+		Assert.True(Drawn("Bob face") && !Drawn("Tom face"));
+		Host.Frames(10);
+		Assert.False(tom.isRecruit);
+		Host.Click("Bob face");
+		Host.Frames(2);
+		Host.Click("Dismiss");
+		Host.Frames(2);
+		Assert.Empty(LevelStatus.recruitFriend.recruitedFriends);
+		Assert.False(Drawn("Bob face"));
+		player.transform.position = new Vector3(0, 0, 40);
+		Host.Frames(2);
+		player.transform.position = new Vector3(0, 0, 17);
+		Host.Frames(2);
+		Assert.True(tom.isRecruit);
+		NoExceptions();
+	}
 }

@@ -110,12 +110,21 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
-			// Unity's serializer leaves no script array null: one that nobody filled is empty.
-			if (c is MonoBehaviour)
-				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
-					if (f.FieldType.IsArray && !f.IsNotSerialized && !f.IsInitOnly && f.GetValue(c) == null) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+			if (c is MonoBehaviour) NoNullArrays(c, 0);
 			components.Add(c);
 			return c;
+		}
+		// Unity's serializer leaves no array of a script or of its serializable classes null: one that nobody
+		// filled is empty.
+		static void NoNullArrays(object o, int depth)
+		{
+			foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				if (f.IsNotSerialized || f.IsInitOnly) continue;
+				object v = f.GetValue(o);
+				if (v == null && f.FieldType.IsArray) f.SetValue(o, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+				else if (v != null && depth < 7 && !(v is Object) && v.GetType().IsClass && v.GetType().IsDefined(typeof(SerializableAttribute), false)) NoNullArrays(v, depth + 1);
+			}
 		}
 		public Component AddComponent(Type type)
 		{
