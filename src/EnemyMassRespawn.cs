@@ -286,8 +286,9 @@ public class EnemyMassRespawn : MonoBehaviour {
 						} else arr[i].SetActive(true);
 					}
 						
-					// Outside the time window, far units are destroyed unless recruited.
-					if(cameraDistance > disableRange && !timeToRespawn && !IsRecruit(arr[i])) Spawner.Destroy(arr[i]);
+					// Outside the time window, far units are destroyed unless recruited, and forgotten (a
+					// pooled one is only turned off, and would be turned on again below).
+					if(cameraDistance > disableRange && !timeToRespawn && !IsRecruit(arr[i])) { Spawner.Destroy(arr[i]); arr[i] = null; }
 					
 					// Dead units leave arr, as do null entries in the else branch.
 					if((cd != null && cd.hitPoints <= 0) || (dr != null && dr.hitPoints <= 0)) arr.RemoveAt(i);

@@ -273,7 +273,7 @@ public class EnemyRespawn : MonoBehaviour
                             arr[i].SetActive(true);
                     }
                     if (dist > disableRange && !timeToRespawn && !IsRecruit(arr[i]))
-                        Spawner.Destroy(arr[i]);
+                    { Spawner.Destroy(arr[i]); arr[i] = null; }
                     if ((enemydamage != null && enemydamage.hitPoints <= 0) || (enemydamage1 != null && enemydamage1.hitPoints <= 0))
                         arr.RemoveAt(i);
 

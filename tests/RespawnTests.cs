@@ -309,4 +309,33 @@ public class RespawnTests : SceneTest
 		Assert.Equal(2, LevelStatus.enemyAliveCount);
 		NoExceptions();
 	}
+
+	[Fact]
+	public void Pooled_unit_sent_back_stays_away()
+	{
+		EnemyRespawn nightly = null;
+		GameObject player = null, soldier = Soldier("Soldier", true);
+		Load(() =>
+		{
+			player = World(new Vector3(30, 0, 0));
+			Spawner pool = new GameObject("Pool").AddComponent<Spawner>();
+			pool.caches = new[] { new ObjectCache { prefab = soldier, cacheSize = 2 } };
+			nightly = Group(soldier, 1);
+			nightly.respawnType = RespawnIf.SpecificTime;
+			nightly.timeFrom = 0.2f; nightly.timeTo = 0.6f;
+			nightly.disableRange = 100;
+		});
+		LevelStatus.skySystem.time = 0.5f;
+		Host.Frames(60);
+		GameObject unit = nightly.arr[0];
+		player.transform.position = new Vector3(150, 0, 0);
+		LevelStatus.skySystem.time = 0.9f;
+		Host.Frames(60);
+		player.transform.position = new Vector3(80, 0, 0);
+		Host.Frames(60);
+		Assert.False(unit.activeSelf);
+		Assert.Empty(nightly.arr);
+		Assert.Equal(0, LevelStatus.enemyAliveCount);
+		NoExceptions();
+	}
 }
