@@ -402,7 +402,7 @@ public class WaterInteractions  : MonoBehaviour {
 			}
 		}
 		/* No water under or above player */
-		else {
+		else if (!underWater) {
 			// Turn off emitters
 			ChangeMovementState(false);
 			ChangeStandingState(false);

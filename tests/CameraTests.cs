@@ -242,4 +242,71 @@ public class CameraTests : SceneTest
 		Assert.Equal(60f, cam.fieldOfView, 0);
 		NoExceptions();
 	}
+
+	class BlurEffect : MonoBehaviour { }
+	class GlowEffect : MonoBehaviour { }
+
+	[Fact]
+	public void Underwater_effects()
+	{
+		Camera cam = null, other = null;
+		UnderwaterEffects water = null;
+		LevelStatus level = null;
+		GameObject birds = null;
+		AudioClip under = new AudioClip("bubbles", 3), above = new AudioClip("wind", 3);
+		RenderSettings.fogMode = FogMode.Linear; RenderSettings.fogDensity = 0.01f; RenderSettings.fogColor = Color.gray;
+		GameStatus.enableEffects = true;
+		Load(() =>
+		{
+			cam = new GameObject("Camera", typeof(Camera), typeof(AudioSource), typeof(BlurEffect), typeof(GlowEffect)).camera;
+			cam.tag = "MainCamera";
+			cam.transform.position = new Vector3(0, 1.8f, 0);
+			other = new GameObject("Other Camera", typeof(Camera), typeof(AudioSource)).camera;
+			water = new GameObject("Water", typeof(UnderwaterEffects)).GetComponent<UnderwaterEffects>();
+			water.waterLevel = 1;
+			water.underwaterEffects = new string[] { "BlurEffect" };
+			water.disableEffects = new string[] { "GlowEffect" };
+			water.uAudio = under; water.aAudio = above;
+			water.uColor = Color.blue; water.uDensity = 0.05f;
+			water.waterSurface = new GameObject("Surface", typeof(MeshRenderer)).renderer;
+			water.underwaterSurface = new GameObject("Underside", typeof(MeshRenderer)).renderer;
+			water.waterSurface.transform.position = new Vector3(0, 1, 0);
+			birds = new GameObject("Birds");
+			water.aAudioObject = birds;
+			level = new GameObject("Level", typeof(LevelStatus)).GetComponent<LevelStatus>();
+		});
+		Host.Frames(2);
+		Assert.False(water.belowWater);
+		Assert.Equal(above, cam.audio.clip);
+		Assert.True(cam.audio.isPlaying && cam.audio.loop);
+		Assert.False(cam.GetComponent<BlurEffect>().enabled);
+		Assert.True(water.waterSurface.enabled && !water.underwaterSurface.enabled);
+		Assert.Equal(FogMode.Linear, RenderSettings.fogMode);
+
+		cam.transform.position = new Vector3(0, 0.5f, 0);
+		Host.Frames(1);
+		Assert.True(water.belowWater);
+		Assert.Equal(under, cam.audio.clip);
+		Assert.Equal(FogMode.ExponentialSquared, RenderSettings.fogMode);
+		Assert.Equal(0.05f, RenderSettings.fogDensity);
+		Assert.Equal(Color.blue, RenderSettings.fogColor);
+		Assert.True(cam.GetComponent<BlurEffect>().enabled);
+		Assert.False(cam.GetComponent<GlowEffect>().enabled);
+		Assert.True(!water.waterSurface.enabled && water.underwaterSurface.enabled);
+		Assert.False(birds.activeSelf);
+
+		cam.transform.position = new Vector3(0, 1.8f, 0);
+		Host.Frames(1);
+		Assert.Equal(0.01f, RenderSettings.fogDensity);
+		Assert.Equal(Color.gray, RenderSettings.fogColor);
+		Assert.True(cam.GetComponent<GlowEffect>().enabled);
+		Assert.True(birds.activeSelf);
+
+		other.transform.position = new Vector3(0, 0.2f, 0);
+		level.ChangeCamera(other.transform);
+		Assert.False(cam.audio.isPlaying);
+		Host.Frames(1);
+		Assert.Equal(under, other.audio.clip);
+		NoExceptions();
+	}
 }

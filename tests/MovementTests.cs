@@ -144,4 +144,72 @@ public class MovementTests : SceneTest
 		Assert.Equal(-crosshair.pixelInset.width * 0.5f, crosshair.pixelInset.y);
 		NoExceptions();
 	}
+
+	[Fact]
+	public void Water_surface_interactions()
+	{
+		Player player = null;
+		WaterInteractions water = null;
+		GameObject surface = null;
+		AudioClip jumpSound = new AudioClip("jump in water", 1);
+		Load(() =>
+		{
+			player = FpsPlayer();
+			water = player.gameObject.AddComponent<WaterInteractions>();
+			water.movementContainer = new GameObject("Ripples", typeof(AudioSource), typeof(ParticleEmitter)).transform;
+			water.movementContainer.audio.clip = new AudioClip("wading", 2);
+			water.standingContainer = new GameObject("Rings", typeof(ParticleEmitter)).transform;
+			water.jumpParticle = Host.Prefab("Splash");
+			water.jumpParticle.AddComponent<AudioSource>();
+			new GameObject("Drops", typeof(ParticleEmitter)).transform.parent = water.jumpParticle.transform;
+			water.waterJumpingSound = jumpSound;
+			water.waterLayers = 1 << 4;
+			surface = new GameObject("Water", typeof(BoxCollider));
+			surface.tag = "Water";
+			surface.layer = 4;
+			surface.collider.isTrigger = true;
+			surface.GetComponent<BoxCollider>().size = new Vector3(100, 0.01f, 100);
+			surface.transform.position = new Vector3(0, 1.195f, 0);
+			new GameObject("Underwater", typeof(UnderwaterEffects)).GetComponent<UnderwaterEffects>().disableEffects = new string[0];
+		});
+		GameStatus.enableWaterEffects = true;
+		LevelStatus.currCamera = player.camTransform;
+		LevelStatus.underwaterScript = Object.FindObjectOfType<UnderwaterEffects>();
+		Host.Frames(5);
+		Assert.False(water.on);
+		Host.Trigger(surface, player.gameObject);
+		Host.Frames(2);
+		Assert.True(water.inWater && player.inWater);
+		Assert.False(water.underWater);
+		Assert.Equal(1.2f, water.waterDepth, 3);
+		Assert.Equal(1.2f, LevelStatus.underwaterScript.waterLevel, 3);
+		Assert.True(water.standingContainer.particleEmitter.emit);
+		Assert.Equal(1.21f, water.standingContainer.position.y, 3);
+
+		Host.Axis("Horizontal", 1);
+		Host.Frames(20);
+		Host.Axis("Horizontal", 0);
+		Assert.True(water.movementContainer.particleEmitter.emit);
+		Assert.False(water.standingContainer.particleEmitter.emit);
+		Assert.True(water.movementContainer.audio.isPlaying && water.movementContainer.audio.volume > 0.1f);
+
+		Host.Frames(30);
+		Host.Press("Jump");
+		Host.Frames(1);
+		GameObject splash = GameObject.Find("Splash(Clone)");
+		Assert.Equal(new[] { jumpSound }, splash.audio.oneShots);
+		Assert.Equal(1, splash.GetComponentInChildren<ParticleEmitter>().emitted);
+
+		Host.Frames(60);
+		surface.transform.position = new Vector3(0, 2.505f, 0);
+		Host.Frames(2);
+		Assert.True(water.underWater && player.underWater);
+		Assert.Equal(2.5f, LevelStatus.underwaterScript.waterLevel, 3);
+
+		surface.transform.position = new Vector3(0, -5, 0);
+		Host.Frames(1);
+		Assert.False(water.inWater || water.underWater || water.on);
+		Assert.False(water.movementContainer.particleEmitter.emit || water.standingContainer.particleEmitter.emit);
+		NoExceptions();
+	}
 }
