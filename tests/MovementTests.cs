@@ -212,4 +212,267 @@ public class MovementTests : SceneTest
 		Assert.False(water.movementContainer.particleEmitter.emit || water.standingContainer.particleEmitter.emit);
 		NoExceptions();
 	}
+
+	// A level around the first-person player: game and level status (locked until the doors are
+	// opened), the pause menu, and a ButtonController for the touch HUD.
+	static ButtonController Level(out Player player)
+	{
+		GameStatus.isLoading = GameStatus.fade = LevelStatus.introIsPlaying = false;
+		GameStatus.currLevelTask = string.Empty;
+		new GameObject("Game Status", typeof(GameStatus)).GetComponent<GameStatus>().levels = new Levels[] { new Levels { quests = new Quests[] { new Quests() } } };
+		new GameObject("Level", typeof(LevelStatus)).GetComponent<LevelStatus>().needToOpenAllDoors = true;
+		new GameObject("Pause Menu", typeof(PauseMenuGUI));
+		player = FpsPlayer();
+		player.GetComponentInChildren<Camera>().tag = "MainCamera";
+		return new GameObject("Buttons", typeof(ButtonController)).GetComponent<ButtonController>();
+	}
+
+	// A touch button at a viewport point, sending its message to the target when touched.
+	static Joystick Button(string name, float x, float y, string message, GameObject target)
+	{
+		Joystick button = new GameObject(name, typeof(Joystick)).GetComponent<Joystick>();
+		button.transform.position = new Vector3(x, y, 0);
+		button.transform.localScale = Vector3.zero;
+		button.guiTexture.pixelInset = new Rect(-32, -32, 64, 64);
+		button.guiTexture.texture = new Texture2D(64, 64) { name = name };
+		button.touchedTexture = new Texture2D(64, 64) { name = name + " on" };
+		button.joystickType = JoystickType.Button;
+		button.message = message;
+		button.target = target;
+		return button;
+	}
+
+	static void Tap(Joystick button)
+	{
+		Vector2 at = new Vector2(button.transform.position.x * Screen.width, button.transform.position.y * Screen.height);
+		Host.Touch(at, TouchPhase.Began);
+		Host.Frames(1);
+		Host.Touch(at, TouchPhase.Ended);
+		Host.Frames(1);
+	}
+
+	[Fact]
+	public void Touch_HUD_button_states()
+	{
+		Player player = null;
+		ButtonController buttons = null;
+		Load(() =>
+		{
+			buttons = Level(out player);
+			buttons.crouchButton = Button("Crouch", 0.9f, 0.1f, "Crouch", player.gameObject);
+			buttons.walkRunButton = Button("Run", 0.8f, 0.1f, "Run", player.gameObject);
+			buttons.aimButton = Button("Aim", 0.9f, 0.3f, "Aim", player.gameObject);
+			buttons.fireButton = Button("Fire", 0.9f, 0.5f, "", null);
+			buttons.downSightButton = Button("Sight", 0.9f, 0.7f, "DownSight", player.GetComponentInChildren<Camera>().gameObject);
+			buttons.pauseMenuButton = Button("Pause", 0.5f, 0.95f, "PauseGame", null);
+			buttons.pauseMenuButton.target = Object.FindObjectOfType<PauseMenuGUI>().gameObject;
+		});
+		GameStatus.useGyro = true;
+		Object.FindObjectOfType<GameStatus>().autoAim.autoAiming = false;
+		Host.Frames(2);
+		Assert.Equal("Crouch", buttons.crouchButton.gui.texture.name);
+		Assert.True(buttons.fireButton.touchExclusive);
+		Assert.False(buttons.fireButton.gameObject.activeSelf || buttons.downSightButton.gameObject.activeSelf);
+
+		Tap(buttons.crouchButton);
+		Assert.True(player.fpsAnim.crouch);
+		Assert.Equal("Crouch on", buttons.crouchButton.gui.texture.name);
+		Host.Press("Run");
+		Host.Frames(2);
+		Assert.Equal("Run on", buttons.walkRunButton.gui.texture.name);
+		Tap(buttons.aimButton);
+		Assert.Equal("Aim on", buttons.aimButton.gui.texture.name);
+		Tap(buttons.crouchButton);
+		Assert.Equal("Crouch", buttons.crouchButton.gui.texture.name);
+
+		UniversalGun gun = new GameObject("Gun", typeof(UniversalGun)).GetComponent<UniversalGun>();
+		gun.sightTarget = gun.transform;
+		player.weapons[0].weapon = gun;
+		Host.Frames(1);
+		Assert.True(buttons.fireButton.gameObject.activeSelf && buttons.downSightButton.gameObject.activeSelf);
+		CameraAimTargets.aimed = true;
+		Tap(buttons.downSightButton);
+		Assert.True(FPSCamera.downSight);
+		Assert.Equal("Sight on", buttons.downSightButton.gui.texture.name);
+
+		Assert.Equal("Pause", buttons.pauseMenuButton.gui.texture.name);
+		Tap(buttons.pauseMenuButton);
+		Assert.True(LevelStatus.pauseMenu.IsGamePaused());
+		Assert.False(buttons.pauseMenuButton.gameObject.activeSelf);
+		LevelStatus.pauseMenu.UnPauseGame();
+		Host.Frames(1);
+		Assert.True(buttons.pauseMenuButton.gameObject.activeSelf);
+		player.levelStateMachine.unlocked = true;
+		Host.Frames(1);
+		Assert.False(buttons.pauseMenuButton.gameObject.activeSelf);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Level_task_notification()
+	{
+		Player player = null;
+		ButtonController buttons = null;
+		AudioClip beep = new AudioClip("new task", 0.5f);
+		Load(() =>
+		{
+			buttons = Level(out player);
+			buttons.levelTaskButton = Button("Task", 0.1f, 0.9f, "ShowTask", null);
+			buttons.levelTaskSound = beep;
+		});
+		Host.Frames(1);
+		buttons.SendMessage("SetNewTaskDelayed", "Find the key");
+		Host.Frames(99);
+		Assert.Equal(string.Empty, GameStatus.currLevelTask);
+		Host.Frames(2);
+		Assert.Equal("Find the key", GameStatus.currLevelTask);
+		Assert.True(buttons.levelTaskButton.gameObject.activeSelf);
+		Assert.Equal("Task on", buttons.levelTaskButton.gui.texture.name);
+		Assert.Equal(new[] { beep }, player.audio.oneShots);
+
+		Host.Press("ShowTask");
+		Host.Frames(2);
+		Assert.Contains(Host.Controls, c => c.text == "Find the key");
+		Assert.Equal("Task", buttons.levelTaskButton.gui.texture.name);
+
+		buttons.SendMessage("SetNewTaskDelayed", "Find the key");
+		Host.Frames(110);
+		Assert.Single(player.audio.oneShots);
+		Assert.Equal("Task", buttons.levelTaskButton.gui.texture.name);
+		buttons.SendMessage("SetNewTaskDelayed", "");
+		Host.Frames(110);
+		Assert.False(buttons.levelTaskButton.gameObject.activeSelf);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Level_task_set_before_its_delay_after_the_load_is_dropped()
+	{
+		ButtonController buttons = null;
+		Load(() =>
+		{
+			buttons = Level(out Player player);
+			buttons.levelTaskButton = Button("Task", 0.1f, 0.9f, "ShowTask", null);
+		});
+		Host.Frames(1);
+		buttons.StartCoroutine(buttons.SetNewTask("Escape", false, 3));
+		Host.Frames(200);
+		Assert.Equal(string.Empty, GameStatus.currLevelTask);
+		buttons.StartCoroutine(buttons.SetNewTask("Escape", false, 3));
+		Assert.Equal("Escape", GameStatus.currLevelTask);
+		Assert.Equal("Task", buttons.levelTaskButton.gui.texture.name);
+	}
+
+	[Fact]
+	public void Weapon_inventory_panel_switch()
+	{
+		Player player = null;
+		ButtonController buttons = null;
+		Load(() =>
+		{
+			buttons = Level(out player);
+			buttons.weaponInventoryButton = Button("Panel", 0.1f, 0.1f, "SwitchWeaponInventory", null);
+			player.playerGUI.weaponGUI = new GameObject("Weapon", typeof(GUITexture)).guiTexture;
+			player.playerGUI.bulletsLeftGUI = new GameObject("Bullets", typeof(GUIText)).guiText;
+			player.playerGUI.inventoryGUI = new GameObject("Inventory", typeof(GUITexture)).guiTexture;
+			player.playerGUI.invNameGUI = new GameObject("Item", typeof(GUIText)).guiText;
+			player.inventory = new Inventory[] { new Inventory { amount = 1 }, new Inventory { inventoryType = PickupType.Food, inventoryName = "Food", amount = 2 } };
+		});
+		buttons.weaponInventoryButton.target = buttons.gameObject;
+		PlayerGUI hud = player.playerGUI;
+		Host.Frames(2);
+		Assert.True(hud.weaponGUI.gameObject.activeSelf && hud.bulletsLeftGUI.gameObject.activeSelf);
+		Assert.False(hud.inventoryGUI.gameObject.activeSelf || hud.invNameGUI.gameObject.activeSelf);
+		Assert.Equal("Panel", buttons.weaponInventoryButton.gui.texture.name);
+		Host.Press("NextItem");
+		Host.Frames(1);
+		Assert.Equal(0, player.currentInventory);
+
+		Host.Press("ShowInventory");
+		Host.Frames(1);
+		Assert.False(hud.weaponGUI.gameObject.activeSelf);
+		Assert.True(hud.inventoryGUI.gameObject.activeSelf && hud.invNameGUI.gameObject.activeSelf);
+		Assert.Equal("Panel on", buttons.weaponInventoryButton.gui.texture.name);
+		Host.Press("NextItem");
+		Host.Frames(2);
+		Assert.Equal(1, player.currentInventory);
+		Assert.Equal("Food", hud.invNameGUI.text);
+
+		Host.Axis("JoystickAxe6", -1);
+		Host.Frames(3);
+		Assert.True(hud.weaponGUI.gameObject.activeSelf);
+		Host.Axis("JoystickAxe6", 0);
+		Host.Frames(1);
+		Host.Axis("JoystickAxe6", -1);
+		Host.Frames(1);
+		Assert.True(hud.inventoryGUI.gameObject.activeSelf);
+		Host.Axis("JoystickAxe6", 0);
+		Tap(buttons.weaponInventoryButton);
+		Assert.True(hud.weaponGUI.gameObject.activeSelf);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Hits_kick_the_view_and_death_waits_for_its_animation()
+	{
+		Player player = null;
+		AnimationClip hit = new AnimationClip { name = "hit", length = 0.4f }, death = new AnimationClip { name = "death", length = 1 };
+		Load(() =>
+		{
+			Level(out player);
+			player.gameObject.AddComponent<Animation>();
+			player.GetComponent<FPSAnimation>().damageAnimation = hit;
+			player.GetComponent<FPSAnimation>().deathAnimation = death;
+			player.playerHealth.deadTime = 1;
+			player.playerHealth.regenerateHealth = false;
+			Respawn.currentRespawn = new GameObject("Respawn", typeof(Respawn)).GetComponent<Respawn>();
+		});
+		Host.Frames(2);
+		player.SendMessage("ApplyDamage", new DamageInfo(-10, Vector3.right, DamageType.Bullet, false));
+		Assert.True(player.fpsCam.inertialX > 2);
+		Assert.True(player.animation.IsPlaying("hit") && FPSAnimation.busy);
+		Host.Frames(25);
+		Assert.False(player.animation.IsPlaying("hit") || FPSAnimation.busy);
+
+		Host.Press("Crouch");
+		Host.Frames(10);
+		Assert.Equal(1f, player.GetComponent<CharacterController>().height);
+		player.SendMessage("ApplyDamage", new DamageInfo(-100, Vector3.forward, DamageType.Bullet, false));
+		Assert.Equal(1f, player.deathTime);
+		Assert.False(player.cm.canControl);
+		Assert.True(player.animation.IsPlaying("death"));
+		Host.Frames(45);
+		Assert.True(player.camTransform.gameObject.activeSelf);
+		Host.Frames(10);
+		Assert.False(player.camTransform.gameObject.activeSelf);
+		Host.Frames(60);
+		Assert.False(player.isDead);
+		Assert.True(player.cm.canControl && player.fpsAnim.enabled);
+		Assert.False(player.fpsAnim.crouch || player.animation.IsPlaying("death"));
+		Assert.Equal(new Vector3(0, 0.8f, 0), player.camTransform.localPosition);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Reloading_keeps_the_player_busy()
+	{
+		Player player = null;
+		UniversalGun gun = null;
+		Load(() =>
+		{
+			player = FpsPlayer();
+			gun = new GameObject("Gun", typeof(UniversalGun)).GetComponent<UniversalGun>();
+			gun.transform.parent = player.GetComponentInChildren<Camera>().transform;
+			gun.clips = 2;
+		});
+		Host.Frames(1);
+		gun.StartCoroutine(gun.Reload());
+		Assert.True(FPSAnimation.busy);
+		Host.Frames(99);
+		Assert.True(FPSAnimation.busy);
+		Assert.Equal(2, gun.clips);
+		Host.Frames(2);
+		Assert.False(FPSAnimation.busy);
+		Assert.Equal(1, gun.clips);
+	}
 }
