@@ -49,6 +49,7 @@ namespace UnityEngine
 		static void Wake(MonoBehaviour mb)
 		{
 			mb.awoken = true;
+			Serialized.Fill(mb, 0);
 			Messages.Call(mb, "Awake");
 			if (Object.Alive(mb) && mb.enabled && mb.gameObject.activeInHierarchy) Messages.Call(mb, "OnEnable");
 		}

@@ -110,10 +110,6 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
-			// Unity's serializer leaves no script array null: one that nobody filled is empty.
-			if (c is MonoBehaviour)
-				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
-					if (f.FieldType.IsArray && !f.IsNotSerialized && !f.IsInitOnly && f.GetValue(c) == null) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
 			components.Add(c);
 			return c;
 		}
@@ -437,6 +433,44 @@ namespace UnityEngine
 				}
 			}
 			return received;
+		}
+	}
+
+	// What Unity's serializer guarantees a script's fields when it wakes: no serialized string, array, list
+	// or serializable class is left null (an empty string, an empty array, a new instance).
+	internal static class Serialized
+	{
+		internal static bool Field(FieldInfo f) { return !f.IsStatic && !f.IsInitOnly && ((f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField), false)); }
+		static bool Plain(Type t) { return t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false); }
+
+		internal static void Fill(object o, int depth)
+		{
+			if (depth > 7) return;
+			for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!Field(f)) continue;
+					Type ft = f.FieldType;
+					object v = f.GetValue(o);
+					if (v == null)
+					{
+						if (ft == typeof(string)) v = "";
+						else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+						else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+						else if (Plain(ft)) v = Activator.CreateInstance(ft, true);
+						else continue;
+						f.SetValue(o, v);
+					}
+					IList list = v as IList;
+					Type element = ft.IsArray ? ft.GetElementType() : ft.IsGenericType ? ft.GetGenericArguments()[0] : null;
+					if (list != null && element != null && Plain(element))
+						for (int i = 0; i < list.Count; i++)
+						{
+							if (list[i] == null) list[i] = Activator.CreateInstance(element, true);
+							Fill(list[i], depth + 1);
+						}
+					else if (Plain(ft)) Fill(v, depth + 1);
+				}
 		}
 	}
 
