@@ -338,4 +338,26 @@ public class RespawnTests : SceneTest
 		Assert.Equal(0, LevelStatus.enemyAliveCount);
 		NoExceptions();
 	}
+
+	[Fact]
+	public void Checkpoint_the_player_reaches_becomes_the_respawn_point()
+	{
+		GameObject start = null, bridge = null, soldier = null;
+		Load(() =>
+		{
+			World(Vector3.zero);
+			start = new GameObject("Start", typeof(BoxCollider), typeof(Respawn));
+			bridge = new GameObject("Bridge", typeof(BoxCollider), typeof(Respawn));
+			soldier = new GameObject("Soldier", typeof(CharacterController));
+		});
+		Player player = DamageTests.DormantPlayer();
+		player.gameObject.AddComponent<CharacterController>();
+		Host.Frames(1);
+		Assert.Same(start.GetComponent<Respawn>(), Respawn.currentRespawn);
+		Host.Trigger(bridge, soldier);
+		Assert.Same(start.GetComponent<Respawn>(), Respawn.currentRespawn);
+		Host.Trigger(bridge, player.gameObject);
+		Assert.Same(bridge.GetComponent<Respawn>(), Respawn.currentRespawn);
+		NoExceptions();
+	}
 }
