@@ -5,6 +5,7 @@
 // to the Animation component.
 using UnityEngine;
 
+[RequireComponent(typeof(LegController))]
 public class LegAnimator : MonoBehaviour
 {
 	[System.Serializable]
