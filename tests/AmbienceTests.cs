@@ -155,4 +155,38 @@ public class AmbienceTests : SceneTest
 		Assert.Contains(later.audio.clip, far);
 		NoExceptions();
 	}
+
+	[Fact]
+	public void Sound_zone()
+	{
+		AudioClip creak = new AudioClip("creak", 1f);
+		Player player = null;
+		GameObject once = null, every = null, crate = null;
+		Load(() =>
+		{
+			player = MovementTests.FpsPlayer();
+			once = new GameObject("Floorboards", typeof(BoxCollider), typeof(TriggeredSound));
+			once.GetComponent<TriggeredSound>().sound = creak;
+			every = new GameObject("Door Bell", typeof(BoxCollider), typeof(TriggeredSound));
+			every.GetComponent<TriggeredSound>().sound = creak;
+			every.GetComponent<TriggeredSound>().oneTimeUse = false;
+			crate = new GameObject("Crate", typeof(BoxCollider));
+		});
+		Host.Frames(1);
+		Host.Trigger(crate, once);
+		Assert.False(once.audio.isPlaying);
+		Host.Trigger(player.gameObject, once);
+		Host.Trigger(player.gameObject, every);
+		Assert.True(once.audio.isPlaying && every.audio.isPlaying);
+		Assert.Equal(creak, once.audio.clip);
+		Host.Frames(25);
+		Host.Trigger(player.gameObject, every);
+		Assert.True(every.audio.time > 0.4f);
+		Host.Frames(30);
+		Host.Trigger(player.gameObject, once);
+		Host.Trigger(player.gameObject, every);
+		Assert.False(once.audio.isPlaying);
+		Assert.True(every.audio.isPlaying);
+		NoExceptions();
+	}
 }

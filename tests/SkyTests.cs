@@ -15,6 +15,10 @@ public class SkyTests : SceneTest
 	{
 		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
 		new GameObject("Level", typeof(LevelStatus));
+		return Dome(time, dayInterval);
+	}
+	internal static MobileSkySystem Dome(float time, float dayInterval)
+	{
 		GameObject dome = new GameObject("Sky Dome", typeof(MobileSkySystem));
 		MobileSkySystem sky = dome.GetComponent<MobileSkySystem>();
 		Transform Part(string name, System.Type kind, Transform parent)
@@ -111,7 +115,6 @@ public class SkyTests : SceneTest
 			UnderwaterEffects water = new GameObject("Water", typeof(UnderwaterEffects)).GetComponent<UnderwaterEffects>();
 			water.waterLevel = 10f;
 			water.uColor = new Color(0f, 0.5f, 1f);
-			water.disableEffects = new string[0];
 		});
 		Host.Frames(2);
 		GameStatus.enableLights = true;
@@ -337,6 +340,126 @@ public class SkyTests : SceneTest
 		Host.Frames(50);
 		Assert.False(tree.treeRenderer.enabled || tree.treeCollider.enabled);
 		Assert.True(bush.treeRenderer.enabled);
+		NoExceptions();
+	}
+
+	// A level with a third-person player at the origin, the pause menu, the sky at this time (a day
+	// lasts 1000 s) and a bed at (3, 0, 3) with its pillow.
+	static GoSleep Bedroom(float time, out Player player)
+	{
+		GoSleep bed = null;
+		Player p = null;
+		GameStatus.gameType = GameType.ThirdPerson;
+		GameStatus.useGyro = false;
+		Load(() =>
+		{
+			new GameObject("Level", typeof(LevelStatus));
+			new GameObject("Game Status", typeof(GameStatus));
+			new GameObject("Pause Menu", typeof(PauseMenuGUI));
+			new GameObject("Slow Motion", typeof(SlowMo));
+			new GameObject("Crosshair", typeof(CrosshairAnimator));
+			new GameObject("Floor", typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(100f, 0f, 100f);
+			GameObject body = new GameObject("Player", typeof(AudioSource), typeof(CharacterMotor), typeof(TPSAnimation), typeof(Player));
+			body.tag = "Player";
+			body.transform.position = new Vector3(0f, 1f, 0f);
+			p = body.GetComponent<Player>();
+			p.weapons = new Weapons[] { new Weapons() };
+			p.currentWeapon = 0;
+			p.playerGUI.infoTextGUI = new GameObject("Info", typeof(GUIText), typeof(TimedFadeText)).guiText;
+			p.playerGUI.infoTextGUI.material = new Material();
+			TPSCamera cam = new GameObject("Camera", typeof(Camera), typeof(TPSCamera)).GetComponent<TPSCamera>();
+			cam.tag = "MainCamera";
+			cam.cameraR = cam.camera;
+			cam.rotateTransform = cam.transform;
+			Transform Child(string name, Transform t) { t.name = name; t.parent = body.transform; t.localPosition = new Vector3(0f, 0.8f, -2f); return t; }
+			Child("Camera", cam.transform);
+			cam.fstTarget = Child("Eyes", new GameObject().transform);
+			cam.thdTarget = Child("Shoulder", new GameObject().transform);
+			cam.playerMesh = Child("Body", new GameObject("Body", typeof(MeshRenderer)).transform).renderer;
+			Dome(time, 1000f);
+			bed = new GameObject("Bed", typeof(BoxCollider), typeof(AudioSource), typeof(GoSleep)).GetComponent<GoSleep>();
+			bed.transform.position = new Vector3(3f, 0f, 3f);
+			bed.enemyText = new[] { "Enemies are near!" };
+			bed.dialogText = new[] { "Sleep till morning?" };
+			bed.playerHideSound = new AudioClip("yawn", 1f);
+			bed.touchObject = new GameObject("Pillow", typeof(BoxCollider), typeof(MeshRenderer));
+			bed.touchObject.transform.position = new Vector3(3f, 1f, 3f);
+			bed.saveMaterial = new Material();
+			bed.noSaveMaterial = new Material();
+		});
+		player = p;
+		return bed;
+	}
+
+	[Fact]
+	public void Sleep_to_skip_the_night()
+	{
+		Player player;
+		GoSleep bed = Bedroom(0.9f, out player);
+		MobileSkySystem sky = LevelStatus.skySystem;
+		player.playerHealth.hitPoints = 20f;
+		Host.Frames(1);
+		LevelStatus.fight = true;
+		Host.Trigger(player.gameObject, bed.gameObject);
+		Assert.Equal("Enemies are near!", player.playerGUI.infoTextGUI.text);
+		LevelStatus.fight = false;
+		Host.Trigger(player.gameObject, bed.gameObject);
+		Host.Frames(100);
+		Assert.True(player.hidePlayer);
+		Assert.Equal(1.5f, Vector3.Distance(new Vector3(3f, 1f, 3f), player.transform.position), 1);
+		Assert.True(bed.audio.isPlaying);
+		Host.Frames(100);
+		Assert.True(GameStatus.fade);
+		Assert.Equal(1, sky.day);
+		Host.Frames(80);
+		Assert.False(GameStatus.fade);
+		Assert.Equal(2, sky.day);
+		Assert.StartsWith("08:0", player.playerGUI.infoTextGUI.text);
+		Assert.Null(GameObject.Find("Fade"));
+		Host.Frames(100);
+		Assert.False(player.hidePlayer);
+		Assert.Equal(100f, player.playerHealth.hitPoints);
+		Assert.InRange(sky.time, 0.333f, 0.34f);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Sleep_by_the_pillow_through_the_dialog_only_at_night_and_in_peace()
+	{
+		Player player;
+		GoSleep bed = Bedroom(0.5f, out player);
+		PauseMenuGUI menu = LevelStatus.pauseMenu;
+		GameObject pillow = bed.touchObject;
+		bed.useDialog = true;
+		Host.Frames(60);
+		Host.Trigger(player.gameObject, bed.gameObject);
+		Host.Frames(2);
+		Assert.False(pillow.activeSelf || menu.showDialog);
+		LevelStatus.skySystem.SetTime(0.8f);
+		player.flashlight = true;
+		Host.Frames(60);
+		Assert.False(LevelStatus.skySystem.moonDirectLight.light.enabled);
+		Assert.True(pillow.activeSelf);
+		Assert.Equal(bed.saveMaterial, pillow.renderer.material);
+		LevelStatus.fight = true;
+		Host.Trigger(player.gameObject, bed.gameObject);
+		Host.Frames(2);
+		Assert.Equal(new[] { "Enemies are near!", "Ok" }, Host.Controls.ConvertAll(c => c.text));
+		Host.Click("Ok");
+		Host.Frames(2);
+		LevelStatus.fight = false;
+		Host.Press("Action");
+		Host.Frames(2);
+		Assert.Equal(new[] { "Sleep till morning?", "Ok", "Cancel" }, Host.Controls.ConvertAll(c => c.text));
+		Host.Click("Ok");
+		Host.Frames(60);
+		Assert.True(player.tpsAnim.deactivate);
+		Host.Trigger(player.gameObject, bed.gameObject);
+		Host.Frames(2);
+		Assert.False(menu.showDialog);
+		Host.Frames(500);
+		Assert.Equal(2, LevelStatus.skySystem.day);
+		Assert.False(player.hidePlayer);
 		NoExceptions();
 	}
 }
