@@ -350,11 +350,13 @@ public class SkyTests : SceneTest
 		GoSleep bed = null;
 		Player p = null;
 		GameStatus.gameType = GameType.ThirdPerson;
-		GameStatus.useGyro = false;
+		GameStatus.useGyro = GameStatus.isLoading = GameStatus.fade = false;
+		GameStatus.currLevelIndex = 0;
+		GameStatus.currQuestIndex = -1;
 		Load(() =>
 		{
 			new GameObject("Level", typeof(LevelStatus));
-			new GameObject("Game Status", typeof(GameStatus));
+			new GameObject("Game Status", typeof(GameStatus)).GetComponent<GameStatus>().levels = new[] { new Levels { quests = new[] { new Quests { level = "Cellar" } } } };
 			new GameObject("Pause Menu", typeof(PauseMenuGUI));
 			new GameObject("Slow Motion", typeof(SlowMo));
 			new GameObject("Crosshair", typeof(CrosshairAnimator));
@@ -416,9 +418,11 @@ public class SkyTests : SceneTest
 		Assert.Equal(2, sky.day);
 		Assert.StartsWith("08:0", player.playerGUI.infoTextGUI.text);
 		Assert.Null(GameObject.Find("Fade"));
+		Assert.False(PlayerPrefs.HasKey("resumeLevelIndex"));
 		Host.Frames(100);
 		Assert.False(player.hidePlayer);
 		Assert.Equal(100f, player.playerHealth.hitPoints);
+		Assert.Equal(-1, PlayerPrefs.GetInt("resumeQuestIndex", 5));
 		Assert.InRange(sky.time, 0.333f, 0.34f);
 		NoExceptions();
 	}
@@ -441,6 +445,10 @@ public class SkyTests : SceneTest
 		Assert.False(LevelStatus.skySystem.moonDirectLight.light.enabled);
 		Assert.True(pillow.activeSelf);
 		Assert.Equal(bed.saveMaterial, pillow.renderer.material);
+		LevelStatus.gameStatus.levels[0].quests[0].questState = QuestState.Activated;
+		GameStatus.currQuestIndex = 0;
+		Host.Frames(50);
+		Assert.Equal(bed.noSaveMaterial, pillow.renderer.material);
 		LevelStatus.fight = true;
 		Host.Trigger(player.gameObject, bed.gameObject);
 		Host.Frames(2);
