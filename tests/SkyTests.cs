@@ -327,7 +327,6 @@ public class SkyTests : SceneTest
 			tree.activeDistance = 80f;
 			bush = new GameObject("Bush", typeof(MeshRenderer), typeof(RandomTree)).GetComponent<RandomTree>();
 			bush.treeTransform = bush.transform; bush.treeRenderer = bush.renderer;
-			bush.materials = new Material[0];
 		});
 		Assert.InRange(tree.treeTransform.localScale.x, 2f, 4f);
 		Assert.Equal(0f, tree.treeTransform.localEulerAngles.x, 3);
