@@ -3,10 +3,10 @@ using UnityEngine;
 [System.Serializable]
 [AddComponentMenu("Shooter Engine/GUI/Enable When Paused")]
 
-public class EnableWhenPaused : MonoBehaviour{
+public class EnableWhenPaused : HideGuiWhenPaused{
 	public MonoBehaviour target;
 	
-	public virtual void DidPause (  bool pause  ){
+	public override void DidPause (  bool pause  ){
 		target.enabled = pause;
 	}
 }

@@ -10,5 +10,17 @@ public class HideGuiWhenPaused : MonoBehaviour
 {
 	public virtual void DidPause(bool hide)
 	{
+		if (guiTexture != null)
+		{
+			guiTexture.enabled = !hide;
+		}
+		if (guiText != null)
+		{
+			guiText.enabled = !hide;
+		}
+		if (renderer != null)
+		{
+			renderer.enabled = !hide;
+		}
 	}
 }

@@ -141,7 +141,7 @@ public class PauseMenuGUI : MonoBehaviour
 		{
 			Scroll();
 		}
-		if (GameStatus.isLoading || GameStatus.fade || LevelStatus.introIsPlaying || showDialog || showShop || levelStateMachine.unlocked)
+		if (GameStatus.isLoading || GameStatus.fade || LevelStatus.introIsPlaying || showDialog || showShop)
 		{
 			return;
 		}
@@ -625,7 +625,7 @@ public class PauseMenuGUI : MonoBehaviour
 		PlayerPrefs.SetFloat("musicVolume", GameStatus.musicVolume);
 		PlayerPrefs.SetInt("enableLights", GameStatus.enableLights ? 1 : 0);
 		PlayerPrefs.SetInt("enableEffects", GameStatus.enableEffects ? 1 : 0);
-		if (GameStatus.enableEffects)
+		if (GameStatus.enableEffects && levelStateMachine != null)
 		{
 			levelStateMachine.ChangeCamera(LevelStatus.currCamera);
 		}
