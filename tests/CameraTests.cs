@@ -309,4 +309,123 @@ public class CameraTests : SceneTest
 		Assert.Equal(under, other.audio.clip);
 		NoExceptions();
 	}
+
+	[Fact]
+	public void Third_person_hits_reloads_and_weapon_changes_animate()
+	{
+		Player player = null;
+		TPSAnimation anim = null;
+		AnimationClip hit = new AnimationClip { name = "hit", length = 0.5f }, reload = new AnimationClip { name = "reload", length = 1 }, change = new AnimationClip { name = "change", length = 0.6f };
+		Load(() =>
+		{
+			player = TpsPlayer();
+			player.gameObject.AddComponent<Animation>();
+			anim = player.GetComponent<TPSAnimation>();
+			anim.tpsDamage.impactAnimations = new AnimationClip[] { hit };
+			anim.reloadAnimation = reload;
+			anim.weaponChangeAnimation = change;
+			player.GetComponentInChildren<TPSCamera>().startThirdPerson = false;
+		});
+		LevelStatus.player = player;
+		NoAutoAim();
+		Host.Frames(5);
+		Vector3 from = player.transform.position;
+		player.SendMessage("ApplyDamage", new DamageInfo(-10, Vector3.forward, DamageType.Bullet, false));
+		Assert.True(anim.tpsDamage.noRepeat && TPSAnimation.busy && !player.cm.canControl);
+		Assert.Equal(0.02f, player.transform.position.z - from.z, 3);
+		Host.Frames(2);
+		Assert.Equal(player.tpsCam.fstTarget.rotation, player.tpsCam.transform.rotation);
+		Host.Frames(25);
+		Assert.False(anim.tpsDamage.noRepeat || TPSAnimation.busy);
+		Assert.True(player.cm.canControl);
+
+		player.BroadcastMessage("Reloading", 1f);
+		Assert.True(anim.reloading && player.animation.IsPlaying("reload"));
+		Host.Frames(51);
+		Assert.False(anim.reloading || TPSAnimation.busy);
+
+		player.BroadcastMessage("WeaponChanged");
+		Assert.True(anim.weaponChanged && TPSAnimation.busy);
+		Host.Frames(31);
+		Assert.False(anim.weaponChanged || player.animation.IsPlaying("change"));
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Move_player_walks_to_a_point_with_the_controls_off()
+	{
+		Player player = null;
+		Load(() => player = TpsPlayer());
+		LevelStatus.player = player;
+		NoAutoAim();
+		TPSAnimation anim = player.tpsAnim;
+		Host.Frames(2);
+		anim.StartCoroutine(WalkThenMark(anim, new Vector3(3, 0, 4)));
+		Host.Axis("Horizontal", -1);
+		Host.Frames(60);
+		Assert.True(anim.deactivate);
+		Host.Axis("Horizontal", 0);
+		Host.Frames(90);
+		Assert.False(anim.deactivate);
+		Assert.Equal("arrived", player.name);
+		Vector3 left = new Vector3(3, 0, 4) - player.transform.position;
+		left.y = 0;
+		Assert.InRange(left.magnitude, 0.4f, 0.5f);
+		NoExceptions();
+	}
+
+	static System.Collections.IEnumerator WalkThenMark(TPSAnimation anim, Vector3 target)
+	{
+		yield return anim.StartCoroutine(anim.MovePlayer(target, 0.5f));
+		anim.name = "arrived";
+	}
+
+	static Joystick Stick(string name, JoystickType type, Vector3 at, Vector3 size)
+	{
+		Joystick stick = new GameObject(name, typeof(Joystick)).GetComponent<Joystick>();
+		stick.joystickType = type;
+		stick.transform.position = at;
+		stick.transform.localScale = size;
+		return stick;
+	}
+
+	static void Drag(Vector2 from, Vector2 to, int frames)
+	{
+		Host.Touch(from, TouchPhase.Began);
+		Host.Frames(1);
+		for (int i = 0; i < frames; i++) { Host.Touch(to, TouchPhase.Moved); Host.Frames(1); }
+		Host.Touch(to, TouchPhase.Ended);
+		Host.Frames(1);
+	}
+
+	[Fact]
+	public void Touch_sticks_move_and_look()
+	{
+		Player player = null;
+		Joystick move = null, look = null, fire = null;
+		Load(() =>
+		{
+			player = MovementTests.FpsPlayer();
+			move = Stick("Move", JoystickType.Joystick, new Vector3(0.15f, 0.2f, 0), new Vector3(0.2f, 0.2f, 0));
+			look = Stick("Look", JoystickType.TouchPad, new Vector3(0.75f, 0.5f, 0), new Vector3(0.5f, 1, 0));
+			fire = Stick("Fire", JoystickType.Button, new Vector3(0.9f, 0.2f, 0), new Vector3(0.1f, 0.1f, 0));
+			fire.touchExclusive = true;
+			player.GetComponent<FPSAnimation>().moveJoystick = move;
+			player.GetComponentInChildren<FPSCamera>().cameraJoystick = look;
+		});
+		Host.Frames(2);
+		Vector2 stick = new Vector2(0.15f * 1024, 0.2f * 768);
+		Drag(stick, stick + new Vector2(0, 200), 50);
+		Assert.Equal(Vector2.zero, move.position);
+		Assert.InRange(player.transform.position.z, 2.5f, 3.2f);
+		Assert.Equal(0f, player.transform.position.x, 3);
+
+		Drag(new Vector2(700, 400), new Vector2(828, 400), 10);
+		Host.Frames(20);
+		Assert.Equal(10 * 0.5f * 15, player.transform.eulerAngles.y, 0);
+		Drag(new Vector2(0.9f * 1024, 0.2f * 768), new Vector2(0.9f * 1024 + 100, 0.2f * 768), 10);
+		Host.Frames(20);
+		Assert.Equal(10 * 0.5f * 15, player.transform.eulerAngles.y, 0);
+		NoExceptions();
+	}
 }

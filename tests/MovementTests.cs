@@ -475,4 +475,86 @@ public class MovementTests : SceneTest
 		Assert.False(FPSAnimation.busy);
 		Assert.Equal(1, gun.clips);
 	}
+
+	static CharacterMotor Walker(Vector3 at)
+	{
+		CharacterMotor motor = new GameObject("Walker", typeof(CharacterMotor)).GetComponent<CharacterMotor>();
+		motor.transform.position = at;
+		return motor;
+	}
+
+	static GameObject Slab(float top, float bottom)
+	{
+		GameObject slab = new GameObject("Slab", typeof(BoxCollider));
+		slab.GetComponent<BoxCollider>().size = new Vector3(100, top - bottom, 100);
+		slab.transform.position = new Vector3(0, (top + bottom) * 0.5f, 0);
+		return slab;
+	}
+
+	[Fact]
+	public void Motor_climbs_ladders()
+	{
+		CharacterMotor motor = null;
+		Ladder ladder = null;
+		Load(() =>
+		{
+			Slab(0, -1);
+			motor = Walker(new Vector3(0, 1, 0));
+			ladder = new GameObject("Ladder", typeof(BoxCollider), typeof(Ladder)).GetComponent<Ladder>();
+			ladder.collider.isTrigger = true;
+			ladder.ladderTop = new GameObject("Ladder Top");
+		});
+		Host.Frames(2);
+		Host.Trigger(ladder.gameObject, motor.gameObject);
+		Assert.True(motor.ladderClimbing && ladder.ladderTop.activeSelf);
+		motor.inputMoveDirection = Vector3.forward;
+		Host.Frames(50);
+		Assert.InRange(motor.transform.position.y, 3.8f, 4);
+		Assert.Equal(0f, motor.transform.position.z, 3);
+		motor.inputMoveDirection = Vector3.zero;
+		Host.Frames(10);
+		Assert.InRange(motor.transform.position.y, 3.8f, 4);
+		Host.Trigger(ladder.gameObject, motor.gameObject, "Exit");
+		Assert.False(motor.ladderClimbing || ladder.ladderTop.activeSelf);
+		Host.Frames(60);
+		Assert.True(motor.grounded);
+		Assert.Equal(1f, motor.transform.position.y, 3);
+	}
+
+	[Fact]
+	public void Motor_jumps_higher_while_the_jump_is_held_and_stops_without_control()
+	{
+		CharacterMotor motor = null;
+		Load(() => { Slab(0, -1); motor = Walker(new Vector3(0, 1, 0)); });
+		Host.Frames(2);
+		motor.inputJump = true;
+		float top = 0;
+		for (int i = 0; i < 150; i++) { Host.Frames(1); top = Mathf.Max(top, motor.transform.position.y); }
+		Assert.InRange(top, 1 + motor.jumping.baseHeight + motor.jumping.extraHeight - 0.2f, 1 + motor.jumping.baseHeight + motor.jumping.extraHeight + 0.2f);
+		motor.inputJump = false;
+		Host.Frames(100);
+		motor.canControl = false;
+		motor.inputMoveDirection = Vector3.forward;
+		motor.inputJump = true;
+		Host.Frames(20);
+		Assert.Equal(Vector3.up, motor.transform.position);
+	}
+
+	[Fact]
+	public void Upside_down_motor_hangs_under_the_ceiling_and_drops_to_jump()
+	{
+		CharacterMotor motor = null;
+		Load(() => { Slab(4, 3); motor = Walker(new Vector3(0, 1.5f, 0)); motor.upsidedown = true; });
+		Host.Frames(60);
+		Assert.True(motor.grounded);
+		Assert.Equal(2f, motor.transform.position.y, 3);
+		motor.jumping.baseHeight = 1.5f;
+		motor.inputJump = true;
+		motor.inputJump = false;
+		float bottom = 2;
+		for (int i = 0; i < 100; i++) { Host.Frames(1); bottom = Mathf.Min(bottom, motor.transform.position.y); }
+		Assert.InRange(bottom, 0.4f, 0.5f);
+		Assert.True(motor.grounded);
+		Assert.Equal(2f, motor.transform.position.y, 3);
+	}
 }

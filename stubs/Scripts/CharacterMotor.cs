@@ -88,7 +88,6 @@ public class CharacterMotor : MonoBehaviour
 			if (!jumping.jumping || !jumpHeld || Time.time >= jumping.lastStartTime + jumping.extraHeight / JumpSpeed(jumping.baseHeight))
 				fall = Mathf.Max(fall - movement.gravity * Time.deltaTime, -movement.maxFallSpeed);
 
-			if (!jumpHeld || !canControl) jumping.lastButtonDownTime = -100;
 			if (grounded && jumping.enabled && canControl && Time.time - jumping.lastButtonDownTime < 0.2f)
 			{
 				fall = JumpSpeed(jumping.baseHeight);
