@@ -110,6 +110,10 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
+			// Unity's serializer leaves no script array null: one that nobody filled is empty.
+			if (c is MonoBehaviour)
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+					if (f.FieldType.IsArray && !f.IsNotSerialized && !f.IsInitOnly && f.GetValue(c) == null) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
 			components.Add(c);
 			return c;
 		}
@@ -384,6 +388,17 @@ namespace UnityEngine
 			{
 				Debug.LogError("Failed to call function " + name + " of class " + mb.GetType().Name + ": calling function " + name + " with no parameters but the function requires 1.");
 				return true;
+			}
+			Type want = ps.Length == 1 ? ps[0].ParameterType : null;
+			if (want != null && value != null && !want.IsInstanceOfType(value))
+			{
+				// A number is passed on to a parameter of another number type; anything else is refused.
+				if (!value.GetType().IsPrimitive || !want.IsPrimitive)
+				{
+					Debug.LogError("Failed to call function " + name + " of class " + mb.GetType().Name + ": the parameter is not a " + want.Name + ".");
+					return true;
+				}
+				value = Convert.ChangeType(value, want);
 			}
 			try
 			{
