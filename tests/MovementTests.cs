@@ -219,7 +219,7 @@ public class MovementTests : SceneTest
 	{
 		GameStatus.isLoading = GameStatus.fade = LevelStatus.introIsPlaying = false;
 		GameStatus.currLevelTask = string.Empty;
-		new GameObject("Game Status", typeof(GameStatus)).GetComponent<GameStatus>().levels = new Levels[] { new Levels { quests = new Quests[] { new Quests() } } };
+		Game.Status(1, 1);
 		new GameObject("Level", typeof(LevelStatus)).GetComponent<LevelStatus>().needToOpenAllDoors = true;
 		new GameObject("Pause Menu", typeof(PauseMenuGUI));
 		player = FpsPlayer();
