@@ -311,7 +311,7 @@ public class TPSCamera : MonoBehaviour {
     }
 
 	public virtual void HideHead (bool hide){ playerMesh.sharedMaterials = !hide ? originalMat : replaceMat; }
-	public virtual void OnDisable (){ HideHead(false); }
+	public virtual void OnDisable (){ if(hideHead) HideHead(false); }
 	
 	public virtual void OnEnable (){
 		smoothTargetPos = thdTarget.position;

@@ -96,6 +96,7 @@ public class CameraTests : SceneTest
 	{
 		GameStatus.mouseSensitivityX = 15; GameStatus.mouseSensitivityY = 7.5f; GameStatus.useGyro = GameStatus.headsetMode = false;
 		TPSCamera.downSight = false;
+		GameStatus.gameType = GameType.ThirdPerson;
 		new GameObject("Floor", typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(100, 1, 100);
 		GameObject.Find("Floor").transform.position = new Vector3(0, -0.5f, 0);
 		GameObject p = new GameObject("Player", typeof(AudioSource), typeof(CharacterMotor), typeof(TPSAnimation), typeof(Player));
@@ -107,6 +108,7 @@ public class CameraTests : SceneTest
 		cam.tag = "MainCamera";
 		TPSCamera tpsCam = cam.GetComponent<TPSCamera>();
 		tpsCam.cameraR = cam.camera;
+		tpsCam.rotateTransform = cam.transform;
 		tpsCam.fstTarget = new GameObject("Head").transform;
 		tpsCam.thdTarget = new GameObject("Camera Target").transform;
 		GameObject gun = new GameObject("Gun", typeof(UniversalGun), typeof(AimWeapons));
@@ -426,6 +428,112 @@ public class CameraTests : SceneTest
 		Drag(new Vector2(0.9f * 1024, 0.2f * 768), new Vector2(0.9f * 1024 + 100, 0.2f * 768), 10);
 		Host.Frames(20);
 		Assert.Equal(10 * 0.5f * 15, player.transform.eulerAngles.y, 0);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Arm_IK_puts_the_hand_on_the_weapon()
+	{
+		ArmIK ik = null;
+		Arm arm = null;
+		Load(() =>
+		{
+			ik = new GameObject("Soldier", typeof(ArmIK)).GetComponent<ArmIK>();
+			arm = ik.arms[0];
+			arm.upperArm = new GameObject("Upper Arm").transform;
+			arm.forearm = new GameObject("Forearm").transform;
+			arm.hand = new GameObject("Hand").transform;
+			arm.aimWeapon = new GameObject("Grip").transform;
+			arm.forearm.parent = arm.upperArm;
+			arm.hand.parent = arm.forearm;
+			arm.upperArm.position = new Vector3(0, 1.5f, 0);
+			arm.forearm.localPosition = new Vector3(0, -0.3f, 0);
+			arm.hand.localPosition = new Vector3(0, -0.3f, 0);
+			arm.aimWeapon.position = new Vector3(0.2f, 1.4f, 0.35f);
+			arm.aimWeapon.rotation = Quaternion.Euler(0, 90, 0);
+		});
+		Host.Frames(1);
+		Assert.Equal(new Vector3(0, 0.9f, 0), arm.hand.position);
+		arm.adjustment = 1;
+		Host.Frames(1);
+		Assert.True(Vector3.Distance(arm.aimWeapon.position, arm.hand.position) < 0.001f);
+		Assert.Equal(0.3f, Vector3.Distance(arm.upperArm.position, arm.forearm.position), 3);
+		Assert.Equal(0.3f, Vector3.Distance(arm.forearm.position, arm.hand.position), 3);
+		Assert.True(Quaternion.Angle(arm.aimWeapon.rotation, arm.hand.rotation) < 0.1f);
+		arm.aimWeapon.position = new Vector3(0, 1.5f, 2);
+		Host.Frames(1);
+		Assert.Equal(0.6f, Vector3.Distance(arm.upperArm.position, arm.hand.position), 2);
+		Assert.True(Vector3.Angle(arm.hand.position - arm.upperArm.position, Vector3.forward) < 2);
+	}
+
+	[Fact]
+	public void Gyroscope_turns_the_third_person_view()
+	{
+		Player player = null;
+		Load(() => player = TpsPlayer());
+		LevelStatus.player = player;
+		NoAutoAim();
+		Input.gyro.attitude = Quaternion.identity;
+		Input.gyro.rotationRateUnbiased = Vector3.zero;
+		Host.Frames(2);
+		Assert.False(Input.gyro.enabled);
+
+		GameStatus.useGyro = true;
+		GameStatus.fullVR = false;
+		GameStatus.gyroSensitivity = 2;
+		player.tpsAnim.AttachGyro(GameStatus.useGyro || GameStatus.headsetMode);
+		Assert.True(Input.gyro.enabled);
+		Input.gyro.rotationRateUnbiased = new Vector3(0, -1, 0);
+		Host.Frames(10);
+		Input.gyro.rotationRateUnbiased = Vector3.zero;
+		Host.Frames(30);
+		Assert.Equal(20f, player.tpsAnim.camRotation.eulerAngles.y, 1);
+
+		GameStatus.useGyro = false;
+		GameStatus.headsetMode = true;
+		GameStatus.gyroSmoothing = 1;
+		Input.gyro.attitude = Quaternion.Euler(10, 0, 0);
+		player.tpsAnim.AttachGyro(true);
+		Input.gyro.attitude = Quaternion.Euler(10, 0, 0) * Quaternion.AngleAxis(30, Vector3.up);
+		Host.Frames(30);
+		Assert.Equal(20f - 30f + 360f, player.tpsAnim.camRotation.eulerAngles.y, 1);
+		Assert.Equal(player.tpsAnim.camRotation, player.tpsCam.transform.rotation);
+		GameStatus.headsetMode = false;
+		Input.gyro.attitude = Quaternion.identity;
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Third_person_death_waits_for_its_animation_and_respawns()
+	{
+		Player player = null;
+		AnimationClip death = new AnimationClip { name = "death", length = 1 };
+		Load(() =>
+		{
+			GameStatus.isLoading = GameStatus.fade = LevelStatus.introIsPlaying = false;
+			Game.Status(1, 1);
+			new GameObject("Level", typeof(LevelStatus));
+			new GameObject("Pause Menu", typeof(PauseMenuGUI));
+			player = TpsPlayer();
+			player.gameObject.AddComponent<Animation>();
+			player.GetComponent<TPSAnimation>().tpsDamage.deathAnimations = new AnimationClip[] { death };
+			player.playerHealth.deadTime = 1;
+			Respawn.currentRespawn = new GameObject("Respawn", typeof(Respawn)).GetComponent<Respawn>();
+		});
+		NoAutoAim();
+		Host.Frames(2);
+		player.tpsAnim.aim = true;
+		player.SendMessage("ApplyDamage", new DamageInfo(-100, Vector3.forward, DamageType.Bullet, false));
+		Assert.Equal(1f, player.deathTime);
+		Assert.True(player.animation.IsPlaying("death") && !player.cm.canControl);
+		Host.Frames(45);
+		Assert.True(player.tpsCam.gameObject.activeSelf);
+		Host.Frames(10);
+		Assert.False(player.tpsCam.gameObject.activeSelf);
+		Host.Frames(60);
+		Assert.False(player.isDead);
+		Assert.True(player.tpsCam.gameObject.activeSelf && player.cm.canControl);
+		Assert.False(player.tpsAnim.aim || player.tpsAnim.tpsDamage.noRepeat || TPSAnimation.busy);
 		NoExceptions();
 	}
 }
