@@ -536,4 +536,45 @@ public class CameraTests : SceneTest
 		Assert.False(player.tpsAnim.aim || player.tpsAnim.tpsDamage.noRepeat || TPSAnimation.busy);
 		NoExceptions();
 	}
+
+	[Fact]
+	public void Third_person_locomotion_and_waiting_animations()
+	{
+		Player player = null;
+		TPSMovement move = null;
+		Load(() =>
+		{
+			player = TpsPlayer();
+			player.gameObject.AddComponent<Animation>();
+			move = player.GetComponent<TPSAnimation>().tpsMovement;
+			move.idleAnimation = new AnimationClip { name = "idle", wrapMode = WrapMode.Loop };
+			move.walkAnimation = new AnimationClip { name = "walk", wrapMode = WrapMode.Loop };
+			move.runAnimation = new AnimationClip { name = "run", wrapMode = WrapMode.Loop };
+			move.crouchAnimation = new AnimationClip { name = "crouch", wrapMode = WrapMode.Loop };
+			move.waitingAnimation = new AnimationClip { name = "waiting", wrapMode = WrapMode.Loop };
+			move.waitingTimeThreshold = 1;
+		});
+		LevelStatus.player = player;
+		NoAutoAim();
+		Animation a = player.animation;
+		Host.Frames(40);
+		Assert.True(a.IsPlaying("idle"));
+		Host.Frames(20);
+		Assert.True(a.IsPlaying("waiting"));
+		player.tpsAnim.stopWaiting = true;
+		Host.Frames(60);
+		Assert.True(a.IsPlaying("idle"));
+		Host.Axis("Vertical", 1);
+		Host.Frames(10);
+		Assert.True(a.IsPlaying("walk"));
+		Host.Press("Run");
+		Host.Frames(10);
+		Assert.True(a.IsPlaying("run"));
+		Assert.Equal(move.runSpeed, player.cm.movement.maxForwardSpeed);
+		Host.Press("Crouch");
+		Host.Frames(2);
+		Assert.True(a.IsPlaying("crouch"));
+		Assert.Equal(move.crouchSpeed, player.cm.movement.maxForwardSpeed);
+		NoExceptions();
+	}
 }

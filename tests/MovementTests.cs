@@ -219,6 +219,7 @@ public class MovementTests : SceneTest
 	{
 		GameStatus.isLoading = GameStatus.fade = LevelStatus.introIsPlaying = false;
 		GameStatus.currLevelTask = string.Empty;
+		GameStatus.gameType = GameType.Undefined;
 		Game.Status(1, 1);
 		new GameObject("Level", typeof(LevelStatus)).GetComponent<LevelStatus>().needToOpenAllDoors = true;
 		new GameObject("Pause Menu", typeof(PauseMenuGUI));
@@ -267,6 +268,7 @@ public class MovementTests : SceneTest
 			buttons.pauseMenuButton = Button("Pause", 0.5f, 0.95f, "PauseGame", null);
 			buttons.pauseMenuButton.target = Object.FindObjectOfType<PauseMenuGUI>().gameObject;
 		});
+		Assert.Equal(player.camTransform, LevelStatus.currCamera);
 		GameStatus.useGyro = true;
 		Object.FindObjectOfType<GameStatus>().autoAim.autoAiming = false;
 		Host.Frames(2);
@@ -556,5 +558,36 @@ public class MovementTests : SceneTest
 		Assert.InRange(bottom, 0.4f, 0.5f);
 		Assert.True(motor.grounded);
 		Assert.Equal(2f, motor.transform.position.y, 3);
+	}
+
+	[Fact]
+	public void Swipes_send_their_message_only_when_long_enough()
+	{
+		Player player = null;
+		Joystick swipe = null;
+		Load(() =>
+		{
+			player = FpsPlayer();
+			swipe = Button("Jump", 0.5f, 0.5f, "Jump", null);
+			swipe.joystickType = JoystickType.SwipeUp;
+		});
+		swipe.target = player.gameObject;
+		Host.Frames(2);
+		Vector2 at = new Vector2(512, 384);
+		Host.Touch(at, TouchPhase.Began);
+		Host.Frames(1);
+		Assert.Equal("Jump on", swipe.gui.texture.name);
+		Host.Touch(at + new Vector2(0, 50), TouchPhase.Ended);
+		Host.Frames(1);
+		Assert.Equal("Jump", swipe.gui.texture.name);
+		Host.Frames(5);
+		Assert.True(player.cm.grounded);
+		Host.Touch(at, TouchPhase.Began);
+		Host.Frames(1);
+		Host.Touch(at + new Vector2(0, 80), TouchPhase.Ended);
+		Host.Frames(1);
+		Assert.True(player.fpsAnim.fpsJumping.doJump);
+		Host.Frames(5);
+		Assert.False(player.fpsAnim.fpsJumping.doJump || player.cm.grounded);
 	}
 }
