@@ -215,7 +215,7 @@ public class Player : MonoBehaviour
 
     public virtual void FoundItem(int index, int numFound)
     {
-        if (inventory.Length >= index)
+        if (inventory.Length > index)
         {
             if (inventory[currentInventory].amount <= 0) currentInventory = index;
             inventory[index].amount += numFound;
@@ -249,7 +249,7 @@ public class Player : MonoBehaviour
     {
         if (playerHealth.hitPoints <= 0 || isDead) return;
 
-        playerHealth.armor += (damageInfo.damageType == DamageType.Strike) ? damageInfo.damage * 0.65f :
+        playerHealth.armor -= (damageInfo.damageType == DamageType.Strike) ? damageInfo.damage * 0.65f :
                               (damageInfo.damageType == DamageType.Bullet) ? damageInfo.damage * 0.8f :
                               (damageInfo.damageType == DamageType.Explosion) ? damageInfo.damage * 0.5f : 0.0f;
 
@@ -259,7 +259,7 @@ public class Player : MonoBehaviour
             if (playerHealth.armorObject != null) playerHealth.armorObject.SetActive(false);
         }
 
-        playerHealth.hitPoints += (playerHealth.hasArmor && playerHealth.armor >= 0) ? ((damageInfo.damageType == DamageType.Strike) ? damageInfo.damage * 0.35f :
+        playerHealth.hitPoints -= (playerHealth.hasArmor && playerHealth.armor >= 0) ? ((damageInfo.damageType == DamageType.Strike) ? damageInfo.damage * 0.35f :
                                                                                        (damageInfo.damageType == DamageType.Bullet) ? damageInfo.damage * 0.2f :
                                                                                        (damageInfo.damageType == DamageType.Explosion) ? damageInfo.damage * 0.5f : damageInfo.damage) : damageInfo.damage;
 

@@ -4,7 +4,7 @@
  * hRotationObject about its y axis and tilts vRotationObject about its x axis, each by at most a
  * speed-times-deltaTime step, with tilt held between minTilt and maxTilt. When the barrel is
  * within shootAngleDistance degrees of the target, it broadcasts "Fire" every frame of a
- * random-length burst, then waits a random interval. Reloading and GunEmpty set busy, which blocks
+ * random-length burst, then waits a random interval. Reloading and GunIsEmpty set busy, which blocks
  * firing. Disable and DelayedDetonate stop aiming and firing for good.
  */
 using UnityEngine;
@@ -113,7 +113,7 @@ public class SentryGun : MonoBehaviour {
 	/// <summary>
 	/// Sets busy with no timer, so firing stays blocked until a Reloading coroutine ends.
 	/// </summary>
-	public void GunEmpty (){
+	public void GunIsEmpty (){
 		busy = true;
 		}
 

@@ -609,7 +609,7 @@ public class Shop : MonoBehaviour
 			}
 		}
 		
-		for (i = 0; i < seller.Count; i ++)
+		for (i = seller.Count - 1; i >= 0; i --)
 		{
 			if (seller[i].amount <= 0)
 				seller.RemoveAt(i);
