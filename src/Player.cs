@@ -435,7 +435,7 @@ public class Player : MonoBehaviour
 
             go.BroadcastMessage("SelectWeapon", currentWeapon, SendMessageOptions.DontRequireReceiver);
             levelStateMachine.ChangeCamera(go.GetComponentInChildren<TPSCamera>().transform);
-            GameObject armorObj = GameObject.Find(go.name + "/" + playerHealth.armorObject.name);
+            GameObject armorObj = (playerHealth.armorObject != null) ? GameObject.Find(go.name + "/" + playerHealth.armorObject.name) : null;
             if (armorObj != null) armorObj.SetActive(playerHealth.hasArmor);
             if (playerHealth.lives <= 0 && go.GetComponent<TimedObjectDestructor>() != null) Destroy(go.GetComponent<TimedObjectDestructor>());
         }

@@ -14,7 +14,7 @@ static class Level
 		new GameObject("PauseMenu", typeof(PauseMenuGUI));
 		new GameObject("Level", typeof(LevelStatus));
 		Respawn.currentRespawn = new GameObject("Respawn", typeof(Respawn)).GetComponent<Respawn>();
-		GameObject go = new GameObject("Player", typeof(CharacterController), typeof(AudioSource), typeof(CharacterMotor), typeof(Player), typeof(PlayerWeapons));
+		GameObject go = new GameObject("Player", typeof(CharacterController), typeof(AudioSource), typeof(CharacterMotor), typeof(FPSAnimation), typeof(Player), typeof(PlayerWeapons));
 		go.tag = "Player";
 		Player player = go.GetComponent<Player>();
 		GameObject cam = new GameObject("Camera", typeof(Camera), typeof(FPSCamera));
@@ -95,7 +95,20 @@ public class PlayerTests : SceneTest
 	[Fact]
 	public void Player_damage_death_respawn_lives()
 	{
-		Player player = Play(p => { Level.Own(p, 2); p.playerHealth.lives = 2; p.playerHealth.deadTime = 1; });
+		Player player = Play(p =>
+		{
+			Level.Own(p, 2);
+			p.playerHealth.lives = 2;
+			p.playerHealth.deadTime = 1;
+			GameObject ragdoll = Host.Prefab("Ragdoll");
+			TPSCamera view = new GameObject("RagdollCamera", typeof(Camera), typeof(TPSCamera)).GetComponent<TPSCamera>();
+			view.transform.parent = ragdoll.transform;
+			view.ragdollCamera = true;
+			view.cameraR = view.camera;
+			view.thdTarget = ragdoll.transform;
+			view.playerMesh = ragdoll.AddComponent<MeshRenderer>();
+			p.playerHealth.deadReplacement = ragdoll.transform;
+		});
 		player.transform.position = new Vector3(5, 0, 5);
 		Hit(player, 30, DamageType.Bullet);
 		Assert.Equal(70f, player.playerHealth.hitPoints);
@@ -106,10 +119,12 @@ public class PlayerTests : SceneTest
 		Assert.Equal("You are dead", player.playerGUI.infoTextGUI.text);
 		Assert.True(player.hidePlayer && LevelStatus.pauseMenu.hideGUI);
 		Assert.Equal(Vector3.zero, player.transform.position);
+		Assert.Equal("RagdollCamera", LevelStatus.currCamera.name);
 		Hit(player, 10, DamageType.Bullet);
 		Host.Frames(55);
 		Assert.False(player.isDead || player.hidePlayer || LevelStatus.pauseMenu.hideGUI);
 		Assert.Equal("One life used", player.playerGUI.infoTextGUI.text);
+		Assert.Equal("Camera", LevelStatus.currCamera.name);
 		Assert.Equal(100f, player.playerHealth.hitPoints);
 		Assert.True(player.weapons[2].weapon.gameObject.activeSelf);
 		Hit(player, 200, DamageType.Explosion);
