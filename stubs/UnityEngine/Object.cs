@@ -385,6 +385,17 @@ namespace UnityEngine
 				Debug.LogError("Failed to call function " + name + " of class " + mb.GetType().Name + ": calling function " + name + " with no parameters but the function requires 1.");
 				return true;
 			}
+			Type want = ps.Length == 1 ? ps[0].ParameterType : null;
+			if (want != null && value != null && !want.IsInstanceOfType(value))
+			{
+				// A number is passed on to a parameter of another number type; anything else is refused.
+				if (!value.GetType().IsPrimitive || !want.IsPrimitive)
+				{
+					Debug.LogError("Failed to call function " + name + " of class " + mb.GetType().Name + ": the parameter is not a " + want.Name + ".");
+					return true;
+				}
+				value = Convert.ChangeType(value, want);
+			}
 			try
 			{
 				result = m.Invoke(mb, ps.Length == 0 ? null : new object[] { value });
@@ -422,6 +433,44 @@ namespace UnityEngine
 				}
 			}
 			return received;
+		}
+	}
+
+	// What Unity's serializer guarantees a script's fields when it wakes: no serialized string, array, list
+	// or serializable class is left null (an empty string, an empty array, a new instance).
+	internal static class Serialized
+	{
+		internal static bool Field(FieldInfo f) { return !f.IsStatic && !f.IsInitOnly && ((f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField), false)); }
+		static bool Plain(Type t) { return t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false); }
+
+		internal static void Fill(object o, int depth)
+		{
+			if (depth > 7) return;
+			for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!Field(f)) continue;
+					Type ft = f.FieldType;
+					object v = f.GetValue(o);
+					if (v == null)
+					{
+						if (ft == typeof(string)) v = "";
+						else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+						else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+						else if (Plain(ft)) v = Activator.CreateInstance(ft, true);
+						else continue;
+						f.SetValue(o, v);
+					}
+					IList list = v as IList;
+					Type element = ft.IsArray ? ft.GetElementType() : ft.IsGenericType ? ft.GetGenericArguments()[0] : null;
+					if (list != null && element != null && Plain(element))
+						for (int i = 0; i < list.Count; i++)
+						{
+							if (list[i] == null) list[i] = Activator.CreateInstance(element, true);
+							Fill(list[i], depth + 1);
+						}
+					else if (Plain(ft)) Fill(v, depth + 1);
+				}
 		}
 	}
 
