@@ -428,7 +428,7 @@ public class MovementTests : SceneTest
 			Respawn.currentRespawn = new GameObject("Respawn", typeof(Respawn)).GetComponent<Respawn>();
 		});
 		Host.Frames(2);
-		player.SendMessage("ApplyDamage", new DamageInfo(-10, Vector3.right, DamageType.Bullet, false));
+		player.SendMessage("ApplyDamage", new DamageInfo(10, Vector3.right, DamageType.Bullet, false));
 		Assert.True(player.fpsCam.inertialX > 2);
 		Assert.True(player.animation.IsPlaying("hit") && FPSAnimation.busy);
 		Host.Frames(25);
@@ -437,7 +437,7 @@ public class MovementTests : SceneTest
 		Host.Press("Crouch");
 		Host.Frames(10);
 		Assert.Equal(1f, player.GetComponent<CharacterController>().height);
-		player.SendMessage("ApplyDamage", new DamageInfo(-100, Vector3.forward, DamageType.Bullet, false));
+		player.SendMessage("ApplyDamage", new DamageInfo(100, Vector3.forward, DamageType.Bullet, false));
 		Assert.Equal(1f, player.deathTime);
 		Assert.False(player.cm.canControl);
 		Assert.True(player.animation.IsPlaying("death"));

@@ -1,19 +1,23 @@
 using UnityEngine;
 using Xunit;
 
-// A level as a designer builds it: GameStatus (one level), the pause menu, LevelStatus, the respawn
-// point and the first-person player with its HUD and one SwitchWeapons holder per gun slot (slot 0 is
+// A level as a designer builds it: GameStatus (one level), the pause menu, LevelStatus, the ground,
+// the respawn point and the first-person player with its HUD and one SwitchWeapons holder per gun slot (slot 0 is
 // the empty hand). The guns start inactive and unowned; Player.Awake turns on the current one.
 static class Level
 {
 	public static Player Build(int guns)
 	{
 		GameStatus.gameType = GameType.FirstPerson;
-		GameStatus.levelScore = 0; GameStatus.itemsFound = 0; GameStatus.autoselectWeapon = false;
+		GameStatus.autoselectWeapon = false;
 		new GameObject("GameStatus", typeof(GameStatus)).GetComponent<GameStatus>().levels = new Levels[] { new Levels { quests = new Quests[] { new Quests() } } };
 		new GameObject("PauseMenu", typeof(PauseMenuGUI));
 		new GameObject("Level", typeof(LevelStatus));
-		Respawn.currentRespawn = new GameObject("Respawn", typeof(Respawn)).GetComponent<Respawn>();
+		GameObject ground = new GameObject("Ground", typeof(BoxCollider));
+		ground.GetComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+		ground.transform.position = new Vector3(0, -1.5f, 0);
+		Respawn.currentRespawn = null;
+		new GameObject("Respawn", typeof(Respawn));
 		GameObject go = new GameObject("Player", typeof(CharacterController), typeof(AudioSource), typeof(CharacterMotor), typeof(FPSAnimation), typeof(Player), typeof(PlayerWeapons));
 		go.tag = "Player";
 		Player player = go.GetComponent<Player>();
@@ -176,7 +180,7 @@ public class PlayerTests : SceneTest
 		Assert.Equal(0f, player.playerHealth.foodAmount);
 		Host.Frames(50);
 		Assert.InRange(player.playerHealth.hitPoints, 46f, 49f);
-		player.transform.position = new Vector3(0, 10, 0);
+		LevelStatus.underwaterScript.waterLevel = 0;
 		Host.Frames(25);
 		Assert.False(player.underWater);
 		Assert.Equal(20f, player.playerHealth.oxigenAmount, 1);

@@ -18,8 +18,8 @@ public class ShopTests : SceneTest
 			shop = new GameObject("Shop", typeof(BoxCollider), typeof(Shop)).GetComponent<Shop>();
 			shop.goods = goods.Length > 0 ? goods : new Goods[] { Stock(PickupType.Weapon, 2, 1), Stock(PickupType.Ammo, 1, 5), Stock(PickupType.HealthBag, 0, 3), Stock(PickupType.Armor, 0, 1) };
 		});
-		GameStatus.levelScore = 250;
 		Host.Frames(2);
+		GameStatus.levelScore = 250;
 		return player;
 	}
 

@@ -457,7 +457,7 @@ namespace UnityEngine
 						if (ft == typeof(string)) v = "";
 						else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
 						else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
-						else if (Plain(ft)) v = Activator.CreateInstance(ft, true);
+						else if (Plain(ft)) v = New(ft);
 						else continue;
 						f.SetValue(o, v);
 					}
@@ -466,12 +466,14 @@ namespace UnityEngine
 					if (list != null && element != null && Plain(element))
 						for (int i = 0; i < list.Count; i++)
 						{
-							if (list[i] == null) list[i] = Activator.CreateInstance(element, true);
+							if (list[i] == null) list[i] = New(element);
 							Fill(list[i], depth + 1);
 						}
 					else if (Plain(ft)) Fill(v, depth + 1);
 				}
 		}
+		// Like the serializer, a class with no parameterless constructor is made without one.
+		static object New(Type t) { return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
 	}
 
 	// Instantiate: clones a GameObject tree with its components; references inside the tree point at the clones.
