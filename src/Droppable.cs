@@ -19,7 +19,7 @@ public class Droppable : MonoBehaviour {
 		if(isRagdoll) StartCoroutine(Drop());
 	}
 
-	public void Detonate(DamageInfo damageInfo) {
+	public void Detonate() {
 		StartCoroutine(Drop());
 	}
 

@@ -175,7 +175,7 @@ public virtual void Update ()
 public virtual void LateUpdate ()
 {
   // Do we have an input entry for burst-mode (middle mouse button) -> switch mode
-  if (Input.GetButtonDown("BurstMode") || switchMode)
+  if (Input.GetButtonDown("BurstMode") && player != null || switchMode)
      {
       if (useBurstFire == true && (burstMode == BurstMode.Single || useSingleFire == false))
          {

@@ -76,11 +76,17 @@ public class WeaponTests : SceneTest
 	[Fact]
 	public void Fire_mode_switch()
 	{
-		Player player = Armed(p => { p.weapons[1].weapon.bulletsPerClip = p.weapons[1].weapon.bulletsLeft = 30; });
+		UniversalGun npcGun = null;
+		Player player = Armed(p =>
+		{
+			p.weapons[1].weapon.bulletsPerClip = p.weapons[1].weapon.bulletsLeft = 30;
+			npcGun = new GameObject("NpcGun", typeof(UniversalGun)).GetComponent<UniversalGun>();
+		});
 		UniversalGun gun = player.weapons[1].weapon;
 		Host.Press("BurstMode");
 		Host.Frames(2);
 		Assert.Equal(BurstMode.Single, gun.burstMode);
+		Assert.Equal(BurstMode.Auto, npcGun.burstMode);
 		Assert.Equal("Single", player.playerGUI.burstModeGUI.text);
 		Assert.Equal(1, Hold(40));
 		Assert.Equal(1, Hold(40));
@@ -182,10 +188,13 @@ public class WeaponTests : SceneTest
 		Vector3 rest = drop.position;
 		Host.Frames(10);
 		Assert.Equal(rest, drop.position);
+		loot.delay = 0;
+		loot.SendMessage("Detonate");
+		Assert.Equal(2, Object.FindObjectsOfType(typeof(DroppableMover)).Length);
 		loot.probability = 0;
 		loot.SendMessage("Detonate", new DamageInfo(0, Vector3.zero, DamageType.Bullet, true));
-		Host.Frames(50);
-		Assert.Single(Object.FindObjectsOfType(typeof(DroppableMover)));
+		Assert.Equal(2, Object.FindObjectsOfType(typeof(DroppableMover)).Length);
+		NoExceptions();
 	}
 
 	static SentryGun Turret(int bullets, int clips)
