@@ -332,7 +332,7 @@ public class CameraTests : SceneTest
 		NoAutoAim();
 		Host.Frames(5);
 		Vector3 from = player.transform.position;
-		player.SendMessage("ApplyDamage", new DamageInfo(-10, Vector3.forward, DamageType.Bullet, false));
+		player.SendMessage("ApplyDamage", new DamageInfo(10, Vector3.forward, DamageType.Bullet, false));
 		Assert.True(anim.tpsDamage.noRepeat && TPSAnimation.busy && !player.cm.canControl);
 		Assert.Equal(0.02f, player.transform.position.z - from.z, 3);
 		Host.Frames(2);
@@ -523,7 +523,7 @@ public class CameraTests : SceneTest
 		NoAutoAim();
 		Host.Frames(2);
 		player.tpsAnim.aim = true;
-		player.SendMessage("ApplyDamage", new DamageInfo(-100, Vector3.forward, DamageType.Bullet, false));
+		player.SendMessage("ApplyDamage", new DamageInfo(100, Vector3.forward, DamageType.Bullet, false));
 		Assert.Equal(1f, player.deathTime);
 		Assert.True(player.animation.IsPlaying("death") && !player.cm.canControl);
 		Host.Frames(45);
