@@ -10,4 +10,12 @@ public class AIWeapons : MonoBehaviour
 {
 	public UniversalGun[] universalWeapons = new UniversalGun[0];
 	[HideInInspector] public int weaponIndex = 0;
+
+	public virtual void SelectWeapon(int index)
+	{
+		weaponIndex = index;
+		for (int i = 0; i < universalWeapons.Length; i++)
+			if (universalWeapons[i] != null)
+				universalWeapons[i].gameObject.SetActive(i == index);
+	}
 }

@@ -9,7 +9,7 @@ public class AnimalAI : MonoBehaviour
 {
     #region Variables
 
-    public AnimalMovement animalMovement = new AnimalMovement();
+    public AIMovement animalMovement = new AIMovement();
     public string locomotionAnim = "locomotion";
     public AnimalNoLocomotion animalNoLocomotion = new AnimalNoLocomotion();
     public bool useAttackAnim;
@@ -28,8 +28,8 @@ public class AnimalAI : MonoBehaviour
     public float pickNextWaypointDistance = 2;
     public Transform lookFrom;
     public LayerMask lookFromLayerMask = -1;
-    public AnimalIdle animalIdle = new AnimalIdle();
-    public AnimalDamage animalDamage = new AnimalDamage();
+    public AIIdle animalIdle = new AIIdle();
+    public AIDamage animalDamage = new AIDamage();
 
     public AudioClip[] walkSounds;
     public AudioClip[] runSounds;
@@ -136,20 +136,20 @@ public class AnimalAI : MonoBehaviour
             grounded = false;
         }
 
-        if (animalIdle.idleAnim.Length > 0)
+        if (animalIdle.idleAnimations.Length > 0)
         {
             if (a != null)
             {
-                for (int i = 0; i < animalIdle.idleAnim.Length; i++)
-                    if (animalIdle.idleAnim[i] != null)
+                for (int i = 0; i < animalIdle.idleAnimations.Length; i++)
+                    if (animalIdle.idleAnimations[i] != null)
                         if (animalIdle.idleAnimSpine != null)
                         {
-                            a.AddClip(animalIdle.idleAnim[i], "idleAnimation" + i);
+                            a.AddClip(animalIdle.idleAnimations[i], "idleAnimation" + i);
                             a["idleAnimation" + i].AddMixingTransform(animalIdle.idleAnimSpine);
                             a["idleAnimation" + i].layer = 2;
                         }
                         else if (animalNoLocomotion.hasNoLocomotion)
-                            a[animalIdle.idleAnim[i].name].layer = 1;
+                            a[animalIdle.idleAnimations[i].name].layer = 1;
             }
             animalIdle.doWaiting = true;
         }
@@ -327,12 +327,12 @@ public class AnimalAI : MonoBehaviour
             if (!waiting && Time.time > animalIdle.idleTimer + animalIdle.idleTimeThreshold ||
                 waiting && (a != null ? a[animalIdle.waitingAnimation.name].time >= animalIdle.waitingAnimation.length : Time.time >= animalIdle.idleLengthTimer))
             {
-                int i = Random.Range(0, animalIdle.idleAnim.Length);
+                int i = Random.Range(0, animalIdle.idleAnimations.Length);
                 randomWaiting = i;
                 if (a != null && animalIdle.idleAnimSpine != null)
                     animalIdle.waitingAnimation = a["idleAnimation" + i].clip;
                 else
-                    animalIdle.waitingAnimation = animalIdle.idleAnim[i];
+                    animalIdle.waitingAnimation = animalIdle.idleAnimations[i];
                 if (a != null)
                 {
                     a[animalIdle.waitingAnimation.name].time = 0;

@@ -1,23 +1,11 @@
 /*
- * Holds AnimalAI's jump and fall settings: the jump animations (one picked at random per jump) and
- * where in them to start, the landing sound, how long a fall must last to count, and the fall heights
- * that injure or kill. The rest is the state of the jump or fall in progress.
+ * AnimalAI's jump and fall settings: those of AIJumping, with the jump animations of which one is picked
+ * at random per jump into jumpingAnimation.
  */
 using UnityEngine;
 
 [System.Serializable]
-public class AnimalJumping
+public class AnimalJumping : AIJumping
 {
 	public AnimationClip[] jumpAnim = new AnimationClip[0];
-	public float jumpTimeStart;
-	public AudioClip landingSound;
-
-	public float fallTimeThreshold = 0.2f;
-	public bool fallingDamage = true;
-	public float injuredHeight = 5.0f, deadHeight = 10.0f;
-
-	[System.NonSerialized] public AnimationClip jumpingAnimation;
-	[System.NonSerialized] public bool doJumping = false, jump = false;
-	[System.NonSerialized] public float fallingTimer = 0;
-	[System.NonSerialized] public float startingHeight;
 }

@@ -1,11 +1,15 @@
 /*
  * The behaviour of a friendly human: patrols its waypoint group, follows the player once it has seen
- * him (between minDistanceToPlayer and maxDistanceToPlayer), spots enemies within attackRange and
- * shoots them in bursts, flees and searches like an enemy. As a recruit it takes the squad commands
- * (move, return to formation, cease fire, fire at will, dismiss), and it answers the player's
- * conversation.
+ * him (between minDistanceToPlayer and maxDistanceToPlayer, until he is playerLostDistance away), spots
+ * enemies within attackRange and shoots them in bursts, flees and searches like an enemy, driving
+ * AIAnimation, AIWeapons and the pathfinding chosen. As a recruit it keeps its place in the player's
+ * formation (offsetFromPlayer) and takes the squad commands: move to a point and hold it, return to
+ * the formation, cease fire, fire at will, dismiss. It answers the player's conversation lines, by
+ * voice or over the radio, and gets out of the way when the player shoots at it.
  */
 using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
 
 [System.Serializable]
 [AddComponentMenu("Shooter Engine/Enemy/Friendly AI")]
@@ -16,52 +20,653 @@ public class FriendlyAI : MonoBehaviour
 	public Texture deactivatedAvatar;											// Picture in the recruits bar while the friend is inactive.
 	public float attackRange = 50;												// The range, at which enemies will be spotted.
 	public float fleeProbability;												// The probability, that the unit is afraid (flees).
+	public float minFleeTime = 15;												// How much time will we run for maximum before reevaluate?
 	public float shootRange = 30;												// The range, at which the NPC will start to move closer towards it's target.
+	public float dontComeCloserRange = 2;										// The range, at which the NPC backs away from its target.
+	public float attackAngle = 10;												// How far the NPC may face away from its target and still shoot.
 	public float burstIntervalMin = 0.5f;										// Shortest pause between two bursts.
 	public float burstIntervalMax = 1.0f;										// Longest pause between two bursts.
 	public float burstTimeMin = 0.05f;											// Shortest burst.
 	public float burstTimeMax = 0.3f;											// Longest burst.
+	public bool receiveEnemies = true;											// Will this unit accept information about spotted enemies from others?
 	public bool shootEnemies = true;											// Enemies will always be shot at.
 	public bool moveTowardsEnemies = true;										// Enemies will cause the NPC to move towards them.
 	public bool searchForEnemies = true;										// Will cause the NPC to search for enemies at their last known position.
+	public float searchTimeMin = 15;											// Minimum searching time.
+	public float searchTimeMax = 30;											// Maximum searching time.
 	public float minDistanceToPlayer = 3;										// Minimum distance to the player. If the player's closer than this, we stop.
 	public float maxDistanceToPlayer = 6;										// Maximum distance to the player. If the player's further away from this, we start moving again.
 	public float playerLostDistance = 50;										// How far do we have to be away from the player for him to be skipped?
 	public Vector3 offsetFromPlayer = new Vector3(1, 0, -2);					// Place in the squad formation, in the player's space.
 	public string waypointsGroupName = "Shared";								// Waypoint group's name.
+	public float pickNextWaypointDistance = 2;									// Minimum distance from waypoint for us to pick the next one.
+	public Transform lookFrom;													// Describes, from where the NPC will be able to see targets.
+	public LayerMask lookFromLayerMask = -1;									// The layers used for raycasting from the transform above.
 	public FriendlyPathType usePathfinding = FriendlyPathType.None;			// To use the internal pathfinding or to use AStar.
+	public float internalRepathRate = 0.5f;										// How often the pathfinding will repath (ONLY for internal!).
 	public AudioClip[] conversationSound = new AudioClip[0];					// Answers to the player's conversation lines, by index.
 	public AudioClip[] conversationTransmit = new AudioClip[0];				// The same answers heard over the radio.
 
 	[HideInInspector] public bool isRecruit = false;							// Recruited into the player's squad.
-	[HideInInspector] public bool wasDetected = false;							// True while fighting an enemy it has spotted.
+	[HideInInspector] public bool wasDetected = false;							// True while it deals with an enemy it has spotted.
 	[HideInInspector] public bool playerDetected = false;						// We're going for the player.
+	[HideInInspector] public bool danger = false;								// True, if we have to run away.
 
-	public virtual void Conversation(int index, float delay)
+	private float patrolPauseTime = 10;											// A variable that gets updated to the current waypoint's suggested pause time.
+	private float intuitiveSearchTime = 4;										// Intuitive search's time.
+	private float panicRepathInterval = 1;										// How often a fleeing NPC picks another waypoint.
+
+	private Transform t;
+	private Transform target;
+	private Transform player;
+	private Transform dangerEnemy;
+	private AIAnimation ai;
+	private AIWeapons aiWeapons;
+	private AimWeapons[] aimWeapons;
+	private CharacterController controller;
+	private NavMeshAgent agent;
+
+	private AutoWayPoint curWayPoint;											// The current waypoint.
+	private Vector3 currentWaypoint;											// The A* path's next point.
+	private Vector3 initialPosition;
+	private float lookFromHeight;												// Standing height of lookFrom.
+
+	private float internalRepathTimer = -1;
+	private float panicRepathTimer = -1;
+	private float burstTimer = -1;												// The current burst lasts until then.
+	private float shootTimer = -1;												// No new burst before then.
+
+	private bool wasReceived = false;											// True if we received an enemy from somewhere else.
+	private bool flee = false;													// Do we flee from what we have spotted?
+	private bool crouched = false;
+	private bool reached = false;												// Did we (player chase) reach our destination?
+	private bool commanded = false;												// Ordered to hold commandPoint.
+	private Vector3 commandPoint;
+	private bool ceaseFire = false;												// Ordered not to shoot.
+
+	public virtual void Start()
 	{
+		t = transform;
+		initialPosition = t.position;
+		ai = GetComponent<AIAnimation>();
+		aiWeapons = GetComponent<AIWeapons>();
+		aimWeapons = GetComponentsInChildren<AimWeapons>(true);
+		controller = GetComponent<CharacterController>();
+		agent = GetComponent<NavMeshAgent>();
+		if (agent != null)
+			agent.updatePosition = agent.updateRotation = false;
+		player = LevelStatus.playerObject.transform;
+		lookFromHeight = lookFrom.localPosition.y;
 	}
 
-	public virtual void NextWaypoint()
+	public virtual void OnEnable()
 	{
+		IsDead();
+		StartCoroutine(FindPlayer());
+	}
+
+	public virtual void OnDisable()
+	{
+		wasDetected = false;
+		StopAllCoroutines();
+	}
+
+	public virtual IEnumerator FindPlayer()
+	{
+		yield return Time.timeSinceLevelLoad > 0;
+		StartCoroutine(Patrol());
+	}
+
+	public virtual IEnumerator Patrol()
+	{
+		curWayPoint = AutoWayPoint.FindClosest(t.position, waypointsGroupName);
+
+		while (true)
+		{
+			if (target == null || !target.gameObject.activeInHierarchy)
+			{
+				wasDetected = false;
+				wasReceived = false;
+			}
+
+			if (FindClosest() != null)
+				target = FindClosest().transform;
+
+			bool seen = CanSeeTarget(target, attackRange) || wasReceived;
+			if (seen && !wasDetected)
+			{
+				wasDetected = true;
+				flee = Random.value <= Mathf.Clamp01(fleeProbability);
+				SendEnemy();
+			}
+
+			if (danger || (seen && flee))
+				yield return StartCoroutine("StopAttack");
+			else if (seen && shootEnemies && !ceaseFire)
+			{
+				yield return StartCoroutine("AttackPlayer");
+				wasDetected = false;
+			}
+			else if (commanded)
+				yield return StartCoroutine("Hold");
+			else if (isRecruit || playerDetected || CanSeeTarget(player, playerLostDistance))
+			{
+				playerDetected = true;
+				yield return StartCoroutine("GoTogether");
+			}
+
+			ai.stopWaiting = false;
+
+			Vector3 patrolPoint = initialPosition;
+			if (curWayPoint != null)
+			{
+				patrolPoint = curWayPoint.transform.position;
+				patrolPauseTime = curWayPoint.pauseTime;
+			}
+
+			if (Vector3.Distance(patrolPoint, t.position) > pickNextWaypointDistance)
+			{
+				ai.SetSpeed(ai.aiMovement.walkSpeed);
+				FindPath(patrolPoint);
+			}
+			else
+			{
+				if (curWayPoint != null)
+					curWayPoint = PickNextWaypoint(curWayPoint);
+				yield return StartCoroutine("Idle");
+			}
+
+			yield return null;
+		}
+	}
+
+	public virtual IEnumerator Idle()
+	{
+		wasDetected = false;
+		float timeout = Random.Range(0.75f, 1.25f) * patrolPauseTime;
+		while (timeout > 0)
+		{
+			if (FindClosest() != null)
+				target = FindClosest().transform;
+			if (danger || wasReceived || commanded || isRecruit || CanSeeTarget(target, attackRange) || CanSeeTarget(player, playerLostDistance))
+				yield break;
+			ai.SetSpeed(0);
+			timeout -= Time.deltaTime;
+			yield return null;
+		}
+	}
+
+	public virtual IEnumerator AttackPlayer()
+	{
+		while (true)
+		{
+			if (danger || !shootEnemies || ceaseFire || target == null || !target.gameObject.activeInHierarchy)
+				break;
+
+			if (FindClosest() != null)
+				target = FindClosest().transform;
+
+			float distance = Vector3.Distance(t.position, target.position);
+			if (distance > attackRange && !wasReceived)
+				break;
+
+			if (CanSeeTarget(target, attackRange))
+			{
+				ai.stopWaiting = true;
+				Vector3 targetDirection = target.position - t.position;
+				targetDirection.y = 0;
+				float angle = Vector3.Angle(targetDirection, t.forward);
+
+				if (distance > shootRange)
+				{
+					Crouch(false);
+					Aim(false);
+					if (moveTowardsEnemies)
+					{
+						ai.SetSpeed(ai.aiMovement.runSpeed);
+						FindPath(target.position);
+					}
+					else
+					{
+						ai.SetSpeed(0);
+						ai.RotateTowards(targetDirection);
+					}
+				}
+				else
+				{
+					if (distance < dontComeCloserRange)
+					{
+						Crouch(false);
+						ai.SetSpeed(ai.aiMovement.walkSpeed);
+						ai.RotateTowards(targetDirection);
+						ai.MoveBackwards(targetDirection);
+					}
+					else
+					{
+						Crouch(true);
+						ai.SetSpeed(0);
+						ai.RotateTowards(targetDirection);
+					}
+					Aim(true);
+					Shoot(angle);
+				}
+			}
+			else
+			{
+				Crouch(false);
+				Aim(false);
+				wasReceived = false;
+				if (searchForEnemies)
+					yield return StartCoroutine("SearchPlayer", target);
+				if (!CanSeeTarget(target, attackRange))
+					break;
+			}
+
+			yield return null;
+		}
+		Crouch(false);
+		Aim(false);
+	}
+
+	public virtual IEnumerator SearchPlayer(Transform @object)
+	{
+		float timeout = @object == target ? Random.Range(searchTimeMin, searchTimeMax) : Random.Range(60, 120);
+		float intuitiveTimer = timeout - Random.Range(0.8f, 1.25f) * intuitiveSearchTime;
+		Vector3 destination = t.position;
+
+		while (timeout > 0)
+		{
+			if (@object == null || !@object.gameObject.activeInHierarchy || danger)
+				break;
+			if (@object == player && (commanded || CanSeeTarget(player, playerLostDistance) || (!isRecruit && Vector3.Distance(t.position, player.position) > playerLostDistance)))
+				break;
+			if (FindClosest() != null)
+				target = FindClosest().transform;
+			if (CanSeeTarget(target, attackRange) && !ceaseFire)
+				break;
+
+			// For a moment we guess where an enemy went, then we look where it was last; the player we follow.
+			if (@object == player || timeout > intuitiveTimer)
+				destination = @object.position;
+
+			if (Vector3.Distance(t.position, destination) > pickNextWaypointDistance)
+			{
+				ai.SetSpeed(ai.aiMovement.runSpeed);
+				FindPath(destination);
+			}
+			else
+				ai.SetSpeed(0);
+
+			timeout -= Time.deltaTime;
+			yield return null;
+		}
+	}
+
+	public virtual IEnumerator StopAttack()
+	{
+		if (dangerEnemy == null)
+			dangerEnemy = target;
+		Crouch(false);
+		Aim(false);
+		ai.stopWaiting = true;
+		if (curWayPoint != null)
+			curWayPoint = PickNextWaypoint(curWayPoint);
+
+		float enoughTime = Time.time + Random.Range(0.75f, 1.25f) * minFleeTime;
+
+		while (true)
+		{
+			if (FindClosest() != null)
+				target = FindClosest().transform;
+
+			if (Time.time > enoughTime)
+			{
+				if (CanSeeTarget(target, attackRange) && !danger)
+					enoughTime = Time.time + Random.Range(0.75f, 1.25f) * minFleeTime;
+				else
+				{
+					danger = false;
+					wasDetected = false;
+					wasReceived = false;
+					dangerEnemy = null;
+					curWayPoint = AutoWayPoint.FindClosest(t.position, waypointsGroupName);
+					if (curWayPoint != null)
+						curWayPoint = PickNextWaypoint(curWayPoint);
+					break;
+				}
+			}
+
+			if (Time.time > panicRepathTimer || (curWayPoint != null && Vector3.Distance(curWayPoint.transform.position, t.position) < pickNextWaypointDistance))
+			{
+				if (CanSeeTarget(target, attackRange))
+					dangerEnemy = target;
+				if (curWayPoint != null)
+					curWayPoint = PickNextWaypoint(curWayPoint);
+				panicRepathTimer = Time.time + Random.Range(0.75f, 1.25f) * panicRepathInterval;
+			}
+
+			ai.SetSpeed(ai.aiMovement.runSpeed);
+			if (curWayPoint != null)
+				FindPath(curWayPoint.transform.position);
+			else if (dangerEnemy != null)
+				FindPath(t.position + t.position - dangerEnemy.position);
+			else
+				ai.SetSpeed(0);
+
+			yield return null;
+		}
+	}
+
+	// Follows the player, or his formation place as a recruit, until he is lost or an enemy shows up.
+	public virtual IEnumerator GoTogether()
+	{
+		reached = false;
+		while (true)
+		{
+			if (player == null || !player.gameObject.activeInHierarchy || danger || commanded)
+			{
+				playerDetected = false;
+				break;
+			}
+
+			if (FindClosest() != null)
+				target = FindClosest().transform;
+			if ((CanSeeTarget(target, attackRange) || wasReceived) && shootEnemies && !ceaseFire)
+				break;
+
+			if (!isRecruit && Vector3.Distance(t.position, player.position) > playerLostDistance)
+			{
+				playerDetected = false;
+				break;
+			}
+
+			Vector3 followPoint = isRecruit ? player.position + player.TransformDirection(offsetFromPlayer) : player.position;
+			float distance = Vector3.Distance(t.position, followPoint);
+
+			if (isRecruit || CanSeeTarget(player, playerLostDistance))
+			{
+				ai.stopWaiting = false;
+				if (distance < minDistanceToPlayer)
+				{
+					reached = true;
+					ai.SetSpeed(0);
+				}
+				if (!reached ? distance > minDistanceToPlayer : distance > maxDistanceToPlayer)
+				{
+					ai.SetSpeed(distance > maxDistanceToPlayer ? ai.aiMovement.runSpeed : ai.aiMovement.walkSpeed);
+					FindPath(followPoint);
+					reached = false;
+				}
+			}
+			else
+			{
+				yield return StartCoroutine("SearchPlayer", player);
+				reached = false;
+			}
+
+			yield return null;
+		}
+	}
+
+	// Goes to the point it was sent to and holds it, fighting the enemies that show up.
+	public virtual IEnumerator Hold()
+	{
+		while (commanded && !danger)
+		{
+			if (FindClosest() != null)
+				target = FindClosest().transform;
+			if ((CanSeeTarget(target, attackRange) || wasReceived) && shootEnemies && !ceaseFire)
+				break;
+
+			if (Vector3.Distance(t.position, commandPoint) > pickNextWaypointDistance)
+			{
+				ai.SetSpeed(ai.aiMovement.runSpeed);
+				FindPath(commandPoint);
+			}
+			else
+				ai.SetSpeed(0);
+
+			yield return null;
+		}
 	}
 
 	public virtual void CommandMove(Vector3 point)
 	{
+		commandPoint = point;
+		commanded = true;
 	}
 
 	public virtual void CommandReturn()
 	{
+		commanded = false;
+		playerDetected = true;
 	}
 
 	public virtual void CommandCeaseFire()
 	{
+		ceaseFire = true;
 	}
 
 	public virtual void CommandFireAtWill()
 	{
+		ceaseFire = false;
 	}
 
 	public virtual void Dismiss()
 	{
+		commanded = false;
+		ceaseFire = false;
+	}
+
+	// The player says a line of the conversation: we answer with ours once his has been said.
+	public virtual void Conversation(int index, float delay)
+	{
+		if (index < conversationSound.Length)
+			StartCoroutine(Answer(conversationSound[index], delay, false));
+		else if (index < conversationTransmit.Length)
+			StartCoroutine(Answer(conversationTransmit[index], delay, true));
+	}
+
+	public virtual IEnumerator Answer(AudioClip answer, float delay, bool transmit)
+	{
+		yield return new WaitForSeconds(delay);
+		if (answer == null)
+			yield break;
+		if (transmit)
+			LevelStatus.PlayAudioClip(answer, 1, 1, 1, player.position);
+		else
+		{
+			audio.clip = answer;
+			audio.Play();
+		}
+	}
+
+	public virtual void NextWaypoint()
+	{
+		curWayPoint = AutoWayPoint.FindClosest(t.position, waypointsGroupName);
+		if (curWayPoint != null)
+			curWayPoint = PickNextWaypoint(curWayPoint);
+	}
+
+	// One frame of a burst: fire while it lasts and we face the target, then wait for the next one.
+	public virtual void Shoot(float angle)
+	{
+		if (burstTimer > Time.time)
+		{
+			if (angle < attackAngle && !ai.busy)
+			{
+				UniversalGun gun = aiWeapons.universalWeapons[aiWeapons.weaponIndex];
+				if (gun != null)
+				{
+					gun.SendMessage("Fire");
+					if (ai.a != null && ai.a["shoot" + aiWeapons.weaponIndex] != null)
+						ai.a.CrossFade("shoot" + aiWeapons.weaponIndex, 0.1f);
+				}
+			}
+		}
+		else if (shootTimer < Time.time)
+		{
+			burstTimer = Time.time + Random.Range(burstTimeMin, burstTimeMax);
+			shootTimer = burstTimer + Random.Range(burstIntervalMin, burstIntervalMax);
+		}
+	}
+
+	public virtual void Aim(bool on)
+	{
+		foreach (AimWeapons aimWeapon in aimWeapons)
+			aimWeapon.customTargetSettings.customTarget = on ? target : null;
+		if (ai.aim == on)
+			return;
+		ai.aim = on;
+		if (ai.a != null && ai.hasWeapon)
+		{
+			if (!on)
+			{
+				ai.a.Stop("aiming" + aiWeapons.weaponIndex);
+				ai.a.Stop("shoot" + aiWeapons.weaponIndex);
+			}
+			else if (ai.a["aiming" + aiWeapons.weaponIndex] != null)
+				ai.a.CrossFade("aiming" + aiWeapons.weaponIndex, 0.2f);
+		}
+	}
+
+	// Crouching lowers the controller (its feet stay where they are) and the eyes.
+	public virtual void Crouch(bool on)
+	{
+		if (crouched == on)
+			return;
+		crouched = on;
+		ai.crouch = on;
+		float height = on ? ai.crouchedControllerHeight : ai.currControllerHeight;
+		controller.center += Vector3.up * (height - controller.height) * 0.5f;
+		controller.height = height;
+		Vector3 eyes = lookFrom.localPosition;
+		eyes.y = on ? ai.crouchedLookFromY : lookFromHeight;
+		lookFrom.localPosition = eyes;
+	}
+
+	public virtual void FindPath(Vector3 destination)
+	{
+		if (!enabled)
+			return;
+
+		if (usePathfinding == FriendlyPathType.Internal)
+		{
+			if (Time.time > internalRepathTimer)
+			{
+				agent.destination = destination;
+				internalRepathTimer = Time.time + Random.Range(0.75f, 1.25f) * internalRepathRate;
+			}
+			MoveTowards(agent.steeringTarget);
+		}
+		else if (usePathfinding == FriendlyPathType.AStar)
+		{
+			SendMessage("TargetPosition", destination, SendMessageOptions.DontRequireReceiver);
+			MoveTowards(currentWaypoint);
+		}
+		else
+			MoveTowards(destination);
+	}
+
+	public virtual void MoveTowards(Vector3 position)
+	{
+		Vector3 direction = position - t.position;
+		direction.y = 0;
+		ai.MoveTowards(direction);
+	}
+
+	public virtual bool CanSeeTarget(Transform target, float distanceToTarget)
+	{
+		if (target == null || !target.gameObject.activeInHierarchy || Vector3.Distance(t.position, target.position) > distanceToTarget)
+			return false;
+		RaycastHit hit = new RaycastHit();
+		return Physics.Linecast(lookFrom.position, target.position, out hit, lookFromLayerMask.value) && hit.transform == target;
+	}
+
+	// The closest enemy we can see.
+	public virtual GameObject FindClosest()
+	{
+		List<GameObject> objects = new List<GameObject>();
+		foreach (GameObject o in GameObject.FindGameObjectsWithTag("Enemy"))
+			objects.Add(o);
+
+		GameObject closest = null;
+		float minDist = Mathf.Infinity;
+		foreach (GameObject o in objects)
+		{
+			float curDist = (o.transform.position - t.position).sqrMagnitude;
+			if (curDist < minDist && CanSeeTarget(o.transform, attackRange))
+			{
+				closest = o;
+				minDist = curDist;
+			}
+		}
+		return closest;
+	}
+
+	public virtual AutoWayPoint PickNextWaypoint(AutoWayPoint currentWaypoint)
+	{
+		Vector3 direction = dangerEnemy != null ? t.position - dangerEnemy.position : t.TransformDirection(Vector3.forward);
+		AutoWayPoint best = currentWaypoint;
+		float maxDot = -10;
+		foreach (AutoWayPoint wayPoint in dangerEnemy != null ? AutoWayPoint.waypoints : currentWaypoint.connected)
+		{
+			if (wayPoint == null || wayPoint == currentWaypoint)
+				continue;
+			float dot = Vector3.Dot(Vector3.Normalize(wayPoint.transform.position - t.position), direction);
+			if (dot > maxDot)
+			{
+				maxDot = dot;
+				best = wayPoint;
+			}
+		}
+		return best;
+	}
+
+	// Tells the other friends around of our target.
+	public virtual void SendEnemy()
+	{
+		foreach (Collider o in Physics.OverlapSphere(t.position, attackRange, lookFromLayerMask))
+			if (o.CompareTag("Friend") && o.transform.root != t)
+				o.transform.root.SendMessage("SetEnemy", target, SendMessageOptions.DontRequireReceiver);
+	}
+
+	public virtual IEnumerator SetEnemy(Transform enemy)
+	{
+		yield return new WaitForSeconds(1);
+		if (receiveEnemies && enemy != null && !wasDetected)
+		{
+			target = enemy;
+			wasReceived = true;
+		}
+	}
+
+	// The player has shot at us: we run away from him for a while.
+	public virtual void FriendlyFire()
+	{
+		dangerEnemy = player;
+		danger = true;
+	}
+
+	public virtual void Danger()
+	{
+		danger = true;
+	}
+
+	public virtual void CurrentWaypoint(Vector3 position)
+	{
+		currentWaypoint = position;
+	}
+
+	// Back to the start after a respawn.
+	public virtual void IsDead()
+	{
+		currentWaypoint = transform.position;
+		target = null;
+		dangerEnemy = null;
+		danger = false;
+		wasDetected = false;
+		wasReceived = false;
+		Crouch(false);
 	}
 }

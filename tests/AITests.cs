@@ -1,0 +1,360 @@
+using UnityEngine;
+using Xunit;
+
+public class AITests : SceneTest
+{
+	static AnimationClip Clip(string name, float length) { return new AnimationClip { name = name, length = length }; }
+
+	// The ground, and the player standing on it.
+	static GameObject Level(Vector3 playerAt)
+	{
+		GameObject ground = new GameObject("Ground", typeof(BoxCollider));
+		ground.GetComponent<BoxCollider>().size = new Vector3(400f, 1f, 400f);
+		ground.transform.position = new Vector3(0f, -0.5f, 0f);
+		GameObject player = new GameObject("Player", typeof(CharacterController));
+		player.tag = "Player";
+		player.GetComponent<CharacterController>().center = Vector3.up;
+		player.transform.position = playerAt;
+		LevelStatus.playerObject = player;
+		LevelStatus.currCamera = player.transform;
+		return player;
+	}
+
+	static AutoWayPoint Waypoint(Vector3 at, float pauseTime)
+	{
+		AutoWayPoint point = new GameObject("Waypoint", typeof(AutoWayPoint)).GetComponent<AutoWayPoint>();
+		point.transform.position = at;
+		point.pauseTime = pauseTime;
+		return point;
+	}
+
+	// A human NPC as the designer puts it together: the parts AIAnimation needs, eyes, and a loaded gun.
+	static GameObject Npc<T>(string tag, Vector3 at) where T : MonoBehaviour
+	{
+		GameObject npc = new GameObject(tag, typeof(CharacterController), typeof(CharacterMotor), typeof(AudioSource), typeof(CharacterDamage), typeof(AIWeapons), typeof(AIAnimation), typeof(T), typeof(Animation), typeof(LegAnimator));
+		npc.tag = tag;
+		npc.transform.position = at;
+		npc.GetComponent<CharacterController>().center = Vector3.up;
+		npc.GetComponent<CharacterDamage>().dieSound = new AudioClip[0];
+		npc.animation.AddClip(Clip("locomotion", 1f), "locomotion");
+		npc.GetComponent<AIAnimation>().aiAnims = new AIAnims[] { new AIAnims { locomotionAnim = "locomotion" } };
+		GameObject eyes = new GameObject("Eyes");
+		eyes.transform.parent = npc.transform;
+		eyes.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+		typeof(T).GetField("lookFrom").SetValue(npc.GetComponent<T>(), eyes.transform);
+		GameObject gun = new GameObject("Gun", typeof(UniversalGun));
+		gun.transform.parent = npc.transform;
+		gun.transform.localPosition = new Vector3(0f, 1.4f, 0.5f);
+		gun.GetComponent<UniversalGun>().bulletsLeft = 30;
+		npc.GetComponent<AIWeapons>().universalWeapons = new UniversalGun[] { gun.GetComponent<UniversalGun>() };
+		return npc;
+	}
+
+	static int Bullets(GameObject npc) { return npc.GetComponentInChildren<UniversalGun>().bulletsLeft; }
+	static CharacterMotor Motor(GameObject npc) { return npc.GetComponent<CharacterMotor>(); }
+	static float Angle(Vector3 a, Vector3 b) { a.y = 0f; b.y = 0f; return Vector3.Angle(a, b); }
+
+	[Fact]
+	public void NPC_humanoid_locomotion_and_idle()
+	{
+		GameObject npc = null;
+		AudioClip hum = new AudioClip("hum", 1f);
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, -100f));
+			Waypoint(Vector3.zero, 2f);
+			Waypoint(new Vector3(10f, 0f, 0f), 2f);
+			Waypoint(new Vector3(0f, 0f, 5f), 2f).groupName = "Other";
+			npc = Npc<EnemyAI>("Enemy", Vector3.zero);
+			npc.animation.AddClip(Clip("wave", 1f), "wave");
+			AIIdle idle = npc.GetComponent<AIAnimation>().aiIdle;
+			idle.idleAnimations = new AnimationClip[] { npc.animation.GetClip("wave") };
+			idle.idleSounds = new AudioClip[] { hum };
+			idle.idleTimeThreshold = 0.5f;
+		});
+		Host.Frames(40);
+		Assert.True(npc.GetComponent<LegAnimator>().startAutomatically);
+		Assert.True(npc.animation.IsPlaying("wave"));
+		Assert.True(npc.audio.isPlaying && npc.audio.clip == hum);
+		Host.Frames(150);
+		Assert.Equal(1.6f, Motor(npc).movement.maxForwardSpeed, 2);
+		Assert.InRange(Angle(npc.transform.forward, Vector3.right), 0f, 1f);
+		Assert.InRange(Angle(Motor(npc).inputMoveDirection, Vector3.right), 0f, 1f);
+		NoExceptions();
+	}
+
+	static AnimationClip[] Clips(string name, float length) { return new AnimationClip[] { Clip(name, length) }; }
+
+	static void DamageClips(GameObject npc, AIDamage damage)
+	{
+		damage.impactFront = Clips("hitFront", 0.5f); damage.impactBack = Clips("hitBack", 0.5f);
+		damage.impactLeft = Clips("hitLeft", 0.5f); damage.impactRight = Clips("hitRight", 0.5f);
+		damage.deathFront = Clips("dieFront", 1f); damage.deathBack = Clips("dieBack", 1f);
+		damage.deathLeft = Clips("dieLeft", 1f); damage.deathRight = Clips("dieRight", 1f);
+		foreach (AnimationClip[] clips in new AnimationClip[][] { damage.impactFront, damage.impactBack, damage.impactLeft, damage.impactRight, damage.deathFront, damage.deathBack, damage.deathLeft, damage.deathRight })
+			npc.animation.AddClip(clips[0], clips[0].name);
+	}
+
+	[Fact]
+	public void NPC_hit_death_reaction_reload_pose_and_reset()
+	{
+		GameObject npc = null;
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, -100f));
+			npc = Npc<EnemyAI>("Enemy", Vector3.zero);
+			DamageClips(npc, npc.GetComponent<AIAnimation>().aiDamage);
+		});
+		AIAnimation ai = npc.GetComponent<AIAnimation>();
+		Host.Frames(2);
+		npc.SendMessage("ApplyDamage", new DamageInfo(10, Vector3.left, DamageType.Bullet, false));
+		Assert.True(npc.animation.IsPlaying("hitRight"));
+		Assert.True(ai.busy && !Motor(npc).canControl);
+		Host.Frames(30);
+		Assert.True(!ai.busy && Motor(npc).canControl);
+		Assert.True(npc.animation.IsPlaying("locomotion"));
+
+		npc.SendMessage("Reloading", 1f);
+		Assert.True(ai.busy);
+		Host.Frames(60);
+		Assert.False(ai.busy);
+
+		npc.SendMessage("ApplyDamage", new DamageInfo(200, Vector3.back, DamageType.Bullet, false));
+		Assert.True(npc.animation.IsPlaying("dieFront"));
+		Assert.Equal(1f, npc.GetComponent<CharacterDamage>().deathTime);
+		Host.Frames(45);
+		Assert.True(npc != null);
+		Host.Frames(10);
+		Assert.True(npc == null);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Fall_damage_and_landing()
+	{
+		GameObject npc = null;
+		AudioClip thud = new AudioClip("thud", 0.5f);
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, -100f));
+			npc = Npc<EnemyAI>("Enemy", new Vector3(0f, 7f, 0f));
+			npc.animation.AddClip(Clip("fall", 1f), "fall");
+			npc.GetComponent<AIAnimation>().aiJumping.jumpingAnimation = npc.animation.GetClip("fall");
+			npc.GetComponent<AIAnimation>().aiJumping.landingSound = thud;
+			npc.GetComponent<CharacterDamage>().regenerateHealth = false;
+		});
+		Motor(npc).grounded = false;
+		Host.Frames(20);
+		Assert.True(npc.animation.IsPlaying("fall"));
+		npc.transform.position = Vector3.zero;
+		Motor(npc).grounded = true;
+		Host.Frames(1);
+		Assert.Equal(50f, npc.GetComponent<CharacterDamage>().hitPoints);
+		Assert.True(npc.animation.IsPlaying("locomotion"));
+
+		Motor(npc).inputJump = true;
+		Host.Frames(1);
+		Motor(npc).grounded = false;
+		npc.transform.position = new Vector3(0f, 12f, 0f);
+		Host.Frames(20);
+		npc.transform.position = Vector3.zero;
+		Motor(npc).grounded = true;
+		Host.Frames(1);
+		Assert.True(npc == null);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Enemy_shoots_the_player_in_bursts_crouched()
+	{
+		GameObject npc = null;
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, 20f));
+			npc = Npc<EnemyAI>("Enemy", new Vector3(5f, 0f, 0f));
+		});
+		EnemyAI enemy = npc.GetComponent<EnemyAI>();
+		enemy.burstTimeMin = enemy.burstTimeMax = 0.25f;
+		enemy.burstIntervalMin = enemy.burstIntervalMax = 1f;
+		Host.Frames(20);
+		AIAnimation ai = npc.GetComponent<AIAnimation>();
+		Assert.True(ai.aim && ai.crouch && enemy.wasDetected);
+		Assert.Equal(0.9f, npc.GetComponent<CharacterController>().height);
+		Assert.InRange(Angle(npc.transform.forward, new Vector3(-5f, 0f, 20f)), 0f, 1f);
+		int first = Bullets(npc);
+		Assert.InRange(first, 27, 28);
+		Host.Frames(40);
+		Assert.Equal(first, Bullets(npc));
+		Host.Frames(30);
+		Assert.InRange(Bullets(npc), first - 3, first - 2);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Enemy_runs_at_a_far_target_and_backs_away_from_a_close_one()
+	{
+		GameObject npc = null, player = null;
+		Load(() =>
+		{
+			player = Level(new Vector3(0f, 0f, 40f));
+			npc = Npc<EnemyAI>("Enemy", Vector3.zero);
+		});
+		Host.Frames(10);
+		AIAnimation ai = npc.GetComponent<AIAnimation>();
+		Assert.Equal(3f, Motor(npc).movement.maxForwardSpeed);
+		Assert.Equal(Vector3.forward, Motor(npc).inputMoveDirection);
+		Assert.False(ai.aim || ai.crouch);
+		player.transform.position = new Vector3(0f, 0f, 1.5f);
+		Host.Frames(2);
+		Assert.Equal(Vector3.back, Motor(npc).inputMoveDirection);
+		Assert.True(ai.aim && !ai.crouch);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Enemy_hears_of_targets_from_shots_and_allies()
+	{
+		GameObject npc = null, ally = null, wall = null;
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, -20f));
+			wall = new GameObject("Wall", typeof(BoxCollider));
+			wall.GetComponent<BoxCollider>().size = new Vector3(40f, 10f, 1f);
+			wall.transform.position = new Vector3(0f, 0f, -10f);
+			npc = Npc<EnemyAI>("Enemy", Vector3.zero);
+			ally = Npc<EnemyAI>("Enemy", new Vector3(3f, 0f, 0f));
+		});
+		Host.Frames(5);
+		Assert.False(npc.GetComponent<EnemyAI>().wasDetected);
+		npc.SendMessage("OnFire");
+		Host.Frames(25);
+		Assert.Equal(3f, Motor(npc).movement.maxForwardSpeed);
+		Assert.InRange(Angle(npc.transform.forward, Vector3.back), 0f, 1f);
+		Assert.False(ally.GetComponent<EnemyAI>().wasDetected);
+		Host.Frames(40);
+		Assert.True(ally.GetComponent<EnemyAI>().wasDetected);
+		wall.SetActive(false);
+		Host.Frames(2);
+		Assert.True(npc.GetComponent<AIAnimation>().aim);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Enemy_in_danger_flees_along_the_waypoints()
+	{
+		GameObject npc = null;
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, -100f));
+			Waypoint(new Vector3(0f, 0f, 5f), 1f);
+			Waypoint(new Vector3(-20f, 0f, 5f), 1f);
+			Waypoint(new Vector3(20f, 0f, 0f), 1f);
+			npc = Npc<EnemyAI>("Enemy", new Vector3(0f, 0f, 4f));
+		});
+		Host.Frames(5);
+		npc.SendMessage("Danger");
+		Host.Frames(20);
+		Assert.Equal(3f, Motor(npc).movement.maxForwardSpeed);
+		Assert.True(Motor(npc).inputMoveDirection.x < -0.99f);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Friend_follows_the_player_between_min_and_max_distance()
+	{
+		GameObject player = null, npc = null;
+		Load(() =>
+		{
+			player = Level(new Vector3(0f, 0f, 10f));
+			npc = Npc<FriendlyAI>("Friend", Vector3.zero);
+		});
+		FriendlyAI friend = npc.GetComponent<FriendlyAI>();
+		Host.Frames(5);
+		Assert.True(friend.playerDetected);
+		Assert.Equal(3f, Motor(npc).movement.maxForwardSpeed);
+		Assert.Equal(Vector3.forward, Motor(npc).inputMoveDirection);
+		player.transform.position = new Vector3(0f, 0f, 2f);
+		Host.Frames(2);
+		Assert.Equal(Vector3.zero, Motor(npc).inputMoveDirection);
+		player.transform.position = new Vector3(0f, 0f, 5f);
+		Host.Frames(2);
+		Assert.Equal(Vector3.zero, Motor(npc).inputMoveDirection);
+		player.transform.position = new Vector3(0f, 0f, 6.5f);
+		Host.Frames(2);
+		Assert.Equal(Vector3.forward, Motor(npc).inputMoveDirection);
+		player.transform.position = new Vector3(0f, 0f, 60f);
+		Host.Frames(2);
+		Assert.False(friend.playerDetected);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Recruit_keeps_formation_and_takes_squad_commands()
+	{
+		GameObject npc = null, enemy = null;
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, 20f));
+			npc = Npc<FriendlyAI>("Friend", Vector3.zero);
+			enemy = new GameObject("Enemy", typeof(BoxCollider));
+			enemy.tag = "Enemy";
+			enemy.transform.position = new Vector3(-20f, 1f, 0f);
+			enemy.SetActive(false);
+		});
+		FriendlyAI friend = npc.GetComponent<FriendlyAI>();
+		friend.isRecruit = true;
+		friend.offsetFromPlayer = new Vector3(4f, 0f, -2f);
+		Host.Frames(30);
+		Assert.InRange(Angle(npc.transform.forward, new Vector3(4f, 0f, 18f) - npc.transform.position), 0f, 5f);
+		friend.CommandMove(new Vector3(0f, 0f, -10f));
+		Host.Frames(30);
+		Assert.InRange(Angle(Motor(npc).inputMoveDirection, new Vector3(0f, 0f, -10f) - npc.transform.position), 0f, 5f);
+		friend.CommandReturn();
+		Host.Frames(30);
+		Assert.InRange(Angle(Motor(npc).inputMoveDirection, new Vector3(4f, 0f, 18f) - npc.transform.position), 0f, 5f);
+
+		friend.CommandCeaseFire();
+		enemy.SetActive(true);
+		Host.Frames(30);
+		Assert.False(npc.GetComponent<AIAnimation>().aim);
+		Assert.Equal(30, Bullets(npc));
+		friend.CommandFireAtWill();
+		Host.Frames(80);
+		Assert.True(npc.GetComponent<AIAnimation>().aim && friend.wasDetected);
+		Assert.True(Bullets(npc) < 30);
+		friend.Dismiss();
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Friend_answers_the_conversation_and_dodges_friendly_fire()
+	{
+		GameObject npc = null;
+		AudioClip yes = new AudioClip("yes", 1f), roger = new AudioClip("roger", 1f);
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, 3f));
+			npc = Npc<FriendlyAI>("Friend", Vector3.zero);
+			Waypoint(new Vector3(0f, 0f, -20f), 1f);
+			Waypoint(new Vector3(0f, 0f, 30f), 1f);
+		});
+		FriendlyAI friend = npc.GetComponent<FriendlyAI>();
+		friend.conversationSound = new AudioClip[] { yes };
+		friend.conversationTransmit = new AudioClip[] { null, roger };
+		Host.Frames(5);
+		friend.Conversation(0, 0.5f);
+		Host.Frames(20);
+		Assert.False(npc.audio.isPlaying);
+		Host.Frames(10);
+		Assert.True(npc.audio.isPlaying && npc.audio.clip == yes);
+		friend.Conversation(1, 0f);
+		Host.Frames(1);
+		Assert.Equal(roger, GameObject.Find("One shot audio").audio.clip);
+
+		npc.SendMessage("FriendlyFire");
+		Host.Frames(30);
+		Assert.Equal(3f, Motor(npc).movement.maxForwardSpeed);
+		Assert.InRange(Angle(Motor(npc).inputMoveDirection, Vector3.back), 0f, 1f);
+		NoExceptions();
+	}
+}
