@@ -230,6 +230,7 @@ public class AnimalAI : MonoBehaviour
     {
         yield return Time.timeSinceLevelLoad > 0;
         StartCoroutine(Patrol());
+        StartCoroutine(PlayStepSounds());
     }
 
     public virtual void Update()

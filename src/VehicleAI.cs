@@ -153,7 +153,7 @@ public class VehicleAI : MonoBehaviour
 	
 	public virtual void Disable()
 	{
-		CancelInvoke();
+		StopAllCoroutines();
 	}
 	
 	public virtual IEnumerator FindPlayer()

@@ -357,4 +357,165 @@ public class AITests : SceneTest
 		Assert.InRange(Angle(Motor(npc).inputMoveDirection, Vector3.back), 0f, 1f);
 		NoExceptions();
 	}
+
+	// An animal: the AnimalAI with its motor and damage, its eyes tagged with its side.
+	static AnimalAI Animal(string side, Vector3 at)
+	{
+		GameObject go = new GameObject("Animal", typeof(CharacterController), typeof(CharacterMotor), typeof(AudioSource), typeof(CharacterDamage), typeof(AnimalAI), typeof(Animation), typeof(LegAnimator));
+		go.transform.position = at;
+		go.GetComponent<CharacterController>().center = Vector3.up;
+		go.GetComponent<CharacterDamage>().dieSound = new AudioClip[0];
+		go.animation.AddClip(Clip("locomotion", 1f), "locomotion");
+		AnimalAI animal = go.GetComponent<AnimalAI>();
+		animal.lookFrom = new GameObject("Eyes").transform;
+		animal.lookFrom.tag = side;
+		animal.lookFrom.parent = go.transform;
+		animal.lookFrom.localPosition = new Vector3(0f, 1.2f, 0.5f);
+		animal.attackAnim = new AnimationClip[0];
+		animal.walkSounds = new AudioClip[] { new AudioClip("step", 0.3f) };
+		animal.runSounds = new AudioClip[] { new AudioClip("run", 0.3f) };
+		animal.panicSound = animal.growlSound = new AudioClip[0];
+		animal.barkSound = new AudioClip[] { new AudioClip("bark", 0.5f) };
+		animal.attackSound = new AudioClip[] { new AudioClip("bite", 0.5f) };
+		return animal;
+	}
+
+	[Fact]
+	public void Animal_behaviour()
+	{
+		GameObject player = null;
+		AnimalAI wolf = null, dog = null;
+		Load(() =>
+		{
+			player = Level(new Vector3(0f, 0f, 10f));
+			wolf = Animal("Enemy", Vector3.zero);
+			dog = Animal("Friend", new Vector3(3f, 0f, 0f));
+		});
+		Host.Frames(5);
+		Assert.True(wolf.wasDetected);
+		Assert.Equal(3f, Motor(wolf.gameObject).movement.maxForwardSpeed);
+		Assert.Equal(Vector3.forward, Motor(wolf.gameObject).inputMoveDirection);
+		Assert.True(dog.playerDetected);
+		Assert.Equal(1.6f, Motor(dog.gameObject).movement.maxForwardSpeed, 2);
+		player.transform.position = new Vector3(0f, 0f, 2f);
+		Host.Frames(5);
+		Assert.True(wolf.attack && Motor(wolf.gameObject).inputJump);
+
+		CharacterController legs = dog.GetComponent<CharacterController>();
+		for (int i = 0; i < 5; i++) { legs.Move(new Vector3(0f, -0.01f, 0.04f)); Host.Frames(1); }
+		Assert.Equal("step", dog.audio.clip.name);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Animal_animation_and_damage_reactions()
+	{
+		AnimalAI animal = null;
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, -100f));
+			animal = Animal("Enemy", Vector3.zero);
+			DamageClips(animal.gameObject, animal.animalDamage);
+		});
+		Host.Frames(2);
+		animal.SendMessage("ApplyDamage", new DamageInfo(10, Vector3.forward, DamageType.Bullet, false));
+		Assert.True(animal.animation.IsPlaying("hitBack") && animal.busy);
+		Host.Frames(30);
+		Assert.True(!animal.busy && animal.animation.IsPlaying("locomotion"));
+		animal.SendMessage("ApplyDamage", new DamageInfo(200, Vector3.right, DamageType.Bullet, false));
+		Assert.True(animal.animation.IsPlaying("dieLeft"));
+		Assert.Equal("Flesh", animal.lookFrom.tag);
+		animal.SendMessage("IsDead");
+		Assert.Equal("Enemy", animal.lookFrom.tag);
+		NoExceptions();
+	}
+
+	// A car driven by its VehicleAI: body, wheels, and the turret it looks from.
+	static VehicleAI Vehicle(Vector3 at)
+	{
+		GameObject car = new GameObject("Car", typeof(Rigidbody), typeof(BoxCollider), typeof(AudioSource), typeof(VehicleAI), typeof(SimpleCar));
+		car.transform.position = at;
+		car.audio.clip = new AudioClip("engine", 1f);
+		VehicleAI ai = car.GetComponent<VehicleAI>();
+		SimpleCar driver = car.GetComponent<SimpleCar>();
+		Transform[] parts = new Transform[6];
+		Vector3[] places = { new Vector3(0f, 2f, 0f), new Vector3(0f, 2f, 0f), new Vector3(1f, 0.25f, 1.5f), new Vector3(-1f, 0.25f, 1.5f), new Vector3(1f, 0.25f, -1.5f), new Vector3(-1f, 0.25f, -1.5f) };
+		for (int i = 0; i < parts.Length; i++)
+		{
+			parts[i] = new GameObject("Part" + i).transform;
+			parts[i].parent = car.transform;
+			parts[i].localPosition = places[i];
+		}
+		ai.lookFrom = driver.lookFrom = parts[0];
+		ai.lookFrom.tag = "Enemy";
+		driver.lookPosition = parts[1];
+		driver.wheelFR = parts[2]; driver.wheelFL = parts[3]; driver.wheelBR = parts[4]; driver.wheelBL = parts[5];
+		ai.runSpeed = 2f;
+		ai.detectionSound = ai.panicSound = ai.beforeShootSound = ai.searchSound = ai.playerDeadSound = new AudioClip[0];
+		return ai;
+	}
+
+	[Fact]
+	public void Vehicle_AI_decisions()
+	{
+		GameObject player = null;
+		VehicleAI car = null;
+		Load(() =>
+		{
+			player = Level(new Vector3(0f, 0f, -100f));
+			Waypoint(Vector3.zero, 1f);
+			Waypoint(new Vector3(10f, 0f, 10f), 1f);
+			car = Vehicle(Vector3.zero);
+			Object.Destroy(car.GetComponent<SimpleCar>());
+		});
+		Host.Frames(5);
+		Assert.Equal(0f, car.speed);
+		Host.Frames(70);
+		Assert.Equal(1f, car.speed);
+		Assert.InRange(Angle(car.direction, new Vector3(10f, 0f, 10f)), 0f, 1f);
+		player.transform.position = new Vector3(0f, 0f, 20f);
+		Host.Frames(2);
+		Assert.True(car.wasDetected);
+		Assert.Equal(2f, car.speed);
+		Assert.InRange(Angle(car.direction, Vector3.forward), 0f, 1f);
+		player.transform.position = new Vector3(3f, 0f, 0f);
+		Host.Frames(2);
+		Assert.Equal(0f, car.speed);
+		Assert.InRange(Angle(car.direction, Vector3.right), 0f, 1f);
+		car.SendMessage("Disable");
+		player.transform.position = new Vector3(0f, 0f, 20f);
+		Host.Frames(2);
+		Assert.Equal(0f, car.speed);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void AI_car_driving()
+	{
+		VehicleAI ai = null;
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, -100f));
+			Waypoint(Vector3.zero, 1f);
+			Waypoint(new Vector3(10f, 0f, 10f), 1f);
+			ai = Vehicle(Vector3.zero);
+		});
+		Host.Frames(5);
+		WheelCollider[] wheels = ai.GetComponentsInChildren<WheelCollider>();
+		Assert.Equal(4, wheels.Length);
+		Assert.All(wheels, w => Assert.True(w.brakeTorque == 80f && w.motorTorque == 0f));
+		Assert.False(ai.audio.isPlaying);
+		Assert.Null(ai.GetComponent<SimpleCar>().lookFrom.parent);
+		Host.Frames(130);
+		Assert.All(wheels, w => Assert.True(w.brakeTorque == 0f && w.motorTorque == 400f));
+		Assert.InRange(wheels[0].steerAngle, 9f, 10.1f);
+		Assert.InRange(wheels[1].steerAngle, 9f, 10.1f);
+		Assert.Equal(0f, wheels[2].steerAngle);
+		Assert.True(ai.audio.isPlaying);
+		ai.SendMessage("Disable");
+		Host.Frames(1);
+		Assert.All(wheels, w => Assert.Equal(0f, w.motorTorque));
+		Assert.False(ai.audio.isPlaying);
+		NoExceptions();
+	}
 }
