@@ -31,12 +31,12 @@ public class AITests : SceneTest
 	// A human NPC as the designer puts it together: the parts AIAnimation needs, eyes, and a loaded gun.
 	static GameObject Npc<T>(string tag, Vector3 at) where T : MonoBehaviour
 	{
-		GameObject npc = new GameObject(tag, typeof(CharacterController), typeof(CharacterMotor), typeof(AudioSource), typeof(CharacterDamage), typeof(AIWeapons), typeof(AIAnimation), typeof(T), typeof(Animation), typeof(LegAnimator));
+		GameObject npc = new GameObject(tag, typeof(CharacterController), typeof(CharacterMotor), typeof(AudioSource), typeof(CharacterDamage), typeof(AIWeapons), typeof(AIAnimation), typeof(T), typeof(Animation), typeof(LegController), typeof(LegAnimator));
 		npc.tag = tag;
 		npc.transform.position = at;
 		npc.GetComponent<CharacterController>().center = Vector3.up;
 		npc.GetComponent<CharacterDamage>().dieSound = new AudioClip[0];
-		npc.animation.AddClip(Clip("locomotion", 1f), "locomotion");
+		npc.animation.AddClip(new AnimationClip { name = "locomotion", wrapMode = WrapMode.Loop }, "locomotion");
 		npc.GetComponent<AIAnimation>().aiAnims = new AIAnims[] { new AIAnims { locomotionAnim = "locomotion" } };
 		GameObject eyes = new GameObject("Eyes");
 		eyes.transform.parent = npc.transform;
@@ -50,7 +50,7 @@ public class AITests : SceneTest
 		return npc;
 	}
 
-	static int Bullets(GameObject npc) { return npc.GetComponentInChildren<UniversalGun>().bulletsLeft; }
+	static int Bullets(GameObject npc) { return npc.GetComponent<AIWeapons>().universalWeapons[0].bulletsLeft; }
 	static CharacterMotor Motor(GameObject npc) { return npc.GetComponent<CharacterMotor>(); }
 	static float Angle(Vector3 a, Vector3 b) { a.y = 0f; b.y = 0f; return Vector3.Angle(a, b); }
 
@@ -80,6 +80,9 @@ public class AITests : SceneTest
 		Assert.Equal(1.6f, Motor(npc).movement.maxForwardSpeed, 2);
 		Assert.InRange(Angle(npc.transform.forward, Vector3.right), 0f, 1f);
 		Assert.InRange(Angle(Motor(npc).inputMoveDirection, Vector3.right), 0f, 1f);
+		Host.Frames(100);
+		Assert.InRange(npc.transform.position.x, 2f, 8.5f);
+		Assert.True(npc.animation.IsPlaying("locomotion") && !npc.animation.IsPlaying("wave"));
 		NoExceptions();
 	}
 
@@ -133,33 +136,22 @@ public class AITests : SceneTest
 	public void Fall_damage_and_landing()
 	{
 		GameObject npc = null;
-		AudioClip thud = new AudioClip("thud", 0.5f);
 		Load(() =>
 		{
 			Level(new Vector3(0f, 0f, -100f));
 			npc = Npc<EnemyAI>("Enemy", new Vector3(0f, 7f, 0f));
 			npc.animation.AddClip(Clip("fall", 1f), "fall");
 			npc.GetComponent<AIAnimation>().aiJumping.jumpingAnimation = npc.animation.GetClip("fall");
-			npc.GetComponent<AIAnimation>().aiJumping.landingSound = thud;
 			npc.GetComponent<CharacterDamage>().regenerateHealth = false;
 		});
-		Motor(npc).grounded = false;
 		Host.Frames(20);
 		Assert.True(npc.animation.IsPlaying("fall"));
-		npc.transform.position = Vector3.zero;
-		Motor(npc).grounded = true;
-		Host.Frames(1);
+		Host.Frames(60);
+		Assert.Equal(0f, npc.transform.position.y, 2);
 		Assert.Equal(50f, npc.GetComponent<CharacterDamage>().hitPoints);
 		Assert.True(npc.animation.IsPlaying("locomotion"));
-
-		Motor(npc).inputJump = true;
-		Host.Frames(1);
-		Motor(npc).grounded = false;
 		npc.transform.position = new Vector3(0f, 12f, 0f);
-		Host.Frames(20);
-		npc.transform.position = Vector3.zero;
-		Motor(npc).grounded = true;
-		Host.Frames(1);
+		Host.Frames(100);
 		Assert.True(npc == null);
 		NoExceptions();
 	}
@@ -361,7 +353,7 @@ public class AITests : SceneTest
 	// An animal: the AnimalAI with its motor and damage, its eyes tagged with its side.
 	static AnimalAI Animal(string side, Vector3 at)
 	{
-		GameObject go = new GameObject("Animal", typeof(CharacterController), typeof(CharacterMotor), typeof(AudioSource), typeof(CharacterDamage), typeof(AnimalAI), typeof(Animation), typeof(LegAnimator));
+		GameObject go = new GameObject("Animal", typeof(CharacterController), typeof(CharacterMotor), typeof(AudioSource), typeof(CharacterDamage), typeof(AnimalAI), typeof(Animation), typeof(LegController), typeof(LegAnimator));
 		go.transform.position = at;
 		go.GetComponent<CharacterController>().center = Vector3.up;
 		go.GetComponent<CharacterDamage>().dieSound = new AudioClip[0];
@@ -516,6 +508,33 @@ public class AITests : SceneTest
 		Host.Frames(1);
 		Assert.All(wheels, w => Assert.Equal(0f, w.motorTorque));
 		Assert.False(ai.audio.isPlaying);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Enemy_comes_back_from_a_respawn_and_fights_on()
+	{
+		GameObject npc = null;
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, 20f));
+			new GameObject("Checkpoint", typeof(Respawn)).transform.position = new Vector3(10f, 0f, 0f);
+			npc = Npc<EnemyAI>("Enemy", Vector3.zero);
+			npc.GetComponent<CharacterDamage>().respawn = true;
+			npc.GetComponent<CharacterDamage>().respawnTime = 1f;
+		});
+		Host.Frames(20);
+		Assert.True(npc.GetComponent<AIAnimation>().crouch);
+		npc.SendMessage("ApplyDamage", new DamageInfo(500, Vector3.zero, DamageType.Explosion, false));
+		Host.Frames(2);
+		Assert.False(npc.GetComponent<EnemyAI>().wasDetected);
+		int bullets = Bullets(npc);
+		Host.Frames(40);
+		Assert.Equal(bullets, Bullets(npc));
+		Host.Frames(60);
+		Assert.Equal(10f, npc.transform.position.x, 1);
+		Assert.True(npc.GetComponent<EnemyAI>().wasDetected && npc.GetComponent<AIAnimation>().aim);
+		Assert.True(Bullets(npc) < bullets);
 		NoExceptions();
 	}
 }

@@ -22,6 +22,7 @@ public class SpeechTests : SceneTest
 		GameObject gun = new GameObject("Gun", typeof(UniversalGun));
 		gun.transform.parent = cam.transform;
 		gun.GetComponent<UniversalGun>().sightTarget = cam.transform;
+		gun.GetComponent<UniversalGun>().bulletsLeft = 30;
 		go.GetComponent<Player>().weapons = new Weapons[] { new Weapons { weapon = gun.GetComponent<UniversalGun>(), hasWeapon = true } };
 		go.GetComponent<Player>().currentWeapon = 0;
 		LevelStatus.playerObject = go;
@@ -129,20 +130,18 @@ public class SpeechTests : SceneTest
 			enemy = Npc<EnemyAI>("Enemy", new Vector3(0f, 0f, 15f));
 			friend.GetComponent<FriendlyAI>().lookFromLayerMask = enemy.GetComponent<EnemyAI>().lookFromLayerMask = 0;
 		});
-		FPSAnimation fpsAnim = speech.GetComponent<FPSAnimation>();
+		UniversalGun gun = speech.GetComponentInChildren<UniversalGun>();
 		Host.Frames(5);
 		Assert.False(enemy.GetComponent<EnemyAI>().wasDetected || friend.GetComponent<FriendlyAI>().wasDetected);
-		fpsAnim.shoot = true;
-		Host.Frames(1);
-		fpsAnim.shoot = false;
-		Host.Frames(2);
+		gun.SendMessage("Fire");
+		Host.Frames(3);
 		Assert.True(enemy.GetComponent<EnemyAI>().wasDetected);
 		Assert.False(friend.GetComponent<FriendlyAI>().wasDetected);
 		Host.Frames(60);
 		Assert.True(friend.GetComponent<FriendlyAI>().wasDetected);
 
 		friend.transform.position = new Vector3(0f, 0f, 5f);
-		fpsAnim.shoot = true;
+		gun.SendMessage("Fire");
 		Host.Frames(1);
 		Assert.True(friend.GetComponent<FriendlyAI>().danger);
 		Host.Frames(10);
