@@ -2,23 +2,23 @@ using UnityEngine;
 
 [System.Serializable]
 public class AIDamage {
-    public AnimationClip[] impactFront = new AnimationClip[0];
-    public AnimationClip[] impactBack = new AnimationClip[0];
-    public AnimationClip[] impactLeft = new AnimationClip[0];
-    public AnimationClip[] impactRight = new AnimationClip[0];
+    public AnimationClip[] impactFront;
+    public AnimationClip[] impactBack;
+    public AnimationClip[] impactLeft;
+    public AnimationClip[] impactRight;
 
-    public AnimationClip[] impactHeavyFront = new AnimationClip[0];
-    public AnimationClip[] impactHeavyBack = new AnimationClip[0];
-    public AnimationClip[] impactHeavyLeft = new AnimationClip[0];
-    public AnimationClip[] impactHeavyRight = new AnimationClip[0];
+    public AnimationClip[] impactHeavyFront;
+    public AnimationClip[] impactHeavyBack;
+    public AnimationClip[] impactHeavyLeft;
+    public AnimationClip[] impactHeavyRight;
 
     public bool stopOnImpact = true;
     public float impactForce = 0.02f;
 
-    public AnimationClip[] deathFront = new AnimationClip[0];
-    public AnimationClip[] deathBack = new AnimationClip[0];
-    public AnimationClip[] deathLeft = new AnimationClip[0];
-    public AnimationClip[] deathRight = new AnimationClip[0];
+    public AnimationClip[] deathFront;
+    public AnimationClip[] deathBack;
+    public AnimationClip[] deathLeft;
+    public AnimationClip[] deathRight;
 
     [System.NonSerialized] public bool noRepeat = false;
     [System.NonSerialized] public AnimationClip damageAnimation;

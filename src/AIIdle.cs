@@ -2,9 +2,9 @@ using UnityEngine;
 
 [System.Serializable]
 public class AIIdle {
-	public AnimationClip[] idleAnimations = new AnimationClip[0];
+	public AnimationClip[] idleAnimations;
 	public Transform idleAnimSpine;
-	public AudioClip[] idleSounds = new AudioClip[0];
+	public AudioClip[] idleSounds;
 	public float idleTimeThreshold = 5f;
 	
 	[System.NonSerialized] public bool doWaiting;

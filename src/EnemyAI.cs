@@ -223,8 +223,11 @@ public class EnemyAI : MonoBehaviour
 						ai.SetSpeed(0);
 						ai.RotateTowards(targetDirection);
 					}
-					Aim(true);
-					Shoot(angle);
+					if (ai.hasWeapon)
+					{
+						Aim(true);
+						Shoot(angle);
+					}
 				}
 			}
 			else

@@ -247,8 +247,11 @@ public class FriendlyAI : MonoBehaviour
 						ai.SetSpeed(0);
 						ai.RotateTowards(targetDirection);
 					}
-					Aim(true);
-					Shoot(angle);
+					if (ai.hasWeapon)
+					{
+						Aim(true);
+						Shoot(angle);
+					}
 				}
 			}
 			else

@@ -35,7 +35,6 @@ public class AITests : SceneTest
 		npc.tag = tag;
 		npc.transform.position = at;
 		npc.GetComponent<CharacterController>().center = Vector3.up;
-		npc.GetComponent<CharacterDamage>().dieSound = new AudioClip[0];
 		npc.animation.AddClip(new AnimationClip { name = "locomotion", wrapMode = WrapMode.Loop }, "locomotion");
 		npc.GetComponent<AIAnimation>().aiAnims = new AIAnims[] { new AIAnims { locomotionAnim = "locomotion" } };
 		GameObject eyes = new GameObject("Eyes");
@@ -356,17 +355,14 @@ public class AITests : SceneTest
 		GameObject go = new GameObject("Animal", typeof(CharacterController), typeof(CharacterMotor), typeof(AudioSource), typeof(CharacterDamage), typeof(AnimalAI), typeof(Animation), typeof(LegController), typeof(LegAnimator));
 		go.transform.position = at;
 		go.GetComponent<CharacterController>().center = Vector3.up;
-		go.GetComponent<CharacterDamage>().dieSound = new AudioClip[0];
 		go.animation.AddClip(Clip("locomotion", 1f), "locomotion");
 		AnimalAI animal = go.GetComponent<AnimalAI>();
 		animal.lookFrom = new GameObject("Eyes").transform;
 		animal.lookFrom.tag = side;
 		animal.lookFrom.parent = go.transform;
 		animal.lookFrom.localPosition = new Vector3(0f, 1.2f, 0.5f);
-		animal.attackAnim = new AnimationClip[0];
 		animal.walkSounds = new AudioClip[] { new AudioClip("step", 0.3f) };
 		animal.runSounds = new AudioClip[] { new AudioClip("run", 0.3f) };
-		animal.panicSound = animal.growlSound = new AudioClip[0];
 		animal.barkSound = new AudioClip[] { new AudioClip("bark", 0.5f) };
 		animal.attackSound = new AudioClip[] { new AudioClip("bite", 0.5f) };
 		return animal;
@@ -443,7 +439,6 @@ public class AITests : SceneTest
 		driver.lookPosition = parts[1];
 		driver.wheelFR = parts[2]; driver.wheelFL = parts[3]; driver.wheelBR = parts[4]; driver.wheelBL = parts[5];
 		ai.runSpeed = 2f;
-		ai.detectionSound = ai.panicSound = ai.beforeShootSound = ai.searchSound = ai.playerDeadSound = new AudioClip[0];
 		return ai;
 	}
 

@@ -29,8 +29,6 @@ public class SpeechTests : SceneTest
 		LevelStatus.currCamera = cam.transform;
 		PlayerSpeech speech = go.GetComponent<PlayerSpeech>();
 		speech.layerMask = ~(1 << 8);
-		foreach (System.Reflection.FieldInfo f in typeof(PlayerSpeech).GetFields())
-			if (f.FieldType == typeof(AudioClip[])) f.SetValue(speech, new AudioClip[0]);
 		return speech;
 	}
 
@@ -41,7 +39,6 @@ public class SpeechTests : SceneTest
 		npc.tag = tag;
 		npc.transform.position = at;
 		npc.GetComponent<CharacterController>().center = Vector3.up;
-		npc.GetComponent<CharacterDamage>().dieSound = new AudioClip[0];
 		npc.GetComponent<AIAnimation>().hasWeapon = false;
 		npc.GetComponent<AIAnimation>().aiAnims = new AIAnims[] { new AIAnims() };
 		Transform eyes = new GameObject("Eyes").transform;
