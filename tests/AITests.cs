@@ -532,4 +532,46 @@ public class AITests : SceneTest
 		Assert.True(Bullets(npc) < bullets);
 		NoExceptions();
 	}
+
+	[Fact]
+	public void Enemy_fires_the_weapon_selected()
+	{
+		GameObject npc = null;
+		UniversalGun rifle = null, pistol = null;
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, 10f));
+			npc = Npc<EnemyAI>("Enemy", Vector3.zero);
+			AIWeapons weapons = npc.GetComponent<AIWeapons>();
+			rifle = weapons.universalWeapons[0];
+			pistol = Object.Instantiate(rifle) as UniversalGun;
+			pistol.transform.parent = npc.transform;
+			weapons.universalWeapons = new UniversalGun[] { rifle, pistol };
+			npc.GetComponent<AIAnimation>().aiAnims = new AIAnims[] { new AIAnims { locomotionAnim = "locomotion" }, new AIAnims { locomotionAnim = "locomotion" } };
+		});
+		npc.BroadcastMessage("SelectWeapon", 1);
+		Host.Frames(60);
+		Assert.Equal(1, npc.GetComponent<AIWeapons>().weaponIndex);
+		Assert.False(rifle.gameObject.activeSelf);
+		Assert.Equal(30, rifle.bulletsLeft);
+		Assert.True(pistol.bulletsLeft < 30);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Enemy_walks_the_AStar_path_it_is_given()
+	{
+		GameObject npc = null;
+		Load(() =>
+		{
+			Level(new Vector3(0f, 0f, 40f));
+			npc = Npc<EnemyAI>("Enemy", Vector3.zero);
+			npc.GetComponent<EnemyAI>().usePathfinding = EnemyPathType.AStar;
+		});
+		Host.Frames(2);
+		npc.SendMessage("CurrentWaypoint", new Vector3(10f, 0f, 0f));
+		Host.Frames(20);
+		Assert.InRange(Angle(Motor(npc).inputMoveDirection, new Vector3(10f, 0f, 0f) - npc.transform.position), 0f, 5f);
+		NoExceptions();
+	}
 }
