@@ -135,6 +135,7 @@ public class AITests : SceneTest
 	public void Fall_damage_and_landing()
 	{
 		GameObject npc = null;
+		AnimalAI animal = null;
 		Load(() =>
 		{
 			Level(new Vector3(0f, 0f, -100f));
@@ -142,12 +143,17 @@ public class AITests : SceneTest
 			npc.animation.AddClip(Clip("fall", 1f), "fall");
 			npc.GetComponent<AIAnimation>().aiJumping.jumpingAnimation = npc.animation.GetClip("fall");
 			npc.GetComponent<CharacterDamage>().regenerateHealth = false;
+			animal = Animal("Enemy", new Vector3(10f, 7f, 0f));
+			animal.animation.AddClip(Clip("leap", 1f), "leap");
+			animal.animalJumping.jumpAnim = new AnimationClip[] { animal.animation.GetClip("leap") };
+			animal.GetComponent<CharacterDamage>().regenerateHealth = false;
 		});
 		Host.Frames(20);
-		Assert.True(npc.animation.IsPlaying("fall"));
+		Assert.True(npc.animation.IsPlaying("fall") && animal.animation.IsPlaying("leap"));
 		Host.Frames(60);
 		Assert.Equal(0f, npc.transform.position.y, 2);
 		Assert.Equal(50f, npc.GetComponent<CharacterDamage>().hitPoints);
+		Assert.Equal(50f, animal.GetComponent<CharacterDamage>().hitPoints);
 		Assert.True(npc.animation.IsPlaying("locomotion"));
 		npc.transform.position = new Vector3(0f, 12f, 0f);
 		Host.Frames(100);
