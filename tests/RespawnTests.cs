@@ -274,7 +274,8 @@ public class RespawnTests : SceneTest
 		FriendlyAI friendly = citizen.AddComponent<FriendlyAI>();
 		friendly.usePathfinding = FriendlyPathType.Internal;
 		friendly.shootRange = 25;
-		driver.AddComponent<EnemyAI>();
+		friendly.enabled = false;
+		driver.AddComponent<EnemyAI>().enabled = false;
 		GameObject jeep = Host.Prefab("Jeep");
 		jeep.AddComponent<DamageReceiver>().crewPrefabs = new[] { driver.transform };
 		jeep.GetComponent<DamageReceiver>().crewSpawnPoints = new[] { new Vector3(2, 0, 0) };
