@@ -446,14 +446,14 @@ public class LevelStatus : MonoBehaviour
 		GateType gateType = gate.gateType;
 		if (gateType == GateType.AllEnemiesKilled)
 		{
-			if (gate.gateObject != null && !gate.gateUsed && !unlocked && GameStatus.enemiesOnLevel == GameStatus.enemiesKilled && GameStatus.bossesOnLevel == GameStatus.bossesKilled)
+			if (gate.gateObject != null && !gate.gateUsed && !unlocked && GameStatus.enemiesKilled >= GameStatus.enemiesOnLevel && GameStatus.bossesKilled >= GameStatus.bossesOnLevel)
 			{
 				StartCoroutine_Auto(OpenGate());
 			}
 		}
 		else if (gateType == GateType.AllItemsFound)
 		{
-			if (gate.gateObject != null && !gate.gateUsed && !unlocked && GameStatus.itemsFound == GameStatus.itemsOnLevel)
+			if (gate.gateObject != null && !gate.gateUsed && !unlocked && GameStatus.itemsFound >= GameStatus.itemsOnLevel)
 			{
 				StartCoroutine_Auto(OpenGate());
 			}
