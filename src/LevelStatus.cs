@@ -653,7 +653,7 @@ public class LevelStatus : MonoBehaviour
 			{
 				player.InfoText("Money + " + score);
 			}
-			if (scoreNeeded > 0 && GameStatus.levelScore >= scoreNeeded)
+			if (scoreNeeded > 0 && GameStatus.levelScore >= scoreNeeded && GameStatus.levelScore - score < scoreNeeded)
 			{
 				StartCoroutine_Auto(UnlockLevelExit());
 				unlocked = true;

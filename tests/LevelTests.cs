@@ -14,10 +14,12 @@ public class LevelTests : SceneTest
 	protected static void Level(Action<LevelStatus> extra)
 	{
 		GameStatus.gameType = GameType.FirstPerson;
+		GameStatus.headsetMode = false;
 		GameStatus.enemiesKilled = GameStatus.bossesKilled = GameStatus.itemsFound = GameStatus.levelScore = GameStatus.negativeScore = 0;
 		Load(() =>
 		{
 			gameStatus = new GameObject("GameStatus").AddComponent<GameStatus>();
+			gameStatus.levels = new[] { new Levels { quests = new[] { new Quests() } } };
 			new GameObject("PauseMenu").AddComponent<PauseMenuGUI>();
 			GameObject p = new GameObject("Player", typeof(AudioSource), typeof(CharacterController));
 			p.tag = "Player";
@@ -192,4 +194,134 @@ public class LevelTests : SceneTest
 		Assert.False(gate.activeSelf);
 		NoExceptions();
 	}
+
+	[Fact]
+	public void Level_intro_and_intro_level_streaming()
+	{
+		GameObject bar = Host.Prefab("Progress bar");
+		bar.AddComponent<GUITexture>().pixelInset = new Rect(10, 0, 200, 20);
+		LevelStatus intro = null;
+		Host.Scene("Level01", () => new GameObject("Level01 ground"));
+		Load(() =>
+		{
+			new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
+			intro = new GameObject("Intro").AddComponent<LevelStatus>();
+			intro.intro.introType = IntroType.IntroMovie;
+			intro.intro.isIntroLevel = true;
+			intro.intro.introProgressBarPrefab = bar;
+			intro.intro.originalRes = new Vector2(512, 384);
+		});
+		Assert.Equal(2f, intro.intro.guiMult);
+		Assert.Equal(new Rect(20, 0, 400, 40), intro.intro.progressBarGUI.pixelInset);
+		Assert.False(intro.intro.progressBarGUI.enabled);
+		Host.Frames(2);
+		Assert.Contains("Handheld.PlayFullScreenMovie Intro.mp4", Host.Log);
+		Assert.Equal("Downloaded 100%", Host.Controls[0].text);
+		Assert.Equal(420f, intro.intro.progressBarGUI.pixelInset.xMax);
+		Host.Frames(60);
+		Assert.Equal("Level01", Application.loadedLevelName);
+		Assert.NotNull(GameObject.Find("Level01 ground"));
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Level_intro_camera_hides_the_player_until_skipped()
+	{
+		Transform introCam = null;
+		Level(l =>
+		{
+			l.intro.introType = IntroType.IntroCamera;
+			l.intro.introCamera = introCam = new GameObject("Intro camera", typeof(Camera), typeof(Animation)).transform;
+			introCam.animation.clip = new AnimationClip { name = "fly", length = 3f };
+		});
+		Assert.True(introCam.gameObject.activeSelf);
+		Host.Frames(2);
+		Assert.Same(introCam, LevelStatus.currCamera);
+		Assert.True(introCam.animation.IsPlaying("fly"));
+		Assert.True(LevelStatus.introIsPlaying && player.hidePlayer && LevelStatus.pauseMenu.hideGUI);
+		Assert.InRange(LevelStatus.introDuration, 2.9f, 3f);
+		Host.Press("Action");
+		Host.Frames(2);
+		Assert.False(LevelStatus.introIsPlaying || player.hidePlayer || LevelStatus.pauseMenu.hideGUI);
+		Assert.Same(player.camTransform, LevelStatus.currCamera);
+		Assert.False(introCam.gameObject.activeSelf);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Level_money_and_negative_score()
+	{
+		GameObject goal = null;
+		Level(l =>
+		{
+			l.scoreNeeded = 100;
+			l.levelGoal = goal = new GameObject("Goal");
+			l.negativeScore.negativeScoreNeeded = -3;
+		});
+		Host.Frames(2);
+		level.LevelScore(60, true);
+		Assert.Equal("Money + 60", info.text);
+		Assert.False(goal.activeSelf);
+		level.LevelScore(50, true);
+		Assert.Equal(110, GameStatus.levelScore);
+		Assert.True(goal.activeSelf);
+		Assert.Equal("Exit Unlocked", info.text);
+		level.LevelScore(30, true);
+		Assert.Equal("Money + 30", info.text);
+		level.LevelScore(-1, true);
+		Assert.Equal("Negative score", info.text);
+		level.LevelScore(-2, false);
+		Assert.Equal(-3, GameStatus.negativeScore);
+		Assert.Equal("Too many innocents killed", info.text);
+		Host.Frames(148);
+		Assert.False(LevelStatus.pauseMenu.gameOver);
+		Host.Frames(4);
+		Assert.True(LevelStatus.pauseMenu.gameOver);
+		Assert.Equal(0f, Time.timeScale);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Camera_switching()
+	{
+		GameObject rig = null;
+		Camera left = null, right = null;
+		Level(l =>
+		{
+			rig = new GameObject("Diver camera", typeof(AudioSource), typeof(Animation));
+			rig.transform.position = new Vector3(0, -20, 0);
+			rig.animation.clip = new AnimationClip { name = "dive" };
+			left = new GameObject("Left", typeof(Camera)).camera;
+			right = new GameObject("Right", typeof(Camera), typeof(PauseMenuEffect)).camera;
+			right.tag = "MainCamera";
+			left.transform.parent = right.transform.parent = rig.transform;
+			UnderwaterEffects water = new GameObject("Water").AddComponent<UnderwaterEffects>();
+			water.waterLevel = -10;
+			water.disableEffects = new string[0];
+			water.uAudio = new AudioClip("bubbles", 5f);
+		});
+		Host.Frames(2);
+		level.ChangeCamera(rig.transform);
+		Assert.False(player.camTransform.gameObject.activeSelf);
+		Assert.True(rig.activeSelf && rig.animation.IsPlaying("dive"));
+		Assert.Equal(new Rect(0, 0, 1, 1), right.rect);
+		Assert.False(left.gameObject.activeSelf || right.GetComponent<PauseMenuEffect>().enabled);
+		Host.Frames(1);
+		Assert.Equal("bubbles", rig.audio.clip.name);
+		Assert.True(rig.audio.isPlaying);
+		GameStatus.headsetMode = true;
+		level.ChangeCamera(rig.transform);
+		Assert.Equal(new Rect(0.5f, 0, 0.5f, 1), right.rect);
+		Assert.Equal(new Rect(0, 0, 0.5f, 1), left.rect);
+		Assert.True(left.gameObject.activeSelf);
+		Time.timeScale = 0f;
+		level.ChangeCamera(rig.transform);
+		Assert.Equal(new Rect(0, 0, 1, 1), right.rect);
+		Assert.False(left.gameObject.activeSelf);
+		Assert.True(right.GetComponent<PauseMenuEffect>().enabled);
+		NoExceptions();
+	}
 }
+
+// The pause image effect that GameStatus.pauseEffect names on a camera.
+public class PauseMenuEffect : MonoBehaviour { }
