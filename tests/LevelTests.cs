@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-public class LevelTests : SceneTest
+public abstract class LevelScene : SceneTest
 {
 	protected static LevelStatus level;
 	protected static Player player;
@@ -35,7 +35,7 @@ public class LevelTests : SceneTest
 		});
 	}
 
-	static GameObject Spawns<T>(string name, GameObject enemy, int number) where T : MonoBehaviour
+	protected static GameObject Spawns<T>(string name, GameObject enemy, int number) where T : MonoBehaviour
 	{
 		GameObject go = new GameObject(name);
 		T spawner = go.AddComponent<T>();
@@ -44,7 +44,10 @@ public class LevelTests : SceneTest
 		typeof(T).GetField("numberOfEnemies").SetValue(spawner, number);
 		return go;
 	}
+}
 
+public class LevelTests : LevelScene
+{
 	[Fact]
 	public void Level_setup_and_counting()
 	{

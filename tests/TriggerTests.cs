@@ -1,8 +1,25 @@
 using UnityEngine;
 using Xunit;
 
-public class TriggerTests : SceneTest
+public class TriggerTests : LevelScene
 {
+	// A one-time trigger of this type whose action shows target.
+	static Trigger Trig(TriggerType type, GameObject target)
+	{
+		Trigger trigger = new GameObject(type + " trigger").AddComponent<Trigger>();
+		trigger.triggerType = type;
+		trigger.actionType = ActionType.SetActive;
+		trigger.actionObject = target;
+		trigger.oneTimeUse = true;
+		return trigger;
+	}
+	static GameObject Hidden(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
 	static Spawner Pool(GameObject prefab, int size)
 	{
 		Spawner spawner = new GameObject("Spawner").AddComponent<Spawner>();
@@ -98,6 +115,228 @@ public class TriggerTests : SceneTest
 		Host.Frames(1);
 		GameObject c = Spawner.Spawn(shell, Vector3.zero, Quaternion.identity);
 		Assert.True(c && c != a && c.activeSelf);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Trigger_conditions()
+	{
+		GameObject[] t = new GameObject[6];
+		Trigger onCollide = null, actionKey = null, detonate = null;
+		GameObject activated = null, rock = null;
+		Level(l =>
+		{
+			for (int i = 0; i < t.Length; i++) t[i] = Hidden("Target " + i);
+			onCollide = Trig(TriggerType.OnCollide, t[0]);
+			onCollide.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			actionKey = Trig(TriggerType.ActionKey, t[1]);
+			actionKey.transform.position = new Vector3(0, 0, 1.2f);
+			Trig(TriggerType.FromStart, t[2]).fromStartDelay = 1f;
+			detonate = Trig(TriggerType.OnDetonate, t[3]);
+			activated = Trig(TriggerType.OnSetActive, t[4]).gameObject;
+			activated.SetActive(false);
+			Trig(TriggerType.ItemFound, t[5]).foundItemNumber = 2;
+			rock = new GameObject("Rock", typeof(BoxCollider));
+		});
+		Host.Frames(2);
+		Assert.All(t, go => Assert.False(go.activeSelf));
+		Host.Trigger(onCollide.gameObject, rock);
+		Assert.False(t[0].activeSelf);
+		Host.Trigger(onCollide.gameObject, player.gameObject);
+		Assert.True(t[0].activeSelf);
+		Host.Press("Action");
+		Host.Frames(1);
+		Assert.True(t[1].activeSelf);
+		detonate.transform.parent = new GameObject("Barrel").transform;
+		detonate.transform.parent.BroadcastMessage("Detonate");
+		Assert.True(t[3].activeSelf);
+		activated.SetActive(true);
+		Assert.True(t[4].activeSelf);
+		GameStatus.itemsFound = 2;
+		Host.Frames(1);
+		Assert.True(t[5].activeSelf);
+		Assert.False(t[2].activeSelf);
+		Host.Frames(50);
+		Assert.True(t[2].activeSelf);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Trigger_conditions_that_watch_the_game()
+	{
+		GameObject[] t = new GameObject[6];
+		GameObject onDisable = null, spawner = null;
+		Level(l =>
+		{
+			for (int i = 0; i < t.Length; i++) t[i] = Hidden("Target " + i);
+			new GameObject("Crate").tag = "Damage";
+			new GameObject("Crate").tag = "Damage";
+			Trig(TriggerType.OnDamage, t[0]);
+			Trigger death = Trig(TriggerType.OnPlayerDeath, t[1]);
+			death.actionType = ActionType.ActiveInactiveTrigger;
+			death.oneTimeUse = false;
+			onDisable = Trig(TriggerType.OnDisable, Trig(TriggerType.OnDetonate, t[2]).gameObject).gameObject;
+			player.gameObject.AddComponent<PlayerSpeech>().enabled = false;
+			Trig(TriggerType.PlayerDetectedEnemy, t[3]);
+			Trig(TriggerType.OnQuestActivate, t[4]).foundItemNumber = 0;
+			Trig(TriggerType.OnGamePaused, t[5]);
+			spawner = Spawns<EnemyRespawn>("Spawn", null, 1);
+			Trigger cleared = Trig(TriggerType.AllSpawnEnemiesKilled, spawner);
+			cleared.actionType = ActionType.InfoText;
+			cleared.infoText = "Area clear";
+		});
+		GameStatus.currQuestIndex = 0;
+		Host.Frames(30);
+		Assert.All(t, go => Assert.False(go.activeSelf));
+		Object.Destroy(GameObject.FindWithTag("Damage"));
+		player.isDead = true;
+		onDisable.SetActive(false);
+		LevelStatus.playerSpeech.wasDetected = true;
+		gameStatus.levels[0].quests[0].questState = QuestState.Activated;
+		spawner.GetComponent<EnemyRespawn>().wasOutside = false;
+		Host.Frames(30);
+		Assert.True(t[0].activeSelf && t[1].activeSelf && t[2].activeSelf && t[3].activeSelf && t[4].activeSelf);
+		player.isDead = false;
+		Host.Frames(1);
+		player.isDead = true;
+		Host.Frames(1);
+		Assert.False(t[1].activeSelf);
+		Host.Frames(100);
+		Assert.Equal("Area clear", info.text);
+		Time.timeScale = 0f;
+		Host.Frames(1);
+		Assert.True(t[5].activeSelf);
+		NoExceptions();
+	}
+
+	static Trigger Act(ActionType type, GameObject target)
+	{
+		Trigger trigger = Trig(TriggerType.FromStart, target);
+		trigger.actionType = type;
+		trigger.fromStartDelay = 0f;
+		return trigger;
+	}
+
+	[Fact]
+	public void Trigger_actions()
+	{
+		GameObject radio = null, siren = null, fan = null, wall = null, lamp = null, crate = null, doors = null;
+		Trigger delayed = null;
+		Level(l =>
+		{
+			Act(ActionType.PlayAudio, radio = new GameObject("Radio", typeof(AudioSource)));
+			radio.audio.clip = new AudioClip("news", 60f);
+			Act(ActionType.StopAudio, siren = new GameObject("Siren", typeof(AudioSource)));
+			siren.audio.clip = new AudioClip("siren", 60f);
+			Act(ActionType.PlayAnimation, fan = new GameObject("Fan", typeof(Animation)));
+			fan.animation.clip = new AnimationClip { name = "spin" };
+			Act(ActionType.SetInactive, null).infoText = "Wall";
+			wall = new GameObject("Wall");
+			Act(ActionType.ActiveInactiveTrigger, lamp = new GameObject("Lamp"));
+			Act(ActionType.DestroyObject, crate = new GameObject("Crate"));
+			Act(ActionType.SetMaxLevelEnemies, null).audioNewVolume = 7f;
+			Trigger score = Act(ActionType.AddLevelScore, null);
+			score.audioNewVolume = 40f;
+			score.infoText = "";
+			Act(ActionType.BroadcastMessage, doors = new GameObject("Gate")).infoText = "OpenDoors";
+			Doors door = new GameObject("Door").AddComponent<Doors>();
+			door.doorL = door.transform;
+			door.transform.parent = doors.transform;
+			delayed = Act(ActionType.SetActive, Hidden("Bridge"));
+			delayed.actionDelay = 1f;
+			delayed.triggerSound = new AudioClip("click", 1f);
+			delayed.gameObject.AddComponent<AudioSource>();
+		});
+		siren.audio.Play();
+		Host.Frames(2);
+		Assert.True(radio.audio.isPlaying);
+		Assert.False(siren.audio.isPlaying);
+		Assert.True(fan.animation.isPlaying);
+		Assert.False(wall.activeSelf || lamp.activeSelf || crate);
+		Assert.Equal(7, LevelStatus.maxEnemies);
+		Assert.Equal(40, GameStatus.levelScore);
+		Assert.Equal("Money + 40", info.text);
+		Assert.True(delayed.audio.isPlaying);
+		Assert.False(delayed.actionObject.activeSelf);
+		Host.Frames(55);
+		Assert.True(delayed.actionObject.activeSelf);
+		Assert.Equal(120f, doors.transform.Find("Door").localEulerAngles.z, 1);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Trigger_actions_on_the_level_and_player()
+	{
+		GameObject gate = null, target = null, bridge = null;
+		Radar radar = null;
+		Level(l =>
+		{
+			l.needToKillAllEnemies = true;
+			l.enemiesOnLevel = 3;
+			l.gate.gateObject = gate = new GameObject("Gate");
+			player.gameObject.AddComponent<RecruitFriend>();
+			radar = new GameObject("Radar").AddComponent<Radar>();
+			radar.enabled = false;
+			new GameObject("Buttons").AddComponent<ButtonController>().enabled = false;
+			Act(ActionType.OpenLevelStatusGate, null);
+			Act(ActionType.PlayerHungerOn, null);
+			Act(ActionType.SetRecruitNumber, null).audioNewVolume = 2f;
+			Act(ActionType.SetNewRadarTarget, target = new GameObject("Radio tower"));
+			Act(ActionType.NewLevelTask, null).infoText = "Find the radio tower";
+			Act(ActionType.BroadcastMsgDetonate, new GameObject("Mine field"));
+			Trig(TriggerType.OnDetonate, bridge = Hidden("Bridge")).transform.parent = GameObject.Find("Mine field").transform;
+			Trigger over = Act(ActionType.GameOver, null);
+			over.infoText = "MISSION FAILED";
+			over.fromStartDelay = 1f;
+		});
+		GameStatus.currLevelTask = "";
+		Host.Frames(3);
+		Assert.False(gate.activeSelf);
+		Assert.True(player.playerHealth.hungerDamage);
+		Assert.Equal(2, player.GetComponent<RecruitFriend>().recruits);
+		Assert.Same(target.transform, radar.target);
+		Assert.Equal("Find the radio tower", GameStatus.currLevelTask);
+		Assert.True(bridge.activeSelf);
+		Host.Frames(50);
+		Assert.Equal("MISSION FAILED", info.text);
+		Host.Frames(150);
+		Assert.True(LevelStatus.pauseMenu.gameOver);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Trigger_cut_scene_camera()
+	{
+		Trigger show = null, deathCam = null;
+		Level(l =>
+		{
+			show = Trig(TriggerType.OnCollide, new GameObject("Crane camera", typeof(Camera), typeof(Animation)));
+			show.actionType = ActionType.AnimatedCamera;
+			show.actionObject.animation.clip = new AnimationClip { name = "pan", length = 2f };
+			show.animCameraHidesPlayer = true;
+			show.infoText = "Look!";
+			deathCam = Trig(TriggerType.OnDetonate, new GameObject("Death camera", typeof(Camera)));
+			deathCam.actionType = ActionType.AnimatedCamera;
+			deathCam.audioNewVolume = 0.5f;
+			deathCam.infoText = "";
+		});
+		Host.Frames(2);
+		Host.Trigger(show.gameObject, player.gameObject);
+		Assert.Same(show.actionObject.transform, LevelStatus.currCamera);
+		Assert.True(show.actionObject.animation.IsPlaying("pan"));
+		Assert.True(LevelStatus.pauseMenu.hideGUI && player.hidePlayer);
+		Assert.Equal("Look!", info.text);
+		Host.Frames(60);
+		Assert.Same(show.actionObject.transform, LevelStatus.currCamera);
+		Host.Press("return");
+		Host.Frames(2);
+		Assert.Same(player.camTransform, LevelStatus.currCamera);
+		Assert.False(LevelStatus.pauseMenu.hideGUI || player.hidePlayer);
+		deathCam.Detonate();
+		player.isDead = true;
+		Host.Frames(30);
+		Assert.Same(deathCam.actionObject.transform, LevelStatus.currCamera);
+		Assert.True(LevelStatus.pauseMenu.hideGUI);
 		NoExceptions();
 	}
 }
