@@ -121,11 +121,11 @@ public class Doors : UnityEngine.MonoBehaviour
     {
         if (doorL != null)
         {
-            StartCoroutine(RotateDoors(doorL, (closed ? origRotL.z : origRotL.z + rotateAngle)));
+            StartCoroutine(RotateDoors(doorL, (closed ? origRotL.z + rotateAngle : origRotL.z)));
         }
         if (doorR != null)
         {
-            StartCoroutine(RotateDoors(doorR, (closed ? origRotR.z : origRotR.z - rotateAngle)));
+            StartCoroutine(RotateDoors(doorR, (closed ? origRotR.z - rotateAngle : origRotR.z)));
         }
     }
 }

@@ -30,7 +30,10 @@ public class InstantDeathCollider : MonoBehaviour
 		{
 			var destructors = destructed.gameObject.GetComponentsInChildren<TimedObjectDestructor>();
 			for (int i=0;i<destructors.Length;i++)
+			{
 				destructors[i].timeOut = 3;
+				destructors[i].Start();
+			}
 		}
 		else if (col.transform.root == col.transform) Spawner.Destroy( col.gameObject );
 	}

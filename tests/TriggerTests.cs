@@ -98,6 +98,18 @@ public class TriggerTests : LevelScene
 	}
 
 	[Fact]
+	public void Timed_removal_added_in_play_uses_the_timeout_set_after_adding_it()
+	{
+		Load(() => { });
+		GameObject drop = new GameObject("Drop");
+		drop.AddComponent<TimedObjectDestructor>().timeOut = 2f;
+		Host.Frames(98);
+		Assert.True(drop);
+		Host.Frames(4);
+		Assert.False(drop);
+	}
+
+	[Fact]
 	public void Object_pool_recycles_the_oldest_and_replaces_destroyed_copies()
 	{
 		GameObject shell = Host.Prefab("Shell");
@@ -337,6 +349,90 @@ public class TriggerTests : LevelScene
 		Host.Frames(30);
 		Assert.Same(deathCam.actionObject.transform, LevelStatus.currCamera);
 		Assert.True(LevelStatus.pauseMenu.hideGUI);
+		NoExceptions();
+	}
+
+	static Doors Door(string name, bool useTrigger)
+	{
+		Doors doors = new GameObject(name, typeof(AudioSource), typeof(BoxCollider)).AddComponent<Doors>();
+		doors.useTrigger = useTrigger;
+		doors.rotateAngle = 90f;
+		doors.openSound = new AudioClip("open", 1f);
+		doors.closeSound = new AudioClip("close", 1f);
+		(doors.doorL = new GameObject("Left").transform).parent = doors.transform;
+		(doors.doorR = new GameObject("Right").transform).parent = doors.transform;
+		return doors;
+	}
+
+	[Fact]
+	public void Doors_open_and_close()
+	{
+		Doors doors = null;
+		Level(l => doors = Door("Doors", true));
+		Host.Frames(2);
+		Host.Trigger(doors.gameObject, player.gameObject);
+		Host.Frames(1);
+		Assert.Equal("open", doors.audio.clip.name);
+		Assert.InRange(doors.doorL.localEulerAngles.z, 1f, 89f);
+		Host.Frames(50);
+		Assert.Equal(90f, doors.doorL.localEulerAngles.z, 3);
+		Assert.Equal(270f, doors.doorR.localEulerAngles.z, 3);
+		Host.Trigger(doors.gameObject, player.gameObject, "Exit");
+		Host.Frames(1);
+		Assert.Equal("close", doors.audio.clip.name);
+		Host.Frames(50);
+		Assert.Equal(0f, doors.doorL.localEulerAngles.z, 3);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Doors_detonated_swing_the_other_way()
+	{
+		Doors doors = null;
+		Level(l => doors = Door("Blast doors", false));
+		Host.Frames(2);
+		doors.Detonate();
+		Host.Frames(55);
+		Assert.Equal(90f, doors.doorL.localEulerAngles.z, 3);
+		doors.Detonate();
+		Host.Frames(55);
+		Assert.Equal(0f, doors.doorL.localEulerAngles.z, 3);
+		doors.OpenDoors();
+		Host.Frames(55);
+		doors.OpenDoors();
+		Host.Frames(1);
+		Assert.Equal(90f, doors.doorL.localEulerAngles.z, 3);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Instant_death_zone()
+	{
+		InstantDeathCollider zone = null;
+		GameObject soldier = null, mech = null, ragdoll = null, barrel = null, wheel = null;
+		Level(l =>
+		{
+			Respawn.currentRespawn = new GameObject("Respawn").AddComponent<Respawn>();
+			zone = new GameObject("Pit").AddComponent<InstantDeathCollider>();
+			zone.Reset();
+			soldier = new GameObject("Soldier", typeof(CharacterController), typeof(AudioSource), typeof(CharacterDamage));
+			soldier.GetComponent<CharacterDamage>().dieSound = new AudioClip[0];
+			mech = new GameObject("Mech", typeof(BoxCollider), typeof(DamageReceiver));
+			ragdoll = new GameObject("Ragdoll", typeof(BoxCollider), typeof(TimedObjectDestructor));
+			barrel = new GameObject("Barrel", typeof(BoxCollider));
+			(wheel = new GameObject("Wheel", typeof(BoxCollider))).transform.parent = new GameObject("Cart").transform;
+		});
+		Assert.True(zone.collider.isTrigger);
+		Host.Frames(2);
+		foreach (GameObject go in new[] { player.gameObject, soldier, mech, ragdoll, barrel, wheel }) Host.Trigger(zone.gameObject, go);
+		Assert.False(player.isDead);
+		Host.Frames(1);
+		Assert.True(player.isDead);
+		Assert.Equal(2, GameStatus.enemiesKilled);
+		Assert.False(soldier || mech || barrel);
+		Assert.True(wheel);
+		Host.Frames(150);
+		Assert.False(ragdoll);
 		NoExceptions();
 	}
 }
