@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 [AddComponentMenu("Shooter Engine/Misc/Save Citizen")]
 public class SaveCitizen : MonoBehaviour
@@ -21,7 +22,7 @@ public class SaveCitizen : MonoBehaviour
             c.detectCollisions = false;
             c.enabled = false;
             friend.transform.position = friend.transform.position + Vector3.up * 2 + transform.up * 2;
-            Invoke("EnableController", 1);
+            StartCoroutine(EnableController(c));
 
             friend.waypointsGroupName = newWaypointsName;
             friend.NextWaypoint();
@@ -35,8 +36,9 @@ public class SaveCitizen : MonoBehaviour
         }
     }
 
-    public void EnableController()
+    public IEnumerator EnableController(CharacterController c)
     {
+        yield return new WaitForSeconds(1);
         c.enabled = true;
         c.detectCollisions = true;
     }

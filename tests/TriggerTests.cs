@@ -435,4 +435,139 @@ public class TriggerTests : LevelScene
 		Assert.False(ragdoll);
 		NoExceptions();
 	}
+
+	[Fact]
+	public void Bags_delivery_point()
+	{
+		ActivateObjectOnTriggerEnter point = null;
+		GameObject truck = null, rock = null;
+		Level(l =>
+		{
+			point = new GameObject("Delivery").AddComponent<ActivateObjectOnTriggerEnter>();
+			point.objectToActivate = truck = Hidden("Truck");
+			rock = new GameObject("Rock", typeof(BoxCollider));
+		});
+		Host.Frames(1);
+		player.currentWeapon = 7;
+		Host.Trigger(point.gameObject, player.gameObject);
+		Assert.False(truck.activeSelf);
+		GameStatus.itemsFound = 1;
+		player.currentWeapon = 2;
+		Host.Trigger(point.gameObject, player.gameObject);
+		Host.Trigger(point.gameObject, rock);
+		Assert.False(truck.activeSelf);
+		player.currentWeapon = 7;
+		Host.Trigger(point.gameObject, player.gameObject);
+		Assert.True(truck.activeSelf);
+		truck.SetActive(false);
+		Host.Trigger(point.gameObject, player.gameObject);
+		Assert.False(truck.activeSelf);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Change_water_level_zone()
+	{
+		ChangeWaterLevel zone = null;
+		GameObject rock = null;
+		Level(l =>
+		{
+			UnderwaterEffects water = new GameObject("Water").AddComponent<UnderwaterEffects>();
+			water.disableEffects = new string[0];
+			zone = new GameObject("Flood gate").AddComponent<ChangeWaterLevel>();
+			zone.newWaterLevel = 4f;
+			rock = new GameObject("Rock", typeof(BoxCollider));
+		});
+		Host.Frames(1);
+		Host.Trigger(zone.gameObject, rock);
+		Assert.Equal(0f, LevelStatus.underwaterScript.waterLevel);
+		Host.Trigger(zone.gameObject, player.gameObject);
+		Assert.Equal(4f, LevelStatus.underwaterScript.waterLevel);
+		Host.Frames(1);
+		Assert.True(player.underWater);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Destroy_by_tag_zone()
+	{
+		GameObject thing = Host.Prefab("Thing");
+		thing.tag = "Thing";
+		thing.AddComponent<BoxCollider>();
+		DestroyOnTriggerEnterByTag zone = null;
+		GameObject loose = null, rock = null;
+		Load(() =>
+		{
+			Pool(thing, 1);
+			zone = new GameObject("Shredder").AddComponent<DestroyOnTriggerEnterByTag>();
+			zone.Reset();
+			(loose = new GameObject("Loose thing", typeof(BoxCollider))).tag = "Thing";
+			rock = new GameObject("Rock", typeof(BoxCollider));
+		});
+		Assert.True(zone.rigidbody.isKinematic);
+		GameObject pooled = Spawner.Spawn(thing, Vector3.zero, Quaternion.identity);
+		foreach (GameObject go in new[] { pooled, loose, rock }) Host.Trigger(zone.gameObject, go);
+		Host.Frames(1);
+		Assert.False(loose);
+		Assert.True(pooled && !pooled.activeSelf);
+		Assert.True(rock);
+		NoExceptions();
+	}
+
+	static FriendlyAI Citizen(string name)
+	{
+		FriendlyAI citizen = new GameObject(name, typeof(CharacterController)).AddComponent<FriendlyAI>();
+		citizen.enabled = false;
+		citizen.playerLostDistance = 20f;
+		return citizen;
+	}
+
+	[Fact]
+	public void Save_a_citizen_zone()
+	{
+		SaveCitizen zone = null;
+		FriendlyAI citizen = null, lost = null;
+		Level(l =>
+		{
+			zone = new GameObject("Rooftop").AddComponent<SaveCitizen>();
+			citizen = Citizen("Citizen");
+			lost = Citizen("Lost citizen");
+		});
+		Host.Frames(1);
+		Host.Trigger(zone.gameObject, lost.gameObject);
+		Assert.Equal(20f, lost.playerLostDistance);
+		citizen.playerDetected = true;
+		Host.Trigger(zone.gameObject, citizen.gameObject);
+		CharacterController controller = citizen.GetComponent<CharacterController>();
+		Assert.False(controller.enabled || controller.detectCollisions);
+		Assert.Equal(new Vector3(0, 4, 0), citizen.transform.position);
+		Assert.Equal("Shared", citizen.waypointsGroupName);
+		Assert.Equal(new[] { 3f, 2.5f, 3f }, new[] { citizen.playerLostDistance, citizen.minDistanceToPlayer, citizen.maxDistanceToPlayer });
+		Assert.Equal("Citizen saved, money + 250", info.text);
+		Assert.Equal(250, GameStatus.levelScore);
+		Host.Frames(52);
+		Assert.True(controller.enabled && controller.detectCollisions);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Save_citizens_arriving_together()
+	{
+		SaveCitizen zone = null;
+		FriendlyAI first = null, second = null;
+		Level(l =>
+		{
+			zone = new GameObject("Rooftop").AddComponent<SaveCitizen>();
+			first = Citizen("First");
+			second = Citizen("Second");
+		});
+		Host.Frames(1);
+		first.playerDetected = second.playerDetected = true;
+		Host.Trigger(zone.gameObject, first.gameObject);
+		Host.Frames(10);
+		Host.Trigger(zone.gameObject, second.gameObject);
+		Host.Frames(60);
+		Assert.True(first.GetComponent<CharacterController>().enabled && second.GetComponent<CharacterController>().enabled);
+		Assert.Equal(500, GameStatus.levelScore);
+	}
 }
