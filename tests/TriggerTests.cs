@@ -514,10 +514,17 @@ public class TriggerTests : LevelScene
 		NoExceptions();
 	}
 
+	// A citizen as the designer puts one together: the parts the AI needs and eyes, 5 m from the player.
 	static FriendlyAI Citizen(string name)
 	{
-		FriendlyAI citizen = new GameObject(name, typeof(CharacterController)).AddComponent<FriendlyAI>();
-		citizen.enabled = false;
+		GameObject npc = new GameObject(name, typeof(CharacterController), typeof(CharacterMotor), typeof(AudioSource), typeof(CharacterDamage), typeof(AIWeapons), typeof(AIAnimation), typeof(Animation), typeof(LegAnimator), typeof(FriendlyAI));
+		npc.transform.position = new Vector3(0, 0, 5);
+		npc.GetComponent<CharacterDamage>().dieSound = new AudioClip[0];
+		npc.animation.AddClip(new AnimationClip(), "locomotion");
+		npc.GetComponent<AIAnimation>().aiAnims = new[] { new AIAnims { locomotionAnim = "locomotion" } };
+		npc.GetComponent<AIWeapons>().universalWeapons = new UniversalGun[0];
+		FriendlyAI citizen = npc.GetComponent<FriendlyAI>();
+		(citizen.lookFrom = new GameObject("Eyes").transform).parent = npc.transform;
 		citizen.playerLostDistance = 20f;
 		return citizen;
 	}
@@ -540,7 +547,7 @@ public class TriggerTests : LevelScene
 		Host.Trigger(zone.gameObject, citizen.gameObject);
 		CharacterController controller = citizen.GetComponent<CharacterController>();
 		Assert.False(controller.enabled || controller.detectCollisions);
-		Assert.Equal(new Vector3(0, 4, 0), citizen.transform.position);
+		Assert.Equal(new Vector3(0, 4, 5), citizen.transform.position);
 		Assert.Equal("Shared", citizen.waypointsGroupName);
 		Assert.Equal(new[] { 3f, 2.5f, 3f }, new[] { citizen.playerLostDistance, citizen.minDistanceToPlayer, citizen.maxDistanceToPlayer });
 		Assert.Equal("Citizen saved, money + 250", info.text);
