@@ -185,7 +185,7 @@ public class LevelStatus : MonoBehaviour
 				}
 				else
 				{
-					mainCamera = player.GetComponentInChildren<TPSCamera>().rotateTransform;
+					mainCamera = player.GetComponentInChildren<TPSCamera>().transform;
 				}
 			}
 			else

@@ -11,9 +11,10 @@ public abstract class LevelScene : SceneTest
 
 	// A level as the game builds one: GameStatus, the pause menu, the player with his camera and HUD
 	// info text, and the LevelStatus that extra sets up.
-	protected static void Level(Action<LevelStatus> extra)
+	protected static void Level(Action<LevelStatus> extra) { Level(extra, typeof(FPSCamera)); }
+	protected static void Level(Action<LevelStatus> extra, Type camera)
 	{
-		GameStatus.gameType = GameType.FirstPerson;
+		GameStatus.gameType = camera == typeof(FPSCamera) ? GameType.FirstPerson : GameType.ThirdPerson;
 		GameStatus.headsetMode = false;
 		GameStatus.enemiesKilled = GameStatus.bossesKilled = GameStatus.itemsFound = GameStatus.levelScore = GameStatus.negativeScore = 0;
 		Load(() =>
@@ -23,7 +24,7 @@ public abstract class LevelScene : SceneTest
 			new GameObject("PauseMenu").AddComponent<PauseMenuGUI>();
 			GameObject p = new GameObject("Player", typeof(AudioSource), typeof(CharacterController));
 			p.tag = "Player";
-			GameObject cam = new GameObject("Camera", typeof(Camera), typeof(FPSCamera));
+			GameObject cam = new GameObject("Camera", typeof(Camera), camera);
 			cam.tag = "MainCamera";
 			cam.transform.parent = p.transform;
 			info = new GameObject("Info", typeof(GUIText), typeof(TimedFadeText)).guiText;
@@ -84,6 +85,19 @@ public class LevelTests : LevelScene
 		friend.GetComponent<FriendlyAI>().wasDetected = true;
 		Host.Frames(25);
 		Assert.True(LevelStatus.fight);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Level_setup_for_a_third_person_player()
+	{
+		Level(l =>
+		{
+			player.GetComponentInChildren<TPSCamera>().enabled = false;
+			l.enemiesOnLevel = 4;
+		}, typeof(TPSCamera));
+		Assert.Same(player.camTransform, LevelStatus.currCamera);
+		Assert.Equal(4, GameStatus.enemiesOnLevel);
 		NoExceptions();
 	}
 
