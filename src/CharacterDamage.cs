@@ -281,8 +281,8 @@ public class CharacterDamage : MonoBehaviour
 		//we are dead
 		isDead = true;
 		
-		//remove from respawn objects list
-		if (respawnObject != null)
+		//remove from respawn objects list, unless we will respawn
+		if (respawnObject != null && (!respawn || lives <= 1))
 			respawnObject.SendMessage("RemoveEnemy", gameObject, SendMessageOptions.DontRequireReceiver);
 		
 		//increment enemies killed in game status
@@ -491,14 +491,14 @@ public class CharacterDamage : MonoBehaviour
 		if (hide == true)
 			coms = GetComponents<Behaviour>();
 		
+		//set objects off
+		for (int i = 0; i < t.childCount; i++)
+			t.GetChild(i).gameObject.SetActive(!hide);
+		
 		//for each component which is not this script	
 		foreach(Behaviour uaa in coms)
 			if (uaa != this)
 				uaa.enabled = !hide;
-		
-		//set objects off
-		for (int i = 0; i < t.childCount; i++)
-			t.GetChild(i).gameObject.SetActive(!hide);
 	}
 	
 	//recursive method to copy all transforms on the chains
