@@ -30,6 +30,8 @@ public abstract class LevelScene : SceneTest
 			info = new GameObject("Info", typeof(GUIText), typeof(TimedFadeText)).guiText;
 			info.material = new Material();
 			player = p.AddComponent<Player>();
+			player.weapons = new[] { new Weapons() };
+			player.currentWeapon = 0;
 			player.playerGUI.infoTextGUI = info;
 			level = new GameObject("Level").AddComponent<LevelStatus>();
 			extra(level);
@@ -106,6 +108,8 @@ public class LevelTests : LevelScene
 	{
 		GameObject exit = null, goal = null;
 		Transform unlockCam = null;
+		Host.Scene("Score", () => new GameObject("Score screen"));
+		GameStatus.totalEnemiesKilled = 0;
 		Level(l =>
 		{
 			l.needToKillAllEnemies = true;
@@ -141,6 +145,9 @@ public class LevelTests : LevelScene
 		Assert.False(LevelStatus.pauseMenu.gameOver);
 		Host.Frames(20);
 		Assert.True(LevelStatus.pauseMenu.gameOver);
+		Assert.Equal(2, GameStatus.totalEnemiesKilled);
+		Host.Frames(100);
+		Assert.Equal("Score", Application.loadedLevelName);
 		NoExceptions();
 	}
 
@@ -242,6 +249,31 @@ public class LevelTests : LevelScene
 	}
 
 	[Fact]
+	public void Intro_level_goes_on_to_the_next_level_of_the_game()
+	{
+		Transform introCam = null;
+		Host.Scene("Level01", () => new GameObject("Level01 ground"));
+		GameStatus.currLevelIndex = 0;
+		Load(() =>
+		{
+			GameStatus gs = new GameObject("GameStatus").AddComponent<GameStatus>();
+			gs.levels = new[] { new Levels { level = "Intro", quests = new Quests[0] }, new Levels { level = "Level01", quests = new Quests[0] } };
+			LevelStatus intro = new GameObject("Intro").AddComponent<LevelStatus>();
+			intro.intro.introType = IntroType.IntroCamera;
+			intro.intro.isIntroLevel = true;
+			intro.intro.introTime = 0.5f;
+			intro.intro.introCamera = introCam = new GameObject("Intro camera", typeof(Camera)).transform;
+		});
+		Host.Frames(5);
+		Assert.Same(introCam, LevelStatus.currCamera);
+		Host.Frames(30);
+		Assert.Equal("Level01", GameStatus.nextLevel);
+		Host.Frames(60);
+		Assert.Equal("Level01", Application.loadedLevelName);
+		NoExceptions();
+	}
+
+	[Fact]
 	public void Level_intro_camera_hides_the_player_until_skipped()
 	{
 		Transform introCam = null;
@@ -317,6 +349,8 @@ public class LevelTests : LevelScene
 			water.disableEffects = new string[0];
 			water.uAudio = new AudioClip("bubbles", 5f);
 		});
+		GameStatus.enableEffects = true;
+		GameStatus.pauseEffect = "PauseMenuEffect";
 		Host.Frames(2);
 		level.ChangeCamera(rig.transform);
 		Assert.False(player.camTransform.gameObject.activeSelf);

@@ -517,7 +517,7 @@ public class TriggerTests : LevelScene
 	// A citizen as the designer puts one together: the parts the AI needs and eyes, 5 m from the player.
 	static FriendlyAI Citizen(string name)
 	{
-		GameObject npc = new GameObject(name, typeof(CharacterController), typeof(CharacterMotor), typeof(AudioSource), typeof(CharacterDamage), typeof(AIWeapons), typeof(AIAnimation), typeof(Animation), typeof(LegAnimator), typeof(FriendlyAI));
+		GameObject npc = new GameObject(name, typeof(CharacterController), typeof(CharacterMotor), typeof(AudioSource), typeof(CharacterDamage), typeof(AIWeapons), typeof(AIAnimation), typeof(Animation), typeof(LegController), typeof(LegAnimator), typeof(FriendlyAI));
 		npc.transform.position = new Vector3(0, 0, 5);
 		npc.GetComponent<CharacterDamage>().dieSound = new AudioClip[0];
 		npc.animation.AddClip(new AnimationClip(), "locomotion");
@@ -544,10 +544,11 @@ public class TriggerTests : LevelScene
 		Host.Trigger(zone.gameObject, lost.gameObject);
 		Assert.Equal(20f, lost.playerLostDistance);
 		citizen.playerDetected = true;
+		Vector3 was = citizen.transform.position;
 		Host.Trigger(zone.gameObject, citizen.gameObject);
 		CharacterController controller = citizen.GetComponent<CharacterController>();
 		Assert.False(controller.enabled || controller.detectCollisions);
-		Assert.Equal(new Vector3(0, 4, 5), citizen.transform.position);
+		Assert.True(citizen.transform.position - was == new Vector3(0, 4, 0));
 		Assert.Equal("Shared", citizen.waypointsGroupName);
 		Assert.Equal(new[] { 3f, 2.5f, 3f }, new[] { citizen.playerLostDistance, citizen.minDistanceToPlayer, citizen.maxDistanceToPlayer });
 		Assert.Equal("Citizen saved, money + 250", info.text);
@@ -576,5 +577,42 @@ public class TriggerTests : LevelScene
 		Host.Frames(60);
 		Assert.True(first.GetComponent<CharacterController>().enabled && second.GetComponent<CharacterController>().enabled);
 		Assert.Equal(500, GameStatus.levelScore);
+	}
+
+	[Fact]
+	public void Trigger_quest_actions()
+	{
+		GameObject props = null;
+		Trigger task = null, complete = null;
+		GameStatus.currQuestIndex = -1;
+		Level(l =>
+		{
+			l.needToCompleteQuests = true;
+			gameStatus.levels[0].levelTask = "Reach the exit";
+			gameStatus.levels[0].quests[0] = new Quests { level = "Radio quest", isMandatory = true, questTask = "Find the radio" };
+			gameStatus.gameObject.AddComponent<AudioSource>().clip = new AudioClip("jingle", 2f);
+			new GameObject("Buttons").AddComponent<ButtonController>().enabled = false;
+			Act(ActionType.ActivateQuest, props = Hidden("Quest props")).foundItemNumber = 0;
+			task = Trig(TriggerType.OnDetonate, null);
+			task.actionType = ActionType.SetDefaultTask;
+			complete = Trig(TriggerType.OnDetonate, props);
+			complete.actionType = ActionType.CompleteQuest;
+			complete.foundItemNumber = 0;
+			Act(ActionType.QuestCompletedMusic, null);
+		});
+		Host.Frames(2);
+		Assert.Equal(0, GameStatus.currQuestIndex);
+		Assert.True(gameStatus.IsAnyQuestActive() && props.activeSelf);
+		Assert.True(gameStatus.audio.isPlaying);
+		task.Detonate();
+		Assert.Equal("Find the radio", GameStatus.currLevelTask);
+		Assert.False(level.unlocked);
+		complete.Detonate();
+		Host.Frames(2);
+		Assert.False(props);
+		Assert.Equal(QuestState.Done, gameStatus.levels[0].quests[0].questState);
+		Assert.True(level.unlocked);
+		Assert.Equal("Reach the exit", GameStatus.currLevelTask);
+		NoExceptions();
 	}
 }
