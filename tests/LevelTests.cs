@@ -16,6 +16,8 @@ public abstract class LevelScene : SceneTest
 	{
 		GameStatus.gameType = camera == typeof(FPSCamera) ? GameType.FirstPerson : GameType.ThirdPerson;
 		GameStatus.headsetMode = false;
+		GameStatus.currLevelIndex = 0;
+		GameStatus.currQuestIndex = -1;
 		GameStatus.enemiesKilled = GameStatus.bossesKilled = GameStatus.itemsFound = GameStatus.levelScore = GameStatus.negativeScore = 0;
 		Load(() =>
 		{

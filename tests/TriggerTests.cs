@@ -584,7 +584,6 @@ public class TriggerTests : LevelScene
 	{
 		GameObject props = null;
 		Trigger task = null, complete = null;
-		GameStatus.currQuestIndex = -1;
 		Level(l =>
 		{
 			l.needToCompleteQuests = true;
