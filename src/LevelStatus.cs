@@ -185,7 +185,7 @@ public class LevelStatus : MonoBehaviour
 				}
 				else
 				{
-					mainCamera = player.GetComponentInChildren<TPSCamera>().rotateTransform;
+					mainCamera = player.GetComponentInChildren<TPSCamera>().transform;
 				}
 			}
 			else
@@ -446,14 +446,14 @@ public class LevelStatus : MonoBehaviour
 		GateType gateType = gate.gateType;
 		if (gateType == GateType.AllEnemiesKilled)
 		{
-			if (gate.gateObject != null && !gate.gateUsed && !unlocked && GameStatus.enemiesOnLevel == GameStatus.enemiesKilled && GameStatus.bossesOnLevel == GameStatus.bossesKilled)
+			if (gate.gateObject != null && !gate.gateUsed && !unlocked && GameStatus.enemiesKilled >= GameStatus.enemiesOnLevel && GameStatus.bossesKilled >= GameStatus.bossesOnLevel)
 			{
 				StartCoroutine_Auto(OpenGate());
 			}
 		}
 		else if (gateType == GateType.AllItemsFound)
 		{
-			if (gate.gateObject != null && !gate.gateUsed && !unlocked && GameStatus.itemsFound == GameStatus.itemsOnLevel)
+			if (gate.gateObject != null && !gate.gateUsed && !unlocked && GameStatus.itemsFound >= GameStatus.itemsOnLevel)
 			{
 				StartCoroutine_Auto(OpenGate());
 			}
@@ -653,7 +653,7 @@ public class LevelStatus : MonoBehaviour
 			{
 				player.InfoText("Money + " + score);
 			}
-			if (scoreNeeded > 0 && GameStatus.levelScore >= scoreNeeded)
+			if (scoreNeeded > 0 && GameStatus.levelScore >= scoreNeeded && GameStatus.levelScore - score < scoreNeeded)
 			{
 				StartCoroutine_Auto(UnlockLevelExit());
 				unlocked = true;

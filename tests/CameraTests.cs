@@ -96,6 +96,7 @@ public class CameraTests : SceneTest
 	{
 		GameStatus.mouseSensitivityX = 15; GameStatus.mouseSensitivityY = 7.5f; GameStatus.useGyro = GameStatus.headsetMode = false;
 		TPSCamera.downSight = false;
+		GameStatus.gameType = GameType.ThirdPerson;
 		new GameObject("Floor", typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(100, 1, 100);
 		GameObject.Find("Floor").transform.position = new Vector3(0, -0.5f, 0);
 		GameObject p = new GameObject("Player", typeof(AudioSource), typeof(CharacterMotor), typeof(TPSAnimation), typeof(Player));
@@ -107,6 +108,7 @@ public class CameraTests : SceneTest
 		cam.tag = "MainCamera";
 		TPSCamera tpsCam = cam.GetComponent<TPSCamera>();
 		tpsCam.cameraR = cam.camera;
+		tpsCam.rotateTransform = cam.transform;
 		tpsCam.fstTarget = new GameObject("Head").transform;
 		tpsCam.thdTarget = new GameObject("Camera Target").transform;
 		GameObject gun = new GameObject("Gun", typeof(UniversalGun), typeof(AimWeapons));
@@ -307,6 +309,272 @@ public class CameraTests : SceneTest
 		Assert.False(cam.audio.isPlaying);
 		Host.Frames(1);
 		Assert.Equal(under, other.audio.clip);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Third_person_hits_reloads_and_weapon_changes_animate()
+	{
+		Player player = null;
+		TPSAnimation anim = null;
+		AnimationClip hit = new AnimationClip { name = "hit", length = 0.5f }, reload = new AnimationClip { name = "reload", length = 1 }, change = new AnimationClip { name = "change", length = 0.6f };
+		Load(() =>
+		{
+			player = TpsPlayer();
+			player.gameObject.AddComponent<Animation>();
+			anim = player.GetComponent<TPSAnimation>();
+			anim.tpsDamage.impactAnimations = new AnimationClip[] { hit };
+			anim.reloadAnimation = reload;
+			anim.weaponChangeAnimation = change;
+			player.GetComponentInChildren<TPSCamera>().startThirdPerson = false;
+		});
+		LevelStatus.player = player;
+		NoAutoAim();
+		Host.Frames(5);
+		Vector3 from = player.transform.position;
+		player.SendMessage("ApplyDamage", new DamageInfo(10, Vector3.forward, DamageType.Bullet, false));
+		Assert.True(anim.tpsDamage.noRepeat && TPSAnimation.busy && !player.cm.canControl);
+		Assert.Equal(0.02f, player.transform.position.z - from.z, 3);
+		Host.Frames(2);
+		Assert.Equal(player.tpsCam.fstTarget.rotation, player.tpsCam.transform.rotation);
+		Host.Frames(25);
+		Assert.False(anim.tpsDamage.noRepeat || TPSAnimation.busy);
+		Assert.True(player.cm.canControl);
+
+		player.BroadcastMessage("Reloading", 1f);
+		Assert.True(anim.reloading && player.animation.IsPlaying("reload"));
+		Host.Frames(51);
+		Assert.False(anim.reloading || TPSAnimation.busy);
+
+		player.BroadcastMessage("WeaponChanged");
+		Assert.True(anim.weaponChanged && TPSAnimation.busy);
+		Host.Frames(31);
+		Assert.False(anim.weaponChanged || player.animation.IsPlaying("change"));
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Move_player_walks_to_a_point_with_the_controls_off()
+	{
+		Player player = null;
+		Load(() => player = TpsPlayer());
+		LevelStatus.player = player;
+		NoAutoAim();
+		TPSAnimation anim = player.tpsAnim;
+		Host.Frames(2);
+		anim.StartCoroutine(WalkThenMark(anim, new Vector3(3, 0, 4)));
+		Host.Axis("Horizontal", -1);
+		Host.Frames(60);
+		Assert.True(anim.deactivate);
+		Host.Axis("Horizontal", 0);
+		Host.Frames(90);
+		Assert.False(anim.deactivate);
+		Assert.Equal("arrived", player.name);
+		Vector3 left = new Vector3(3, 0, 4) - player.transform.position;
+		left.y = 0;
+		Assert.InRange(left.magnitude, 0.4f, 0.5f);
+		NoExceptions();
+	}
+
+	static System.Collections.IEnumerator WalkThenMark(TPSAnimation anim, Vector3 target)
+	{
+		yield return anim.StartCoroutine(anim.MovePlayer(target, 0.5f));
+		anim.name = "arrived";
+	}
+
+	static Joystick Stick(string name, JoystickType type, Vector3 at, Vector3 size)
+	{
+		Joystick stick = new GameObject(name, typeof(Joystick)).GetComponent<Joystick>();
+		stick.joystickType = type;
+		stick.transform.position = at;
+		stick.transform.localScale = size;
+		return stick;
+	}
+
+	static void Drag(Vector2 from, Vector2 to, int frames)
+	{
+		Host.Touch(from, TouchPhase.Began);
+		Host.Frames(1);
+		for (int i = 0; i < frames; i++) { Host.Touch(to, TouchPhase.Moved); Host.Frames(1); }
+		Host.Touch(to, TouchPhase.Ended);
+		Host.Frames(1);
+	}
+
+	[Fact]
+	public void Touch_sticks_move_and_look()
+	{
+		Player player = null;
+		Joystick move = null, look = null, fire = null;
+		Load(() =>
+		{
+			player = MovementTests.FpsPlayer();
+			move = Stick("Move", JoystickType.Joystick, new Vector3(0.15f, 0.2f, 0), new Vector3(0.2f, 0.2f, 0));
+			look = Stick("Look", JoystickType.TouchPad, new Vector3(0.75f, 0.5f, 0), new Vector3(0.5f, 1, 0));
+			fire = Stick("Fire", JoystickType.Button, new Vector3(0.9f, 0.2f, 0), new Vector3(0.1f, 0.1f, 0));
+			fire.touchExclusive = true;
+			player.GetComponent<FPSAnimation>().moveJoystick = move;
+			player.GetComponentInChildren<FPSCamera>().cameraJoystick = look;
+		});
+		Host.Frames(2);
+		Vector2 stick = new Vector2(0.15f * 1024, 0.2f * 768);
+		Drag(stick, stick + new Vector2(0, 200), 50);
+		Assert.Equal(Vector2.zero, move.position);
+		Assert.InRange(player.transform.position.z, 2.5f, 3.2f);
+		Assert.Equal(0f, player.transform.position.x, 3);
+
+		Drag(new Vector2(700, 400), new Vector2(828, 400), 10);
+		Host.Frames(20);
+		Assert.Equal(10 * 0.5f * 15, player.transform.eulerAngles.y, 0);
+		Drag(new Vector2(0.9f * 1024, 0.2f * 768), new Vector2(0.9f * 1024 + 100, 0.2f * 768), 10);
+		Host.Frames(20);
+		Assert.Equal(10 * 0.5f * 15, player.transform.eulerAngles.y, 0);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Arm_IK_puts_the_hand_on_the_weapon()
+	{
+		ArmIK ik = null;
+		Arm arm = null;
+		Load(() =>
+		{
+			ik = new GameObject("Soldier", typeof(ArmIK)).GetComponent<ArmIK>();
+			arm = ik.arms[0];
+			arm.upperArm = new GameObject("Upper Arm").transform;
+			arm.forearm = new GameObject("Forearm").transform;
+			arm.hand = new GameObject("Hand").transform;
+			arm.aimWeapon = new GameObject("Grip").transform;
+			arm.forearm.parent = arm.upperArm;
+			arm.hand.parent = arm.forearm;
+			arm.upperArm.position = new Vector3(0, 1.5f, 0);
+			arm.forearm.localPosition = new Vector3(0, -0.3f, 0);
+			arm.hand.localPosition = new Vector3(0, -0.3f, 0);
+			arm.aimWeapon.position = new Vector3(0.2f, 1.4f, 0.35f);
+			arm.aimWeapon.rotation = Quaternion.Euler(0, 90, 0);
+		});
+		Host.Frames(1);
+		Assert.Equal(new Vector3(0, 0.9f, 0), arm.hand.position);
+		arm.adjustment = 1;
+		Host.Frames(1);
+		Assert.True(Vector3.Distance(arm.aimWeapon.position, arm.hand.position) < 0.001f);
+		Assert.Equal(0.3f, Vector3.Distance(arm.upperArm.position, arm.forearm.position), 3);
+		Assert.Equal(0.3f, Vector3.Distance(arm.forearm.position, arm.hand.position), 3);
+		Assert.True(Quaternion.Angle(arm.aimWeapon.rotation, arm.hand.rotation) < 0.1f);
+		arm.aimWeapon.position = new Vector3(0, 1.5f, 2);
+		Host.Frames(1);
+		Assert.Equal(0.6f, Vector3.Distance(arm.upperArm.position, arm.hand.position), 2);
+		Assert.True(Vector3.Angle(arm.hand.position - arm.upperArm.position, Vector3.forward) < 2);
+	}
+
+	[Fact]
+	public void Gyroscope_turns_the_third_person_view()
+	{
+		Player player = null;
+		Load(() => player = TpsPlayer());
+		LevelStatus.player = player;
+		NoAutoAim();
+		Input.gyro.attitude = Quaternion.identity;
+		Input.gyro.rotationRateUnbiased = Vector3.zero;
+		Host.Frames(2);
+		Assert.False(Input.gyro.enabled);
+
+		GameStatus.useGyro = true;
+		GameStatus.fullVR = false;
+		GameStatus.gyroSensitivity = 2;
+		player.tpsAnim.AttachGyro(GameStatus.useGyro || GameStatus.headsetMode);
+		Assert.True(Input.gyro.enabled);
+		Input.gyro.rotationRateUnbiased = new Vector3(0, -1, 0);
+		Host.Frames(10);
+		Input.gyro.rotationRateUnbiased = Vector3.zero;
+		Host.Frames(30);
+		Assert.Equal(20f, player.tpsAnim.camRotation.eulerAngles.y, 1);
+
+		GameStatus.useGyro = false;
+		GameStatus.headsetMode = true;
+		GameStatus.gyroSmoothing = 1;
+		Input.gyro.attitude = Quaternion.Euler(10, 0, 0);
+		player.tpsAnim.AttachGyro(true);
+		Input.gyro.attitude = Quaternion.Euler(10, 0, 0) * Quaternion.AngleAxis(30, Vector3.up);
+		Host.Frames(30);
+		Assert.Equal(20f - 30f + 360f, player.tpsAnim.camRotation.eulerAngles.y, 1);
+		Assert.Equal(player.tpsAnim.camRotation, player.tpsCam.transform.rotation);
+		GameStatus.headsetMode = false;
+		Input.gyro.attitude = Quaternion.identity;
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Third_person_death_waits_for_its_animation_and_respawns()
+	{
+		Player player = null;
+		AnimationClip death = new AnimationClip { name = "death", length = 1 };
+		Load(() =>
+		{
+			GameStatus.isLoading = GameStatus.fade = LevelStatus.introIsPlaying = false;
+			Game.Status(1, 1);
+			new GameObject("Level", typeof(LevelStatus));
+			new GameObject("Pause Menu", typeof(PauseMenuGUI));
+			player = TpsPlayer();
+			player.gameObject.AddComponent<Animation>();
+			player.GetComponent<TPSAnimation>().tpsDamage.deathAnimations = new AnimationClip[] { death };
+			player.playerHealth.deadTime = 1;
+			Respawn.currentRespawn = new GameObject("Respawn", typeof(Respawn)).GetComponent<Respawn>();
+		});
+		NoAutoAim();
+		Host.Frames(2);
+		player.tpsAnim.aim = true;
+		player.SendMessage("ApplyDamage", new DamageInfo(100, Vector3.forward, DamageType.Bullet, false));
+		Assert.Equal(1f, player.deathTime);
+		Assert.True(player.animation.IsPlaying("death") && !player.cm.canControl);
+		Host.Frames(45);
+		Assert.True(player.tpsCam.gameObject.activeSelf);
+		Host.Frames(10);
+		Assert.False(player.tpsCam.gameObject.activeSelf);
+		Host.Frames(60);
+		Assert.False(player.isDead);
+		Assert.True(player.tpsCam.gameObject.activeSelf && player.cm.canControl);
+		Assert.False(player.tpsAnim.aim || player.tpsAnim.tpsDamage.noRepeat || TPSAnimation.busy);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Third_person_locomotion_and_waiting_animations()
+	{
+		Player player = null;
+		TPSMovement move = null;
+		Load(() =>
+		{
+			player = TpsPlayer();
+			player.gameObject.AddComponent<Animation>();
+			move = player.GetComponent<TPSAnimation>().tpsMovement;
+			move.idleAnimation = new AnimationClip { name = "idle", wrapMode = WrapMode.Loop };
+			move.walkAnimation = new AnimationClip { name = "walk", wrapMode = WrapMode.Loop };
+			move.runAnimation = new AnimationClip { name = "run", wrapMode = WrapMode.Loop };
+			move.crouchAnimation = new AnimationClip { name = "crouch", wrapMode = WrapMode.Loop };
+			move.waitingAnimation = new AnimationClip { name = "waiting", wrapMode = WrapMode.Loop };
+			move.waitingTimeThreshold = 1;
+		});
+		LevelStatus.player = player;
+		NoAutoAim();
+		Animation a = player.animation;
+		Host.Frames(40);
+		Assert.True(a.IsPlaying("idle"));
+		Host.Frames(20);
+		Assert.True(a.IsPlaying("waiting"));
+		player.tpsAnim.stopWaiting = true;
+		Host.Frames(60);
+		Assert.True(a.IsPlaying("idle"));
+		Host.Axis("Vertical", 1);
+		Host.Frames(10);
+		Assert.True(a.IsPlaying("walk"));
+		Host.Press("Run");
+		Host.Frames(10);
+		Assert.True(a.IsPlaying("run"));
+		Assert.Equal(move.runSpeed, player.cm.movement.maxForwardSpeed);
+		Host.Press("Crouch");
+		Host.Frames(2);
+		Assert.True(a.IsPlaying("crouch"));
+		Assert.Equal(move.crouchSpeed, player.cm.movement.maxForwardSpeed);
 		NoExceptions();
 	}
 }

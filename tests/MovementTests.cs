@@ -219,7 +219,8 @@ public class MovementTests : SceneTest
 	{
 		GameStatus.isLoading = GameStatus.fade = LevelStatus.introIsPlaying = false;
 		GameStatus.currLevelTask = string.Empty;
-		new GameObject("Game Status", typeof(GameStatus)).GetComponent<GameStatus>().levels = new Levels[] { new Levels { quests = new Quests[] { new Quests() } } };
+		GameStatus.gameType = GameType.Undefined;
+		Game.Status(1, 1);
 		new GameObject("Level", typeof(LevelStatus)).GetComponent<LevelStatus>().needToOpenAllDoors = true;
 		new GameObject("Pause Menu", typeof(PauseMenuGUI));
 		player = FpsPlayer();
@@ -267,6 +268,7 @@ public class MovementTests : SceneTest
 			buttons.pauseMenuButton = Button("Pause", 0.5f, 0.95f, "PauseGame", null);
 			buttons.pauseMenuButton.target = Object.FindObjectOfType<PauseMenuGUI>().gameObject;
 		});
+		Assert.Equal(player.camTransform, LevelStatus.currCamera);
 		GameStatus.useGyro = true;
 		Object.FindObjectOfType<GameStatus>().autoAim.autoAiming = false;
 		Host.Frames(2);
@@ -428,7 +430,7 @@ public class MovementTests : SceneTest
 			Respawn.currentRespawn = new GameObject("Respawn", typeof(Respawn)).GetComponent<Respawn>();
 		});
 		Host.Frames(2);
-		player.SendMessage("ApplyDamage", new DamageInfo(-10, Vector3.right, DamageType.Bullet, false));
+		player.SendMessage("ApplyDamage", new DamageInfo(10, Vector3.right, DamageType.Bullet, false));
 		Assert.True(player.fpsCam.inertialX > 2);
 		Assert.True(player.animation.IsPlaying("hit") && FPSAnimation.busy);
 		Host.Frames(25);
@@ -437,7 +439,7 @@ public class MovementTests : SceneTest
 		Host.Press("Crouch");
 		Host.Frames(10);
 		Assert.Equal(1f, player.GetComponent<CharacterController>().height);
-		player.SendMessage("ApplyDamage", new DamageInfo(-100, Vector3.forward, DamageType.Bullet, false));
+		player.SendMessage("ApplyDamage", new DamageInfo(100, Vector3.forward, DamageType.Bullet, false));
 		Assert.Equal(1f, player.deathTime);
 		Assert.False(player.cm.canControl);
 		Assert.True(player.animation.IsPlaying("death"));
@@ -474,5 +476,118 @@ public class MovementTests : SceneTest
 		Host.Frames(2);
 		Assert.False(FPSAnimation.busy);
 		Assert.Equal(1, gun.clips);
+	}
+
+	static CharacterMotor Walker(Vector3 at)
+	{
+		CharacterMotor motor = new GameObject("Walker", typeof(CharacterMotor)).GetComponent<CharacterMotor>();
+		motor.transform.position = at;
+		return motor;
+	}
+
+	static GameObject Slab(float top, float bottom)
+	{
+		GameObject slab = new GameObject("Slab", typeof(BoxCollider));
+		slab.GetComponent<BoxCollider>().size = new Vector3(100, top - bottom, 100);
+		slab.transform.position = new Vector3(0, (top + bottom) * 0.5f, 0);
+		return slab;
+	}
+
+	[Fact]
+	public void Motor_climbs_ladders()
+	{
+		CharacterMotor motor = null;
+		Ladder ladder = null;
+		Load(() =>
+		{
+			Slab(0, -1);
+			motor = Walker(new Vector3(0, 1, 0));
+			ladder = new GameObject("Ladder", typeof(BoxCollider), typeof(Ladder)).GetComponent<Ladder>();
+			ladder.collider.isTrigger = true;
+			ladder.ladderTop = new GameObject("Ladder Top");
+		});
+		Host.Frames(2);
+		Host.Trigger(ladder.gameObject, motor.gameObject);
+		Assert.True(motor.ladderClimbing && ladder.ladderTop.activeSelf);
+		motor.inputMoveDirection = Vector3.forward;
+		Host.Frames(50);
+		Assert.InRange(motor.transform.position.y, 3.8f, 4);
+		Assert.Equal(0f, motor.transform.position.z, 3);
+		motor.inputMoveDirection = Vector3.zero;
+		Host.Frames(10);
+		Assert.InRange(motor.transform.position.y, 3.8f, 4);
+		Host.Trigger(ladder.gameObject, motor.gameObject, "Exit");
+		Assert.False(motor.ladderClimbing || ladder.ladderTop.activeSelf);
+		Host.Frames(60);
+		Assert.True(motor.grounded);
+		Assert.Equal(1f, motor.transform.position.y, 3);
+	}
+
+	[Fact]
+	public void Motor_jumps_higher_while_the_jump_is_held_and_stops_without_control()
+	{
+		CharacterMotor motor = null;
+		Load(() => { Slab(0, -1); motor = Walker(new Vector3(0, 1, 0)); });
+		Host.Frames(2);
+		motor.inputJump = true;
+		float top = 0;
+		for (int i = 0; i < 150; i++) { Host.Frames(1); top = Mathf.Max(top, motor.transform.position.y); }
+		Assert.InRange(top, 1 + motor.jumping.baseHeight + motor.jumping.extraHeight - 0.2f, 1 + motor.jumping.baseHeight + motor.jumping.extraHeight + 0.2f);
+		motor.inputJump = false;
+		Host.Frames(100);
+		motor.canControl = false;
+		motor.inputMoveDirection = Vector3.forward;
+		motor.inputJump = true;
+		Host.Frames(20);
+		Assert.Equal(Vector3.up, motor.transform.position);
+	}
+
+	[Fact]
+	public void Upside_down_motor_hangs_under_the_ceiling_and_drops_to_jump()
+	{
+		CharacterMotor motor = null;
+		Load(() => { Slab(4, 3); motor = Walker(new Vector3(0, 1.5f, 0)); motor.upsidedown = true; });
+		Host.Frames(60);
+		Assert.True(motor.grounded);
+		Assert.Equal(2f, motor.transform.position.y, 3);
+		motor.jumping.baseHeight = 1.5f;
+		motor.inputJump = true;
+		motor.inputJump = false;
+		float bottom = 2;
+		for (int i = 0; i < 100; i++) { Host.Frames(1); bottom = Mathf.Min(bottom, motor.transform.position.y); }
+		Assert.InRange(bottom, 0.4f, 0.5f);
+		Assert.True(motor.grounded);
+		Assert.Equal(2f, motor.transform.position.y, 3);
+	}
+
+	[Fact]
+	public void Swipes_send_their_message_only_when_long_enough()
+	{
+		Player player = null;
+		Joystick swipe = null;
+		Load(() =>
+		{
+			player = FpsPlayer();
+			swipe = Button("Jump", 0.5f, 0.5f, "Jump", null);
+			swipe.joystickType = JoystickType.SwipeUp;
+		});
+		swipe.target = player.gameObject;
+		Host.Frames(2);
+		Vector2 at = new Vector2(512, 384);
+		Host.Touch(at, TouchPhase.Began);
+		Host.Frames(1);
+		Assert.Equal("Jump on", swipe.gui.texture.name);
+		Host.Touch(at + new Vector2(0, 50), TouchPhase.Ended);
+		Host.Frames(1);
+		Assert.Equal("Jump", swipe.gui.texture.name);
+		Host.Frames(5);
+		Assert.True(player.cm.grounded);
+		Host.Touch(at, TouchPhase.Began);
+		Host.Frames(1);
+		Host.Touch(at + new Vector2(0, 80), TouchPhase.Ended);
+		Host.Frames(1);
+		Assert.True(player.fpsAnim.fpsJumping.doJump);
+		Host.Frames(5);
+		Assert.False(player.fpsAnim.fpsJumping.doJump || player.cm.grounded);
 	}
 }
