@@ -37,6 +37,21 @@ public class DamageTests : SceneTest
 		return go.GetComponent<CharacterDamage>();
 	}
 
+	// An NPC's parts as the AI scripts need them: motor, animation with its locomotion and legs, eyes, a gun.
+	internal static GameObject Kit<T>(GameObject npc) where T : MonoBehaviour
+	{
+		foreach (System.Type part in new[] { typeof(CharacterController), typeof(CharacterMotor), typeof(AudioSource), typeof(CharacterDamage), typeof(AIWeapons), typeof(AIAnimation), typeof(T), typeof(Animation), typeof(LegController), typeof(LegAnimator) })
+			npc.AddComponent(part);
+		npc.animation.AddClip(new AnimationClip { name = "locomotion" }, "locomotion");
+		npc.GetComponent<AIAnimation>().aiAnims = new AIAnims[] { new AIAnims { locomotionAnim = "locomotion" } };
+		GameObject eyes = new GameObject("Eyes"), gun = new GameObject("Gun", typeof(UniversalGun));
+		eyes.transform.parent = gun.transform.parent = npc.transform;
+		eyes.transform.localPosition = new Vector3(0, 1.6f, 0);
+		typeof(T).GetField("lookFrom").SetValue(npc.GetComponent<T>(), eyes.transform);
+		npc.GetComponent<AIWeapons>().universalWeapons = new[] { gun.GetComponent<UniversalGun>() };
+		return npc;
+	}
+
 	static List<string> Said(Component c) { return c.GetComponent<Heard>().said; }
 
 	// The player's scripts, kept asleep: the score goes through its LevelStatus.

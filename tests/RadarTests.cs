@@ -150,7 +150,7 @@ public class RadarTests : SceneTest
 
 	static FriendlyAI Friend(string name, Vector3 at)
 	{
-		GameObject go = new GameObject(name, typeof(CharacterController), typeof(AudioSource), typeof(CharacterDamage), typeof(FriendlyAI));
+		GameObject go = DamageTests.Kit<FriendlyAI>(new GameObject(name));
 		go.tag = "Friend";
 		go.transform.position = at;
 		FriendlyAI friend = go.GetComponent<FriendlyAI>();
@@ -183,14 +183,27 @@ public class RadarTests : SceneTest
 			new GameObject("Weapons", typeof(PlayerWeapons)).transform.parent = cam.transform;
 			player.GetComponent<Player>().weapons = new Weapons[] { new Weapons(), new Weapons() };
 			menu = new GameObject("Menu").AddComponent<PauseMenuGUI>();
+			GameObject ground = new GameObject("Ground", typeof(BoxCollider));
+			ground.transform.position = new Vector3(0, -1.5f, 0);
+			ground.GetComponent<BoxCollider>().size = new Vector3(300, 1, 300);
 			bob = Friend("Bob", new Vector3(3, 0, 0));
-			tom = Friend("Tom", new Vector3(0, 0, 20));
+			tom = Friend("Tom", new Vector3(0, 0, 60));
 		});
 		Host.Frames(2);
 		Assert.Equal(new[] { bob }, LevelStatus.recruitFriend.recruitedFriends);
 		Assert.True(bob.isRecruit && LevelStatus.recruitFriend.activated);
 		Assert.True(Drawn("Bob face") && !Drawn("All"));
-		player.transform.position = new Vector3(0, 0, 17);
+		player.GetComponent<PlayerSpeech>().commands.navmeshMask = Physics.AllLayers;
+		new GameObject("Wall", typeof(BoxCollider)).transform.position = new Vector3(0, 0, 10);
+		Host.Click("Bob face");
+		Host.Frames(2);
+		Host.Click("Move to ...");
+		Host.Frames(2);
+		Input.mousePosition = new Vector3(512, 384, 0);
+		Host.Press("mouse 0");
+		Host.Frames(200);
+		Assert.InRange(bob.transform.position.z, 7, 9.5f);
+		player.transform.position = new Vector3(0, 0, 57);
 		Host.Frames(2);
 		Assert.True(Drawn("All") && Drawn("Tom face"));
 		Host.Click("Tom face");
@@ -204,17 +217,18 @@ public class RadarTests : SceneTest
 		Assert.True(Drawn("Bob face") && !Drawn("Tom face"));
 		Host.Frames(10);
 		Assert.False(tom.isRecruit);
-		Host.Click("Bob face");
+		player.transform.position = new Vector3(0, 0, 80);
 		Host.Frames(2);
+		player.transform.position = new Vector3(0, 0, 57);
+		Host.Frames(2);
+		Assert.True(tom.isRecruit);
+		Host.Click("All");
+		Host.Frames(2);
+		Assert.True(Drawn("To all recruits"));
 		Host.Click("Dismiss");
 		Host.Frames(2);
 		Assert.Empty(LevelStatus.recruitFriend.recruitedFriends);
-		Assert.False(Drawn("Bob face"));
-		player.transform.position = new Vector3(0, 0, 40);
-		Host.Frames(2);
-		player.transform.position = new Vector3(0, 0, 17);
-		Host.Frames(2);
-		Assert.True(tom.isRecruit);
+		Assert.False(LevelStatus.recruitFriend.activated || bob.isRecruit || Drawn("Bob face"));
 		NoExceptions();
 	}
 }

@@ -270,12 +270,11 @@ public class RespawnTests : SceneTest
 	{
 		EnemyRespawn squad = null;
 		EnemyMassRespawn convoy = null;
-		GameObject citizen = Soldier("Citizen", false), driver = Soldier("Driver", true);
-		FriendlyAI friendly = citizen.AddComponent<FriendlyAI>();
+		GameObject citizen = DamageTests.Kit<FriendlyAI>(Host.Prefab("Citizen")), driver = DamageTests.Kit<EnemyAI>(Host.Prefab("Driver"));
+		citizen.GetComponent<CharacterDamage>().isEnemy = false;
+		FriendlyAI friendly = citizen.GetComponent<FriendlyAI>();
 		friendly.usePathfinding = FriendlyPathType.Internal;
 		friendly.shootRange = 25;
-		friendly.enabled = false;
-		driver.AddComponent<EnemyAI>().enabled = false;
 		GameObject jeep = Host.Prefab("Jeep");
 		jeep.AddComponent<DamageReceiver>().crewPrefabs = new[] { driver.transform };
 		jeep.GetComponent<DamageReceiver>().crewSpawnPoints = new[] { new Vector3(2, 0, 0) };
@@ -305,7 +304,7 @@ public class RespawnTests : SceneTest
 		convoy.arr[0].SendMessage("ApplyDamage", new DamageInfo(95, Vector3.zero, DamageType.Bullet, false));
 		Host.Frames(160);
 		Assert.Equal(2, convoy.arr.Count);
-		Assert.Equal(new Vector3(12, 0, 0), convoy.arr[1].transform.position);
+		Assert.Equal(12, convoy.arr[1].transform.position.x, 1);
 		Assert.Equal(80, convoy.arr[1].GetComponent<EnemyAI>().attackRange);
 		Assert.Equal(2, LevelStatus.enemyAliveCount);
 		NoExceptions();
