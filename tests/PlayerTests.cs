@@ -195,6 +195,11 @@ public class PlayerTests : SceneTest
 		{
 			Level.Own(p, 1);
 			p.weapons[1].weapon.bulletsLeft = 0;
+			p.weapons[1].weapon.scopeTexture = Level.Tex("Scope");
+			p.weapons[1].weapon.sightTarget = p.weapons[1].weapon.transform;
+			p.weapons[1].crosshairTexture = Level.Tex("Cross");
+			p.playerGUI.crosshairGUI = new GameObject("Crosshair", typeof(GUITexture)).guiTexture;
+			p.playerGUI.scopeGUI = new GameObject("ScopeOverlay", typeof(GUITexture)).guiTexture;
 			p.inventory = new Inventory[] { Level.Item(PickupType.HealthBag, "Medkit", 2, 50) };
 			p.playerHealth.hitPoints = 40;
 			p.playerHealth.regenerateHealth = false;
@@ -213,6 +218,15 @@ public class PlayerTests : SceneTest
 		Assert.Equal("Medkit", hud.invNameGUI.text);
 		Assert.Equal("Medkit", hud.inventoryGUI.texture.name);
 		Assert.Equal("2", hud.invAmountGUI.text);
+		Assert.Equal("Cross", hud.crosshairGUI.texture.name);
+		Assert.False(hud.scopeGUI.enabled);
+		Host.Press("DownSight");
+		Host.Frames(60);
+		Assert.True(hud.scopeGUI.enabled);
+		Assert.Equal("Scope", hud.scopeGUI.texture.name);
+		Host.Press("DownSight");
+		Host.Frames(2);
+		Assert.False(hud.scopeGUI.enabled);
 		GameStatus.enemiesKilled = 0;
 	}
 
@@ -245,6 +259,24 @@ public class PlayerTests : SceneTest
 		player.FoundItem(3, 1);
 		Assert.Equal(1, GameStatus.itemsFound);
 		NoExceptions();
+	}
+
+	[Fact]
+	public void Drugs_slow_time_for_a_while()
+	{
+		SlowMo slowMo = null;
+		Player player = Play(p =>
+		{
+			slowMo = new GameObject("SlowMo", typeof(SlowMo)).GetComponent<SlowMo>();
+			p.inventory = new Inventory[] { Level.Item(PickupType.Drugs, "Pills", 1, 20) };
+		});
+		Host.Press("UseInventory");
+		Host.Frames(1);
+		Assert.Equal("Pills used", player.playerGUI.infoTextGUI.text);
+		Assert.Equal(0.25f, slowMo.timeMultiplier);
+		Assert.Equal(0, player.inventory[0].amount);
+		Host.Frames(3100);
+		Assert.Equal(1f, slowMo.timeMultiplier);
 	}
 
 	[Fact]

@@ -56,6 +56,28 @@ public class ShopTests : SceneTest
 	}
 
 	[Fact]
+	public void Shop_opens_from_its_touch_object_within_reach()
+	{
+		Player player = Shopping();
+		GameObject terminal = new GameObject("Terminal", typeof(BoxCollider));
+		terminal.transform.position = new Vector3(0, 0, 3);
+		shop.enabled = false;
+		shop.touchObject = terminal;
+		shop.enabled = true;
+		Host.Frames(60);
+		Assert.True(terminal.activeSelf);
+		Host.Press("Action");
+		Host.Frames(1);
+		Assert.True(LevelStatus.pauseMenu.showShop);
+		Host.Frames(60);
+		Assert.False(terminal.activeSelf);
+		Host.Press("Cancel");
+		player.transform.position = new Vector3(0, 0, -10);
+		Host.Frames(60);
+		Assert.False(LevelStatus.pauseMenu.showShop || terminal.activeSelf);
+	}
+
+	[Fact]
 	public void Buy_sell_and_purchase()
 	{
 		Player player = Shopping();
