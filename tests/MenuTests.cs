@@ -510,10 +510,12 @@ public class MenuTests : SceneTest
 			status.ingameMenu.outOfSight = new Texture2D(1, 1) { name = "sight" };
 			status.ingameMenu.standing = new Texture2D(1, 1) { name = "standing" };
 			status.ingameMenu.autoFireMode = new Texture2D(1, 1) { name = "auto" };
+			status.ingameMenu.previousWeapon = new Texture2D(1, 1) { name = "previous" };
 			status.ingameMenu.pauseMenu = new Texture2D(1, 1) { name = "pause" };
 			UniversalGun gun = new GameObject("Gun").AddComponent<UniversalGun>();
 			gun.transform.parent = player.GetComponentInChildren<PlayerWeapons>().transform;
 			player.weapons[1].weapon = gun;
+			player.weapons[0].hasWeapon = player.weapons[1].hasWeapon = true;
 		};
 		Start("Level01");
 		Click("Menu");
@@ -524,6 +526,8 @@ public class MenuTests : SceneTest
 		Assert.True(player.fpsAnim.crouch);
 		Click("auto");
 		Assert.Equal(BurstMode.Single, player.weapons[1].weapon.burstMode);
+		Click("previous");
+		Assert.Equal(0, player.currentWeapon);
 		Click("pause");
 		Assert.False(menu.ingameMenu || Drawn("Player controls:"));
 		Assert.Equal(0f, Time.timeScale);
