@@ -515,6 +515,7 @@ public class CameraTests : SceneTest
 			new GameObject("Level", typeof(LevelStatus));
 			new GameObject("Pause Menu", typeof(PauseMenuGUI));
 			player = TpsPlayer();
+			player.gameObject.AddComponent<PlayerWeapons>();
 			player.gameObject.AddComponent<Animation>();
 			player.GetComponent<TPSAnimation>().tpsDamage.deathAnimations = new AnimationClip[] { death };
 			player.playerHealth.deadTime = 1;

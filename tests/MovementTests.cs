@@ -118,15 +118,13 @@ public class MovementTests : SceneTest
 		UniversalGun gun = null;
 		Load(() =>
 		{
-			player = FpsPlayer();
+			Level(out player);
 			crosshair = new GameObject("Crosshair", typeof(CrosshairAnimator)).guiTexture;
 			gun = new GameObject("Gun", typeof(UniversalGun)).GetComponent<UniversalGun>();
-			gun.transform.parent = player.camTransform;
+			gun.transform.parent = player.GetComponentInChildren<Camera>().transform;
 			gun.bulletsLeft = 10;
 			player.weapons[0].weapon = gun;
 		});
-		LevelStatus.player = player;
-		LevelStatus.currCamera = player.camTransform;
 		Host.Frames(60);
 		Assert.Equal(32f, crosshair.pixelInset.width, 0);
 		Host.Axis("Horizontal", 1);
@@ -138,10 +136,15 @@ public class MovementTests : SceneTest
 		Host.Press("Crouch");
 		Host.Frames(1);
 		Assert.True(crosshair.pixelInset.width > 32.5f);
+		Host.Frames(60);
+		Host.Press("Fire1");
+		Host.Frames(1);
+		Assert.Equal((64 + 64 * gun.baseInaccuracy * 0.5f) * 1.25f, crosshair.pixelInset.width, 3);
+		Assert.Equal(-crosshair.pixelInset.width * 0.5f, crosshair.pixelInset.y);
+		Host.Frames(60);
 		Host.Press("Jump");
 		Host.Frames(20);
 		Assert.InRange(crosshair.pixelInset.width, 60f, 64f);
-		Assert.Equal(-crosshair.pixelInset.width * 0.5f, crosshair.pixelInset.y);
 		NoExceptions();
 	}
 
@@ -213,8 +216,8 @@ public class MovementTests : SceneTest
 		NoExceptions();
 	}
 
-	// A level around the first-person player: game and level status (locked until the doors are
-	// opened), the pause menu, and a ButtonController for the touch HUD.
+	// A level around the first-person player (with its PlayerWeapons): game and level status (locked
+	// until the doors are opened), the pause menu, and a ButtonController for the touch HUD.
 	static ButtonController Level(out Player player)
 	{
 		GameStatus.isLoading = GameStatus.fade = LevelStatus.introIsPlaying = false;
@@ -224,6 +227,7 @@ public class MovementTests : SceneTest
 		new GameObject("Level", typeof(LevelStatus)).GetComponent<LevelStatus>().needToOpenAllDoors = true;
 		new GameObject("Pause Menu", typeof(PauseMenuGUI));
 		player = FpsPlayer();
+		player.gameObject.AddComponent<PlayerWeapons>();
 		player.GetComponentInChildren<Camera>().tag = "MainCamera";
 		return new GameObject("Buttons", typeof(ButtonController)).GetComponent<ButtonController>();
 	}
