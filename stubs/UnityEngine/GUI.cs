@@ -179,7 +179,7 @@ namespace UnityEngine
 		public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) { return Button(image); }
 		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUI.Clicked("Button", content.Text, none); }
 		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.Clicked("Button", content.Text, none); }
-		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Clicked("Toggle", text, none) ? !value : value; }
+		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Clicked(value ? "Toggle on" : "Toggle off", text, none) ? !value : value; }
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return Toggle(value, text); }
 		public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return Toggle(value, content.Text); }
 		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options)
