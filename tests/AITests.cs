@@ -67,7 +67,7 @@ public class AITests : SceneTest
 			npc = Npc<EnemyAI>("Enemy", Vector3.zero);
 			npc.animation.AddClip(Clip("wave", 1f), "wave");
 			AIIdle idle = npc.GetComponent<AIAnimation>().aiIdle;
-			idle.idleAnimations = new AnimationClip[] { npc.animation.GetClip("wave") };
+			idle.idleAnimations = new AnimationClip[] { npc.animation["wave"].clip };
 			idle.idleSounds = new AudioClip[] { hum };
 			idle.idleTimeThreshold = 0.5f;
 		});
@@ -141,11 +141,11 @@ public class AITests : SceneTest
 			Level(new Vector3(0f, 0f, -100f));
 			npc = Npc<EnemyAI>("Enemy", new Vector3(0f, 7f, 0f));
 			npc.animation.AddClip(Clip("fall", 1f), "fall");
-			npc.GetComponent<AIAnimation>().aiJumping.jumpingAnimation = npc.animation.GetClip("fall");
+			npc.GetComponent<AIAnimation>().aiJumping.jumpingAnimation = npc.animation["fall"].clip;
 			npc.GetComponent<CharacterDamage>().regenerateHealth = false;
 			animal = Animal("Enemy", new Vector3(10f, 7f, 0f));
 			animal.animation.AddClip(Clip("leap", 1f), "leap");
-			animal.animalJumping.jumpAnim = new AnimationClip[] { animal.animation.GetClip("leap") };
+			animal.animalJumping.jumpAnim = new AnimationClip[] { animal.animation["leap"].clip };
 			animal.GetComponent<CharacterDamage>().regenerateHealth = false;
 		});
 		Host.Frames(20);

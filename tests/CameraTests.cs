@@ -82,7 +82,7 @@ public class CameraTests : SceneTest
 		gun.targetType = Target.CameraFixedTarget;
 		Host.Frames(30);
 		toTarget = new Vector3(0, 1.8f, 50) - gun.transform.position;
-		Assert.Equal(Mathf.Atan2(toTarget.x, toTarget.z) * Mathf.Rad2Deg, Mathf.DeltaAngle(0, gun.transform.eulerAngles.y), 1);
+		Assert.Equal(System.Math.Atan2(toTarget.x, toTarget.z) * Mathf.Rad2Deg, Mathf.DeltaAngle(0, gun.transform.eulerAngles.y), 1);
 
 		Wall(new Vector3(0, 1.5f, 1.2f));
 		Host.Frames(60);

@@ -187,7 +187,7 @@ public class MenuTests : SceneTest
 		GameStatus.currQuestIndex = 1;
 		Host.Broadcast("OnApplicationQuit", null);
 		Assert.Equal(1, PlayerPrefs.GetInt("resumeQuestIndex"));
-		PlayerPrefs.DeleteAll();
+		PlayerPrefs.DeleteKey("resumeQuestIndex");
 		status.endless = true;
 		Host.Broadcast("OnApplicationQuit", null);
 		Assert.False(PlayerPrefs.HasKey("resumeQuestIndex"));

@@ -59,7 +59,7 @@ public class MovementTests : SceneTest
 		Assert.True(player.cm.grounded);
 		Assert.Equal(1f, player.transform.position.y, 3);
 		Vector3 moved = player.transform.position - from;
-		Assert.Equal(15f, Mathf.Atan2(moved.x, moved.z) * Mathf.Rad2Deg, 0);
+		Assert.Equal(15f, System.Math.Atan2(moved.x, moved.z) * Mathf.Rad2Deg, 0);
 		NoExceptions();
 	}
 

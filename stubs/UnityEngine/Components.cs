@@ -9,7 +9,6 @@ namespace UnityEngine
 {
 	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum AnimationBlendMode { Blend, Additive }
-	public enum PlayMode { StopSameLayer, StopAll }
 
 	public class Texture : Object
 	{
@@ -35,14 +34,12 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, object> globals = new Dictionary<string, object>();
 		public static void SetGlobalColor(string name, Color c) { globals[name] = c; }
 		public static void SetGlobalFloat(string name, float f) { globals[name] = f; }
-		public static void SetGlobalVector(string name, Vector4 v) { globals[name] = v; }
 	}
 	public class Material : Object
 	{
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		public Texture mainTexture;
 		public Material() { }
-		public Material(Material source) { if (source != null) { name = source.name; mainTexture = source.mainTexture; foreach (var kv in source.colors) colors[kv.Key] = kv.Value; } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Color GetColor(string property) { Color c; return colors.TryGetValue(property, out c) ? c : Color.white; }
 		public void SetColor(string property, Color c) { colors[property] = c; }
@@ -50,7 +47,6 @@ namespace UnityEngine
 		public void SetFloat(string property, float f) { properties[property] = f; }
 		public void SetTexture(string property, Texture t) { properties[property] = t; if (property == "_MainTex") mainTexture = t; }
 	}
-	public class Font : Object { }
 	public class AudioClip : Object
 	{
 		public float length;
@@ -64,7 +60,7 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+		public float fieldOfView = 60f, orthographicSize = 5f;
 		public bool orthographic;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public static Camera main
@@ -119,7 +115,7 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public Color color = Color.white;
-		public float intensity = 1f, range = 10f;
+		public float intensity = 1f;
 	}
 
 	public class Renderer : Component
@@ -131,7 +127,6 @@ namespace UnityEngine
 			get { return materials.Length > 0 ? materials[0] : null; }
 			set { if (materials.Length == 0) materials = new Material[1]; materials[0] = value; }
 		}
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 	}
 	public class MeshRenderer : Renderer { }
@@ -157,7 +152,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f, time;
-		public bool loop, playOnAwake = true, mute, ignoreListenerVolume;
+		public bool loop, playOnAwake = true, ignoreListenerVolume;
 		bool playing, paused;
 		internal readonly List<AudioClip> oneShots = new List<AudioClip>();
 		public bool isPlaying { get { return playing && !paused; } }
@@ -185,11 +180,9 @@ namespace UnityEngine
 		public AnimationBlendMode blendMode;
 		internal readonly List<Transform> mixing = new List<Transform>();
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return time / length; } set { time = value * length; } }
 		public void AddMixingTransform(Transform mix) { mixing.Add(mix); }
-		public void AddMixingTransform(Transform mix, bool recursive) { mixing.Add(mix); }
 	}
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
 		public bool playAutomatically = true;
@@ -212,32 +205,22 @@ namespace UnityEngine
 			s.clip = c;
 			s.wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode;
 		}
-		public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s != null ? s.clip : null; }
-		public int GetClipCount() { return states.Count; }
 		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 		public bool Play() { return clip != null && Play(clip.name); }
-		public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
-		public bool Play(string name, PlayMode mode)
+		public bool Play(string name)
 		{
 			AnimationState s = this[name];
 			if (s == null) { Debug.LogWarning("The animation state " + name + " could not be played because it couldn't be found!"); return false; }
-			foreach (AnimationState o in states) if (o != s && (mode == PlayMode.StopAll || o.layer == s.layer)) { o.enabled = false; o.weight = 0f; }
+			foreach (AnimationState o in states) if (o != s && o.layer == s.layer) { o.enabled = false; o.weight = 0f; }
 			if (!s.enabled) s.time = 0f;
 			s.enabled = true;
 			s.weight = 1f;
 			return true;
 		}
-		public void CrossFade(string name) { Play(name); }
 		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public void CrossFade(string name, float fadeLength, PlayMode mode) { Play(name, mode); }
-		public void Blend(string name) { Blend(name, 1f); }
-		public void Blend(string name, float target) { AnimationState s = this[name]; if (s != null) { s.enabled = target > 0f; s.weight = target; } }
-		public void Blend(string name, float target, float fadeLength) { Blend(name, target); }
 		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0f; } }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
-		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
-		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
 		internal override void EngineUpdate()
 		{
 			if (!enabled) return;
@@ -263,9 +246,7 @@ namespace UnityEngine
 			float current = GetFloat(name);
 			parameters[name] = dampTime > 0f ? Mathf.Lerp(current, value, deltaTime / dampTime) : value;
 		}
-		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public void SetTrigger(string name) { parameters[name] = true; }
-		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
 		public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
 		public void SetLayerWeight(int layer, float weight) { layerWeights[layer] = weight; }
 	}
@@ -291,19 +272,16 @@ namespace UnityEngine
 		public int fontSize;
 		public Material material = new Material();
 		public Vector2 pixelOffset;
-		public Font font;
-		public Color color { get { return material.color; } set { material.color = value; } }
 	}
 
 	public class ParticleEmitter : Component
 	{
-		public bool enabled = true, emit = true;
+		public bool emit = true;
 		public float minSize = 0.1f, maxSize = 0.1f;
 		public Vector3 worldVelocity, localVelocity, rndVelocity;
 		public float angularVelocity, rndAngularVelocity;
 		internal int emitted;
 		public void Emit() { emitted++; }
-		public void Emit(int count) { emitted += count; }
 	}
 
 	public class NavMeshPath
@@ -312,7 +290,7 @@ namespace UnityEngine
 	}
 	public class NavMeshAgent : Behaviour
 	{
-		public float speed = 3.5f, angularSpeed = 120f, stoppingDistance;
+		public float speed = 3.5f, stoppingDistance;
 		public bool updatePosition = true, updateRotation = true;
 		Vector3 target;
 		bool hasTarget;

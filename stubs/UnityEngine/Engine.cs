@@ -163,10 +163,6 @@ namespace UnityEngine
 		{
 			invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
 		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Exists(i => i.owner == (object)owner && i.method == method);
-		}
 
 		internal static void RequestLoad(string name, bool additive, AsyncOperation op)
 		{
@@ -289,20 +285,14 @@ namespace UnityEngine
 		public static string absoluteURL = "";
 		public static bool isEditor { get { return false; } }
 		public static string loadedLevelName { get { return Engine.levelName; } }
-		public static int loadedLevel { get { return Engine.levelIndex; } }
 		public static bool isLoadingLevel { get { return Engine.pendingLevel != null; } }
 		static string Name(int index) { return index >= 0 && index < Engine.levelNames.Count ? Engine.levelNames[index] : "#" + index; }
 		public static void LoadLevel(string name) { Engine.RequestLoad(name, false, null); }
-		public static void LoadLevel(int index) { LoadLevel(Name(index)); }
 		public static void LoadLevelAdditive(string name) { Engine.RequestLoad(name, true, null); }
-		public static void LoadLevelAdditive(int index) { LoadLevelAdditive(Name(index)); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { AsyncOperation op = new AsyncOperation(); Engine.RequestLoad(name, true, op); return op; }
 		public static AsyncOperation LoadLevelAsync(string name) { AsyncOperation op = new AsyncOperation(); Engine.RequestLoad(name, false, op); return op; }
-		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(Name(index)); }
 		public static bool CanStreamedLevelBeLoaded(string name) { return Engine.builders.ContainsKey(name); }
-		public static bool CanStreamedLevelBeLoaded(int index) { return CanStreamedLevelBeLoaded(Name(index)); }
 		public static float GetStreamProgressForLevel(string name) { return CanStreamedLevelBeLoaded(name) ? 1f : 0f; }
-		public static float GetStreamProgressForLevel(int index) { return GetStreamProgressForLevel(Name(index)); }
 		public static bool HasProLicense() { return false; }
 		public static void Quit() { Host.QuitRequested = true; Debug.Log("Application.Quit"); }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
@@ -356,8 +346,6 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Set(key, value); }
 		public static bool HasKey(string key) { return Values().ContainsKey(key); }
 		public static void DeleteKey(string key) { if (Values().Remove(key)) Write(); }
-		public static void DeleteAll() { Values().Clear(); Write(); }
-		public static void Save() { Values(); Write(); }
 		internal static void Forget() { values.Clear(); loadedFrom = null; }
 	}
 
@@ -367,9 +355,7 @@ namespace UnityEngine
 		public static void LogWarning(object message) { Host.Log.Add("Warning: " + message); }
 		public static void LogError(object message) { Host.Log.Add("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 	}
 }

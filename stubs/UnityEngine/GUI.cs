@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
 	public struct GuiControl
 	{
@@ -14,7 +13,7 @@ namespace UnityEngine
 		public override string ToString() { return kind + " \"" + text + "\""; }
 	}
 
-	public class RectOffset { public int left, right, top, bottom; }
+	public class RectOffset { public int left, right, top; }
 	public class GUIStyleState { public Color textColor = Color.black; public Texture2D background; }
 	public class GUIStyle
 	{
@@ -42,7 +41,7 @@ namespace UnityEngine
 	}
 	public class GUISkin : Object
 	{
-		public GUIStyle label = new GUIStyle(), button = new GUIStyle(), box = new GUIStyle(), window = new GUIStyle(), toggle = new GUIStyle();
+		public GUIStyle button = new GUIStyle(), window = new GUIStyle(), toggle = new GUIStyle();
 		public GUIStyle[] customStyles = new GUIStyle[0];
 	}
 	public class GUIContent
@@ -128,17 +127,8 @@ namespace UnityEngine
 
 		public static void Label(Rect r, string text) { Record("Label", text, r); }
 		public static void Label(Rect r, string text, GUIStyle style) { Record("Label", text, r); }
-		public static void Label(Rect r, Texture image) { Record("Label", image != null ? image.name : "", r); }
-		public static void Label(Rect r, GUIContent content, GUIStyle style) { Record("Label", content.Text, r); }
-		public static void Box(Rect r, string text) { Record("Box", text, r); }
-		public static void Box(Rect r, string text, GUIStyle style) { Record("Box", text, r); }
 		public static void DrawTexture(Rect r, Texture image) { Record("Texture", image != null ? image.name : "", r); }
-		public static void DrawTexture(Rect r, Texture image, ScaleMode mode) { DrawTexture(r, image); }
-		public static bool Button(Rect r, string text) { return Clicked("Button", text, r); }
 		public static bool Button(Rect r, string text, GUIStyle style) { return Clicked("Button", text, r); }
-		public static bool Button(Rect r, Texture image) { return Clicked("Button", image != null ? image.name : "", r); }
-		public static bool Button(Rect r, Texture image, GUIStyle style) { return Clicked("Button", image != null ? image.name : "", r); }
-		public static bool Button(Rect r, GUIContent content) { return Clicked("Button", content.Text, r); }
 		public static bool Button(Rect r, GUIContent content, GUIStyle style) { return Clicked("Button", content.Text, r); }
 	}
 
@@ -160,7 +150,6 @@ namespace UnityEngine
 		public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
 		public static void EndVertical() { }
 		public static Vector2 BeginScrollView(Vector2 scroll, params GUILayoutOption[] options) { return scroll; }
-		public static Vector2 BeginScrollView(Vector2 scroll, GUIStyle horizontal, GUIStyle vertical, params GUILayoutOption[] options) { return scroll; }
 		public static void EndScrollView() { }
 		public static void Space(float pixels) { }
 		public static void FlexibleSpace() { }
@@ -168,28 +157,19 @@ namespace UnityEngine
 		public static void Label(string text, params GUILayoutOption[] options) { GUI.Record("Label", text, none); }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Record("Label", text, none); }
 		public static void Label(Texture image, params GUILayoutOption[] options) { GUI.Record("Label", image != null ? image.name : "", none); }
-		public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { Label(image); }
-		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUI.Record("Label", content.Text, none); }
 		public static void Box(string text, params GUILayoutOption[] options) { GUI.Record("Box", text, none); }
-		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Record("Box", text, none); }
-		public static void Box(Texture image, GUIStyle style, params GUILayoutOption[] options) { GUI.Record("Box", image != null ? image.name : "", none); }
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Clicked("Button", text, none); }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Clicked("Button", text, none); }
 		public static bool Button(Texture image, params GUILayoutOption[] options) { return GUI.Clicked("Button", image != null ? image.name : "", none); }
 		public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) { return Button(image); }
-		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUI.Clicked("Button", content.Text, none); }
 		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.Clicked("Button", content.Text, none); }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Clicked(value ? "Toggle on" : "Toggle off", text, none) ? !value : value; }
-		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return Toggle(value, text); }
-		public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return Toggle(value, content.Text); }
 		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options)
 		{
 			int chosen = selected;
 			for (int i = 0; i < texts.Length; i++) if (GUI.Clicked("Toolbar", texts[i], none)) chosen = i;
 			return chosen;
 		}
-		public static int Toolbar(int selected, string[] texts, GUIStyle style, params GUILayoutOption[] options) { return Toolbar(selected, texts); }
 		public static float HorizontalSlider(float value, float left, float right, params GUILayoutOption[] options) { return GUI.Slider(value, none); }
-		public static float HorizontalSlider(float value, float left, float right, GUIStyle slider, GUIStyle thumb, params GUILayoutOption[] options) { return GUI.Slider(value, none); }
 	}
 }

@@ -35,7 +35,7 @@ namespace UnityEngine
 		public static void Press(string name) { Input.pressed.Add(name); }
 		public static void Hold(string name, bool held) { if (held) Input.holding.Add(name); else Input.holding.Remove(name); }
 		public static void Axis(string name, float value) { Input.axes[name] = value; }
-		public static void Touch(Vector2 position, TouchPhase phase) { Input.nextTouches.Add(new Touch { position = position, phase = phase, tapCount = 1 }); }
+		public static void Touch(Vector2 position, TouchPhase phase) { Input.nextTouches.Add(new Touch { position = position, phase = phase }); }
 
 		// Clicks the GUI control (button, toggle, toolbar entry) with this text in the next frame, or sets the
 		// slider that follows the label starting with this text.

@@ -30,8 +30,6 @@ namespace UnityEngine
 		public Vector3 size { get { return extents * 2f; } }
 		public Vector3 min { get { return center - extents; } }
 		public Vector3 max { get { return center + extents; } }
-		public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
-		public bool Intersects(Bounds o) { Vector3 a = min, b = max, c = o.min, d = o.max; return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z; }
 		internal Vector3 Closest(Vector3 p) { Vector3 a = min, b = max; return new Vector3(Mathf.Clamp(p.x, a.x, b.x), Mathf.Clamp(p.y, a.y, b.y), Mathf.Clamp(p.z, a.z, b.z)); }
 		// Slab test: the entry distance along a normalised ray, with the normal of the face entered.
 		internal bool Enter(Ray ray, out float distance, out Vector3 normal)
@@ -74,17 +72,14 @@ namespace UnityEngine
 		public Vector3 relativeVelocity;
 		public ContactPoint[] contacts = new ContactPoint[0];
 		public Collider collider;
-		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 	}
 	public class ControllerColliderHit
 	{
 		public CharacterController controller;
 		public Collider collider;
-		public Vector3 point, normal, moveDirection;
+		public Vector3 normal;
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 	}
 
@@ -134,12 +129,11 @@ namespace UnityEngine
 		internal override Vector3 LocalCenter { get { return center; } }
 		internal override Vector3 LocalSize { get { return new Vector3(radius * 2f, Mathf.Max(height, radius * 2f), radius * 2f); } }
 	}
-	public class MeshCollider : Collider { }
 
 	public class CharacterController : Collider
 	{
 		public Vector3 center;
-		public float radius = 0.5f, height = 2f, slopeLimit = 45f, stepOffset = 0.3f;
+		public float radius = 0.5f, height = 2f, stepOffset = 0.3f;
 		public bool detectCollisions = true;
 		bool grounded;
 		public bool isGrounded { get { return grounded; } }
@@ -200,7 +194,7 @@ namespace UnityEngine
 	{
 		public Vector3 velocity, angularVelocity, centerOfMass;
 		public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
-		public bool useGravity = true, isKinematic, freezeRotation, detectCollisions = true;
+		public bool useGravity = true, isKinematic, freezeRotation;
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
@@ -217,7 +211,7 @@ namespace UnityEngine
 		public Vector3 GetPointVelocity(Vector3 p) { return velocity + Vector3.Cross(angularVelocity, p - transform.position); }
 	}
 
-	public struct JointSpring { public float spring, damper, targetPosition; }
+	public struct JointSpring { public float spring, damper; }
 	public struct WheelHit
 	{
 		public Vector3 point, normal;
@@ -277,10 +271,7 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray, out hit, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int mask) { return Raycast(new Ray(origin, direction), out hit, distance, mask); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) { return Raycast(new Ray(origin, direction), out hit, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) { return Raycast(new Ray(origin, direction), out hit, float.PositiveInfinity, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int mask) { RaycastHit hit; return Raycast(new Ray(origin, direction), out hit, distance, mask); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit hit; return Raycast(new Ray(origin, direction), out hit, distance, DefaultRaycastLayers); }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit, int mask) { return Raycast(new Ray(start, end - start), out hit, Vector3.Distance(start, end), mask); }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit) { return Linecast(start, end, out hit, DefaultRaycastLayers); }
 		public static bool Linecast(Vector3 start, Vector3 end, int mask) { RaycastHit hit; return Linecast(start, end, out hit, mask); }

@@ -9,7 +9,7 @@ namespace UnityEngine
 
 	public struct Resolution
 	{
-		public int width, height, refreshRate;
+		public int width, height;
 	}
 
 	public static class Screen
@@ -18,9 +18,9 @@ namespace UnityEngine
 		public static bool fullScreen, lockCursor;
 		public static float dpi;
 		public static Resolution[] resolutions = new Resolution[] {
-			new Resolution { width = 800, height = 600, refreshRate = 60 },
-			new Resolution { width = 1024, height = 768, refreshRate = 60 },
-			new Resolution { width = 1280, height = 720, refreshRate = 60 } };
+			new Resolution { width = 800, height = 600 },
+			new Resolution { width = 1024, height = 768 },
+			new Resolution { width = 1280, height = 720 } };
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 	}
 
