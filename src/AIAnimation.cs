@@ -1,6 +1,7 @@
 using System;
 using UnityEngine.Internal;
 using Boo.Lang.Runtime;
+using Boo.Lang;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

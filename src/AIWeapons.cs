@@ -5,7 +5,6 @@
 using UnityEngine;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Enemy/AI Weapons")]
 public class AIWeapons : MonoBehaviour
 {
 	public UniversalGun[] universalWeapons = new UniversalGun[0];

@@ -7,7 +7,6 @@
 using UnityEngine;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Enemy/Arm IK")]
 public class ArmIK : MonoBehaviour
 {
 	public Arm[] arms = new Arm[] { new Arm() };

@@ -6,7 +6,6 @@
 using UnityEngine;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Player/Carring The Bags")]
 public class CarringTheBags : MonoBehaviour
 {
 	public int bagsWeaponIndex = 7;

@@ -6,7 +6,6 @@
 using UnityEngine;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Level/Droppable Mover")]
 public class DroppableMover : MonoBehaviour
 {
 	public float bounceSpeed = 5.0f;

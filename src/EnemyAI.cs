@@ -10,7 +10,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Enemy/Enemy AI")]
 public class EnemyAI : MonoBehaviour
 {
 	public float attackRange = 50;												// The range, at which enemies will be spotted.

@@ -10,7 +10,6 @@ using UnityEngine;
 using System.Collections;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Player/FPS Animation")]
 public class FPSAnimation : MonoBehaviour
 {
 	public Joystick moveJoystick;

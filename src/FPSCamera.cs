@@ -7,7 +7,6 @@
 using UnityEngine;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Camera/FPS Camera")]
 public class FPSCamera : MonoBehaviour
 {
 	public Joystick cameraJoystick;

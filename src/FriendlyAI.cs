@@ -12,7 +12,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Enemy/Friendly AI")]
 public class FriendlyAI : MonoBehaviour
 {
 	public string friendName = "Friend";										// Name shown in the squad commands.

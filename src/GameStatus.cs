@@ -13,7 +13,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Level/Game Status")]
 public class GameStatus : MonoBehaviour
 {
 	// GUI

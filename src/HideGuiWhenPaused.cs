@@ -5,7 +5,6 @@
 using UnityEngine;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/GUI/Hide GUI When Paused")]
 public class HideGuiWhenPaused : MonoBehaviour
 {
 	public virtual void DidPause(bool hide)

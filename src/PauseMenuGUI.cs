@@ -141,7 +141,7 @@ public class PauseMenuGUI : MonoBehaviour
 		{
 			Scroll();
 		}
-		if (GameStatus.isLoading || GameStatus.fade || LevelStatus.introIsPlaying || showDialog || showShop)
+		if (GameStatus.isLoading || GameStatus.fade || LevelStatus.introIsPlaying || showDialog || showShop || (levelStateMachine != null && levelStateMachine.unlocked))
 		{
 			return;
 		}

@@ -10,7 +10,6 @@
 using UnityEngine;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Level/Pickup")]
 public class Pickup : MonoBehaviour
 {
 	public PickupType pickupType = PickupType.Item;

@@ -8,7 +8,6 @@
 using UnityEngine;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Player/Player Weapons")]
 public class PlayerWeapons : MonoBehaviour
 {
 	private Player player;

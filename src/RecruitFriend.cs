@@ -10,7 +10,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Player/Recruit Friend")]
 public class RecruitFriend : MonoBehaviour
 {
 	public int recruits = 3;											//how many friends may follow the player

@@ -9,7 +9,6 @@
 using UnityEngine;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Player/Switch Weapons")]
 public class SwitchWeapons : MonoBehaviour
 {
 	public GameObject primaryWeapon;

@@ -13,7 +13,6 @@ using UnityEngine;
 using System.Collections;
 
 [System.Serializable]
-[AddComponentMenu("Shooter Engine/Player/TPS Animation")]
 public class TPSAnimation : MonoBehaviour
 {
 	public TPSMovement tpsMovement = new TPSMovement();

@@ -76,6 +76,8 @@ public class MenuTests : SceneTest
 		Status();
 		level = new GameObject("Level Status").AddComponent<LevelStatus>();
 		level.levelNameToShow = Application.loadedLevelName + " name";
+		level.needToFindAllItems = true;
+		level.itemsNeeded = 1;
 		if (withPlayer != null)
 		{
 			player = withPlayer();
@@ -119,7 +121,6 @@ public class MenuTests : SceneTest
 		inLevel = () => { hud = new GameObject("HUD", typeof(GUIText), typeof(GUITexture), typeof(HideGuiWhenPaused)); hud.guiText.text = "Ammo 30"; };
 		Start("Level01");
 		MonoBehaviour effect = (MonoBehaviour)Camera.main.GetComponent("PauseBlur");
-		Assert.True(level.unlocked);
 		Assert.True(Drawn("Ammo 30"));
 		Press("escape");
 		Assert.Equal(0f, Time.timeScale);
@@ -140,7 +141,7 @@ public class MenuTests : SceneTest
 	public void No_pause_while_loading_fading_intro_or_dialog()
 	{
 		Start("Level01");
-		Action<bool>[] busy = { b => GameStatus.isLoading = b, b => GameStatus.fade = b, b => LevelStatus.introIsPlaying = b, b => menu.showShop = b };
+		Action<bool>[] busy = { b => GameStatus.isLoading = b, b => GameStatus.fade = b, b => LevelStatus.introIsPlaying = b, b => menu.showShop = b, b => level.unlocked = b };
 		foreach (Action<bool> set in busy)
 		{
 			set(true);

@@ -174,7 +174,7 @@ public class RadarTests : SceneTest
 			GameStatus.gameType = GameType.FirstPerson;
 			LevelStatus.introIsPlaying = false;
 			new GameObject("Game Status", typeof(GameStatus)).GetComponent<GameStatus>().mainMenu.backGuiStyle = "window";
-			new GameObject("Level Status", typeof(LevelStatus)).GetComponent<LevelStatus>().needToKillAllEnemies = true;
+			new GameObject("Level Status", typeof(LevelStatus)).GetComponent<LevelStatus>().needToCompleteQuests = true;
 			player = new GameObject("Player", typeof(CharacterController), typeof(AudioSource), typeof(CharacterMotor), typeof(FPSAnimation), typeof(Player), typeof(PlayerSpeech), typeof(RecruitFriend));
 			player.tag = "Player";
 			GameObject cam = new GameObject("FPS Camera", typeof(Camera), typeof(FPSCamera));

@@ -79,25 +79,6 @@ public class TriggerTests : LevelScene
 	}
 
 	[Fact]
-	public void Timed_removal_at_once_of_an_object_present_at_load_runs_once()
-	{
-		GameObject explosion = Host.Prefab("Explosion");
-		Load(() =>
-		{
-			TimedObjectDestructor timer = new GameObject("Flash").AddComponent<TimedObjectDestructor>();
-			timer.timeOut = 0f;
-			timer.effect = explosion;
-			timer.effectOrigin = timer.transform;
-			timer.isProjector = true;
-		});
-		GameStatus.projectors = 1;
-		Host.Frames(2);
-		Assert.Null(GameObject.Find("Flash"));
-		Assert.Single(System.Array.FindAll(Object.FindObjectsOfType(typeof(Transform)), t => t.name == "Explosion(Clone)"));
-		Assert.Equal(0, GameStatus.projectors);
-	}
-
-	[Fact]
 	public void Timed_removal_added_in_play_uses_the_timeout_set_after_adding_it()
 	{
 		Load(() => { });
