@@ -177,17 +177,17 @@ public virtual void LateUpdate ()
   // Do we have an input entry for burst-mode (middle mouse button) -> switch mode
   if (Input.GetButtonDown("BurstMode") && player != null || switchMode)
      {
-      if (useBurstFire == true && (burstMode == BurstMode.Single || useSingleFire == false))
+      if (useBurstFire == true && (burstMode == BurstMode.Single || (useSingleFire == false && burstMode == BurstMode.Auto)))
          {
           burstMode = BurstMode.Burst;
           }
           else
-          if (useAutoFire == true && (burstMode == BurstMode.Burst || useBurstFire == false))
+          if (useAutoFire == true && (burstMode == BurstMode.Burst || (useBurstFire == false && burstMode == BurstMode.Single)))
              {
               burstMode = BurstMode.Auto;
               }
               else            
-              if (useSingleFire == true && (burstMode == BurstMode.Auto || useAutoFire == false))
+              if (useSingleFire == true && (burstMode == BurstMode.Auto || (useAutoFire == false && burstMode == BurstMode.Burst)))
                   burstMode = BurstMode.Single;
         
       switchMode = false;

@@ -101,6 +101,9 @@ public class WeaponTests : SceneTest
 		Host.Press("BurstMode");
 		Host.Frames(1);
 		Assert.Equal(BurstMode.Burst, gun.burstMode);
+		Host.Press("BurstMode");
+		Host.Frames(1);
+		Assert.Equal(BurstMode.Auto, gun.burstMode);
 	}
 
 	[Fact]
