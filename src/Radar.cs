@@ -199,7 +199,7 @@ public class Radar : MonoBehaviour {
 			}
 			else if(routePathfinding != PathType.None && target == null) {
 				lr.enabled = false;
-				if(agent.hasPath) agent.ResetPath();
+				if(agent != null && agent.hasPath) agent.ResetPath();
 			}
 		}
 	}

@@ -573,11 +573,10 @@ public class AITests : SceneTest
 			Level(new Vector3(0f, 0f, 40f));
 			npc = Npc<EnemyAI>("Enemy", Vector3.zero);
 			npc.GetComponent<EnemyAI>().usePathfinding = EnemyPathType.AStar;
+			npc.AddComponent<Pathnav>();
 		});
-		Host.Frames(2);
-		npc.SendMessage("CurrentWaypoint", new Vector3(10f, 0f, 0f));
-		Host.Frames(20);
-		Assert.InRange(Angle(Motor(npc).inputMoveDirection, new Vector3(10f, 0f, 0f) - npc.transform.position), 0f, 5f);
+		Host.Frames(22);
+		Assert.InRange(Angle(Motor(npc).inputMoveDirection, new Vector3(0f, 0f, 40f) - npc.transform.position), 0f, 5f);
 		NoExceptions();
 	}
 }

@@ -134,7 +134,8 @@ public class RadarTests : SceneTest
 		LineRenderer line = null;
 		Load(() =>
 		{
-			player = DamageTests.Level(Vector3.zero);
+			player = Level.Build(0).gameObject;
+			player.AddComponent<Pathnav>();
 			radar = Build(player, PathType.AStar);
 			line = new GameObject("Route", typeof(LineRenderer)).GetComponent<LineRenderer>();
 			line.transform.parent = radar.transform;
@@ -142,9 +143,11 @@ public class RadarTests : SceneTest
 		});
 		Host.Frames(10);
 		Assert.False(line.enabled);
-		LevelStatus.player.path = new[] { Vector3.zero, new Vector3(0, 2, 40), new Vector3(30, 0, 40) };
 		Host.Frames(60);
-		Assert.Equal(new[] { Vector3.zero, new Vector3(0, 0, 40), new Vector3(30, 0, 40) }, line.positions);
+		Assert.Equal(new[] { Vector3.zero, new Vector3(30, 0, 40) }, line.positions);
+		radar.target = null;
+		Host.Frames(1);
+		Assert.False(line.enabled);
 		NoExceptions();
 	}
 
