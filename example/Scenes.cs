@@ -50,10 +50,11 @@ static class Scenes
 		LevelStatus level = new GameObject("Level Status", typeof(LevelStatus)).GetComponent<LevelStatus>();
 		level.levelNameToShow = name;
 		level.needToCompleteQuests = true;
+		level.useLevelGoal = false;
 		Player player = Player();
 		new GameObject("Pause Menu", typeof(PauseMenuGUI));
 
-		Enemy(new Vector3(0f, 0f, 60f));
+		Enemy(new Vector3(40f, 0f, 40f));
 		GameObject medkit = new GameObject("Medkit", typeof(BoxCollider), typeof(Pickup));
 		medkit.GetComponent<BoxCollider>().isTrigger = true;
 		medkit.GetComponent<Pickup>().pickupType = PickupType.HealthBag;
@@ -90,13 +91,15 @@ static class Scenes
 
 		GameObject holder = new GameObject("Rifle Holder", typeof(SwitchWeapons));
 		holder.transform.parent = camera.transform;
+		holder.transform.localPosition = Vector3.zero;
 		GameObject rifle = new GameObject("Rifle", typeof(AudioSource), typeof(UniversalGun));
 		rifle.transform.parent = holder.transform;
-		rifle.transform.localPosition = new Vector3(0.2f, -0.2f, 0.5f);
+		rifle.transform.localPosition = new Vector3(0.2f, -0.2f, 1.2f);
 		UniversalGun gun = rifle.GetComponent<UniversalGun>();
 		gun.bulletsPerClip = 30;
 		gun.bulletsLeft = 30;
 		gun.clips = 3;
+		gun.bullet = new GameObject[] { Bullet() };
 		SwitchWeapons switcher = holder.GetComponent<SwitchWeapons>();
 		switcher.primaryWeapon = rifle;
 		switcher.primaryIndex = switcher.secondaryIndex = 1;
@@ -117,6 +120,19 @@ static class Scenes
 		hud.invAmountGUI = Hud<GUIText>("Item amount");
 		hud.inventoryGUI = Hud<GUITexture>("Item icon");
 		return player;
+	}
+
+	// The rifle's bullet: a small trigger that flies straight on and kills what it meets (the game's own
+	// projectile script is not among its files), gone after two seconds.
+	static GameObject Bullet()
+	{
+		GameObject bullet = Host.Prefab("Bullet");
+		bullet.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.1f);
+		bullet.AddComponent<InstantDeathCollider>().Reset();
+		bullet.AddComponent<moveThis>().translationSpeedY = 0f;
+		bullet.GetComponent<moveThis>().translationSpeedZ = 40f;
+		bullet.AddComponent<TimedObjectDestructor>().timeOut = 2f;
+		return bullet;
 	}
 
 	static T Hud<T>(string name) where T : Component

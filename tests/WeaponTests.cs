@@ -36,9 +36,9 @@ public class WeaponTests : SceneTest
 	static int Hold(int frames)
 	{
 		int before = Shots();
-		Host.Hold("Fire1", true);
+		Host.Hold("mouse 0", true);
 		Host.Frames(frames);
-		Host.Hold("Fire1", false);
+		Host.Hold("mouse 0", false);
 		Host.Frames(2);
 		return Shots() - before;
 	}

@@ -28,6 +28,12 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static readonly List<Touch> nextTouches = new List<Touch>();
 		static Touch[] touchList = new Touch[0];
+		// Unity's default input settings: the keys and mouse buttons behind the buttons the game reads.
+		static readonly Dictionary<string, string[]> buttonKeys = new Dictionary<string, string[]>
+		{
+			{ "Fire1", new string[] { "mouse 0", "left ctrl" } }, { "Fire2", new string[] { "mouse 1", "left alt" } },
+			{ "Fire3", new string[] { "mouse 2", "left shift" } }, { "Jump", new string[] { "space" } }
+		};
 		public static Vector3 mousePosition;
 		public static readonly Gyroscope gyro = new Gyroscope();
 
@@ -50,8 +56,13 @@ namespace UnityEngine
 		}
 
 		static string Key(KeyCode k) { return k == KeyCode.UpArrow ? "up" : "down"; }
-		public static bool GetButton(string name) { return held.Contains(name); }
-		public static bool GetButtonDown(string name) { return down.Contains(name); }
+		static bool Button(HashSet<string> state, string name)
+		{
+			string[] keys;
+			return state.Contains(name) || buttonKeys.TryGetValue(name, out keys) && System.Array.Exists(keys, state.Contains);
+		}
+		public static bool GetButton(string name) { return Button(held, name); }
+		public static bool GetButtonDown(string name) { return Button(down, name); }
 		public static bool GetKeyDown(string name) { return down.Contains(name); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(Key(key)); }
 		public static bool GetMouseButton(int button) { return held.Contains("mouse " + button); }
