@@ -129,8 +129,9 @@ static class Scenes
 		GameObject bullet = Host.Prefab("Bullet");
 		bullet.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.1f);
 		bullet.AddComponent<InstantDeathCollider>().Reset();
-		bullet.AddComponent<moveThis>().translationSpeedY = 0f;
-		bullet.GetComponent<moveThis>().translationSpeedZ = 40f;
+		moveThis flight = bullet.AddComponent<moveThis>();
+		flight.translationSpeedY = 0f;
+		flight.translationSpeedZ = 40f;
 		bullet.AddComponent<TimedObjectDestructor>().timeOut = 2f;
 		return bullet;
 	}
