@@ -94,7 +94,7 @@ public class AimWeapons : MonoBehaviour {
 			aimed = CameraAimTargets.aimed;
 		}
 		// If we're targeting at some object, check if we can aim it - checks angles and distances
-		else if (targetType == Target.CustomTarget) {
+		else if (targetType == Target.CustomTarget && customTargetSettings.customTarget != null) {
 			//	Assign the target
 			target = customTargetSettings.customTarget.position;
 			// Calculate angle from current position to target position

@@ -29,7 +29,7 @@ public class GUIButton : MonoBehaviour{
 		
 		if(text != string.Empty && GUI.Button(new Rect(Mathf.Clamp01(x) * Screen.width - buttonWidth * 0.5f, Mathf.Clamp01(y) * Screen.height - buttonHeight * 0.5f, buttonWidth, buttonHeight), new GUIContent(text), guiStyle)){
 			if(target != null && message != string.Empty) target.BroadcastMessage(message, SendMessageOptions.DontRequireReceiver);
-		}else if(texture != null && GUI.Button(new Rect(Mathf.Clamp01(x) * Screen.width - buttonWidth * 0.5f, Mathf.Clamp01(y) * Screen.height - buttonHeight * 0.5f, buttonWidth, buttonHeight), new GUIContent(texture), guiStyle))
+		}else if(text == string.Empty && texture != null && GUI.Button(new Rect(Mathf.Clamp01(x) * Screen.width - buttonWidth * 0.5f, Mathf.Clamp01(y) * Screen.height - buttonHeight * 0.5f, buttonWidth, buttonHeight), new GUIContent(texture), guiStyle))
 			if(target != null && message != string.Empty) target.BroadcastMessage(message, SendMessageOptions.DontRequireReceiver);
 	}
 }

@@ -568,7 +568,7 @@ public class Shop : MonoBehaviour
 		{
 			for (i = 0; i < LevelStatus.player.weapons.Length; i ++)
 			{
-				if ((LevelStatus.player.weapons[i].hasWeapon || LevelStatus.player.weapons[i].weapon == null) && i != bagsWeaponIndex)
+				if ((LevelStatus.player.weapons[i].hasWeapon && LevelStatus.player.weapons[i].weapon != null) && i != bagsWeaponIndex)
 					LevelStatus.player.currentWeapon = i;
 			}
 			

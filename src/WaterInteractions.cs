@@ -191,7 +191,7 @@ public class WaterInteractions  : MonoBehaviour {
 		
 		
 		if (on && LevelStatus.underwaterScript != null) {
-			if ((controller != null ? !cm.grounded : rbs[0] != null && rbs[0].velocity.magnitude >= jumpImpactSpeed)) {
+			if ((controller != null ? !cm.grounded : rbs != null && rbs.Length > 0 && rbs[0] != null && rbs[0].velocity.magnitude >= jumpImpactSpeed)) {
 				// Adjust water level
 				Vector3 wLevel = this.transform.position;
 				wLevel.y = col.transform.position.y;
@@ -272,7 +272,7 @@ public class WaterInteractions  : MonoBehaviour {
 			underWater = true;
 			
 			// Send the event info to UnderwaterEffects
-			LevelStatus.underwaterScript.waterLevel = hitAbove.point.y;
+			if (LevelStatus.underwaterScript != null) LevelStatus.underwaterScript.waterLevel = hitAbove.point.y;
 			
 			if (adv) {
 				foreach (Rigidbody rb in rbs) {
@@ -306,7 +306,7 @@ public class WaterInteractions  : MonoBehaviour {
 			inWater = true;
 			
 			// Send the event info to UnderwaterEffects
-			LevelStatus.underwaterScript.waterLevel = hitBelow.point.y;
+			if (LevelStatus.underwaterScript != null) LevelStatus.underwaterScript.waterLevel = hitBelow.point.y;
 			
 			// Calculate the water depth
 			waterDepth = characterHeight-hitBelow.distance;

@@ -152,7 +152,7 @@ public class MovementTests : SceneTest
 	public void Water_surface_interactions()
 	{
 		Player player = null;
-		WaterInteractions water = null;
+		WaterInteractions water = null, crate = null;
 		GameObject surface = null;
 		AudioClip jumpSound = new AudioClip("jump in water", 1);
 		Load(() =>
@@ -174,6 +174,9 @@ public class MovementTests : SceneTest
 			surface.GetComponent<BoxCollider>().size = new Vector3(100, 0.01f, 100);
 			surface.transform.position = new Vector3(0, 1.195f, 0);
 			new GameObject("Underwater", typeof(UnderwaterEffects)).GetComponent<UnderwaterEffects>().disableEffects = new string[0];
+			crate = new GameObject("Crate", typeof(BoxCollider), typeof(WaterInteractions)).GetComponent<WaterInteractions>();
+			crate.movementContainer = crate.standingContainer = new GameObject("Wake", typeof(AudioSource)).transform;
+			crate.waterLayers = 1 << 4;
 		});
 		GameStatus.enableWaterEffects = true;
 		LevelStatus.currCamera = player.camTransform;
@@ -188,6 +191,11 @@ public class MovementTests : SceneTest
 		Assert.Equal(1.2f, LevelStatus.underwaterScript.waterLevel, 3);
 		Assert.True(water.standingContainer.particleEmitter.emit);
 		Assert.Equal(1.21f, water.standingContainer.position.y, 3);
+		Host.Trigger(surface, crate.gameObject);
+		LevelStatus.underwaterScript = null;
+		Host.Frames(1);
+		Assert.True(crate.underWater && water.inWater);
+		LevelStatus.underwaterScript = Object.FindObjectOfType<UnderwaterEffects>();
 
 		Host.Axis("Horizontal", 1);
 		Host.Frames(20);

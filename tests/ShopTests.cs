@@ -91,6 +91,8 @@ public class ShopTests : SceneTest
 		Assert.Equal(1, player.inventory[0].amount);
 		Assert.Equal(1, player.currentWeapon);
 		Assert.True(Shows("Select Action"));
+		System.Array.Resize(ref player.weapons, 4);
+		player.weapons[3] = new Weapons();
 		Click("Sell Goods", "Weapon", "Gun1", "Ammo", "Ammo1");
 		Assert.True(Shows("Amount: 77") && Shows("Money left: 127"));
 		Click("Sell");
