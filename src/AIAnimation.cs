@@ -278,7 +278,7 @@ public class AIAnimation : MonoBehaviour
                     aiIdle.idleLengthTimer = Time.time + aiIdle.waitingAnimation.length;
                     avatar.SetBool("idle", true);
                 }
-                if (aiIdle.idleSounds.Length != 0 && aiIdle.idleSounds[rand] != null)
+                if (aiIdle.idleSounds.Length > rand && aiIdle.idleSounds[rand] != null)
                 {
                     audio.clip = aiIdle.idleSounds[rand];
                     audio.volume = vol;

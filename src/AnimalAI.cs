@@ -346,7 +346,7 @@ public class AnimalAI : MonoBehaviour
                     avatar.SetBool("idle", true);
                 }
 
-                if (animalIdle.idleSounds.Length > 0 && animalIdle.idleSounds[i] != null)
+                if (animalIdle.idleSounds.Length > i && animalIdle.idleSounds[i] != null)
                 {
                     audio.clip = animalIdle.idleSounds[i];
                     audio.volume = vol;
@@ -780,6 +780,8 @@ public class AnimalAI : MonoBehaviour
                 if (!jumpWhenAttack)
                     attack = false;
             }
+            else if (!jumpWhenAttack)
+                attack = false;
         }
     }
 
@@ -862,7 +864,7 @@ public class AnimalAI : MonoBehaviour
                         stop = true;
                         if (Random.value <= Mathf.Clamp01(retreatProbability))
                         {
-                            Vector3 position = t.position - targetDirection * (retreatDistance - distanceToTarget);
+                            Vector3 position = t.position - targetDirection.normalized * (retreatDistance - distanceToTarget);
                             yield return StartCoroutine("Retreat", position);
                             if (retreatBackwards)
                             {

@@ -117,7 +117,7 @@ public class CharacterDamage : MonoBehaviour
 		{	
 			//are we in water if position + some height is higher than water?
 			inWater = (t.position.y < LevelStatus.underwaterScript.waterLevel);
-			underWater = ((t.position.y + controller.height * 0.5f + controller.center.y) < LevelStatus.underwaterScript.waterLevel);
+			underWater = ((t.position.y + (controller != null ? controller.height * 0.5f + controller.center.y : 0)) < LevelStatus.underwaterScript.waterLevel);
 		}
 		
 		//set footprints to last visited gameobject

@@ -614,7 +614,7 @@ public class PlayerSpeech : MonoBehaviour
 	public virtual IEnumerator SayCommandWhere()
 	{
 		yield return new WaitForSeconds(0.3f);
-		yield return !playing;
+		while (playing) yield return null;
 		StartCoroutine_Auto(IndexedSpeak(commands.thereSound, 0f));
 	}
 

@@ -27,11 +27,11 @@ public class DeactivateOnDistance : UnityEngine.MonoBehaviour
 
     public virtual System.Collections.IEnumerator CheckOnEnable()
     {
-        if (LevelStatus.currCamera == null)
+        while (LevelStatus.currCamera == null)
         {
             yield return LevelStatus.currCamera != null;
         }
-        if (UnityEngine.Application.isLoadingLevel)
+        while (UnityEngine.Application.isLoadingLevel)
         {
             yield return !UnityEngine.Application.isLoadingLevel;
         }
@@ -45,6 +45,10 @@ public class DeactivateOnDistance : UnityEngine.MonoBehaviour
         if (objectToDeactivate == null)
         {
             this.enabled = false;
+            return;
+        }
+        if (LevelStatus.currCamera == null)
+        {
             return;
         }
         dist = UnityEngine.Vector3.Distance(objectToDeactivate.transform.position, LevelStatus.currCamera.position);

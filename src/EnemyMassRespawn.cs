@@ -291,8 +291,8 @@ public class EnemyMassRespawn : MonoBehaviour {
 					if(cameraDistance > disableRange && !timeToRespawn && !IsRecruit(arr[i])) { Spawner.Destroy(arr[i]); arr[i] = null; }
 					
 					// Dead units leave arr, as do null entries in the else branch.
-					if((cd != null && cd.hitPoints <= 0) || (dr != null && dr.hitPoints <= 0)) arr.RemoveAt(i);
-				} else arr.RemoveAt(i);
+					if((cd != null && cd.hitPoints <= 0) || (dr != null && dr.hitPoints <= 0)) arr.RemoveAt(i--);
+				} else arr.RemoveAt(i--);
 			}
 		} else if (!wasOutside) {
 			// Reached only when arr is empty and the wave is done. Without oneTimeRespawn it
@@ -469,11 +469,12 @@ public class EnemyMassRespawn : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Cancels the repeating check, resets the wave state and destroys tracked units, lowering the
+	/// Cancels the repeating check and a waiting respawn, resets the wave state and destroys tracked units, lowering the
 	/// count only for active ones since inactive ones were uncounted when turned off.
 	/// </summary>
 	public virtual void OnDisable() {
 		CancelInvoke();
+		StopAllCoroutines();
 		day = 1;
 		wasOutside = true;
 		respawnedEnemies = 0;

@@ -275,11 +275,11 @@ public class EnemyRespawn : MonoBehaviour
                     if (dist > disableRange && !timeToRespawn && !IsRecruit(arr[i]))
                     { Spawner.Destroy(arr[i]); arr[i] = null; }
                     if ((enemydamage != null && enemydamage.hitPoints <= 0) || (enemydamage1 != null && enemydamage1.hitPoints <= 0))
-                        arr.RemoveAt(i);
+                        arr.RemoveAt(i--);
 
                 }
                 else
-                    arr.RemoveAt(i);
+                    arr.RemoveAt(i--);
             }
         }
         else if (!wasOutside)
@@ -486,6 +486,7 @@ public class EnemyRespawn : MonoBehaviour
     public virtual void OnDisable()
     {
         CancelInvoke();
+        StopAllCoroutines();
         day = 1;
         wasOutside = true;
         if (arr.Count > 0)

@@ -63,7 +63,7 @@ public class GoSleep : MonoBehaviour
 
 	public virtual void Update() 
 	{
-		if (touchObject == null || !touchObject.activeSelf) return;
+		if (touchObject == null || !touchObject.activeSelf || busy) return;
 		var ray = new Ray();
 		var hit = new RaycastHit();
 		if (Input.touchCount == 0)
@@ -105,6 +105,7 @@ public class GoSleep : MonoBehaviour
 						{
 							if (useDialog) LevelStatus.pauseMenu.Dialog("Go Sleep!", dialogText, "Sleep", gameObject);
 							else StartCoroutine(Sleep());
+							break;
 						}
 					}
 				}
@@ -173,7 +174,8 @@ public class GoSleep : MonoBehaviour
 
 	public virtual IEnumerator DoFade()
 	{
-		if (fadeTexture == null)
+		bool madeTexture = fadeTexture == null;
+		if (madeTexture)
 		{
 			fadeTexture = new Texture2D(1, 1);
 			fadeTexture.SetPixel(0, 0, fadeColor);
@@ -208,6 +210,6 @@ public class GoSleep : MonoBehaviour
 		GameStatus.fade = false;
 		yield return null;
 		Destroy(fade);
-		Destroy(fadeTexture);
+		if (madeTexture) Destroy(fadeTexture);
 	}
 }

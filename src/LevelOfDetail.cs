@@ -19,11 +19,11 @@ public class LevelOfDetail : MonoBehaviour
 		{
 			thisTransform = transform;
 
-			if(thisRenderer == null)
-				thisRenderer = gameObject.GetComponent<Renderer>();
 			if(thisCollider == null && rigidbody == null)
 				thisCollider = gameObject.GetComponent<Collider>();
 		}
+		if(thisRenderer == null)
+			thisRenderer = gameObject.GetComponent<Renderer>();
 	}
 	
 	public void OnEnable ()
@@ -53,6 +53,8 @@ public class LevelOfDetail : MonoBehaviour
 
 	public void CheckLOD ()
 	{
+		if(LevelStatus.currCamera == null)
+			return;
 		//check distance
 		bool distance = Vector3.Distance(thisTransform.position, LevelStatus.currCamera.position) < activeDistance;
 		thisRenderer.enabled = distance;

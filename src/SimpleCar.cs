@@ -190,10 +190,10 @@ public class SimpleCar : MonoBehaviour {
 					var newSteer = Mathf.Clamp(ang, -g.maxSteer, g.maxSteer );
 					g.col.steerAngle = Mathf.SmoothDampAngle(w.steerAngle, newSteer, ref stVelocity, steerSmooth);
 					}
-			motorRPM += w.rpm;
+			motorRPM += Mathf.Abs(w.rpm);
 			}
 		
-		// The rpm of all four wheels is summed, then capped at 6500 and floored at idleRPM. With
+		// The rpm of all four wheels, forward or in reverse, is summed, then capped at 6500 and floored at idleRPM. With
 		// idleRPM 10 and pitchMult 0.1, a sum of 60 gives pitch 1 + 5×0.1 = 1.5, clamped to 1..5.
 		if(motorRPM > 6500 )
 			motorRPM = 6500;
@@ -213,8 +213,8 @@ public class SimpleCar : MonoBehaviour {
 
 		//update aiming object destination
 		lookFrom.position = lookPosition.position;
-		// Roll reported above 45° is zeroed while pitch and yaw are kept.
-		if(Mathf.Abs(t.localRotation.eulerAngles.z)>45 ){
+		// Roll beyond 45° either way is zeroed while pitch and yaw are kept.
+		if(Mathf.Abs(Mathf.DeltaAngle(0, t.localRotation.eulerAngles.z))>45 ){
 			var newRot = 0;
 			var yeah = t.localRotation;
 			var heh = yeah.eulerAngles;

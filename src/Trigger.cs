@@ -217,7 +217,8 @@ public class Trigger : MonoBehaviour {
 			break;
 		}
 
-		if (timeout > 0) {
+		//a key pressed in the frame the animated camera starts does not skip it
+		if (timeout > 0 && Time.time + 2.0f > endTime) {
 			
 			if (Input.GetKeyDown("return") || Input.GetButtonDown("Action") || (Input.touchCount > 0 && Time.time > endTime)) timeout = 0;
 			
@@ -399,14 +400,14 @@ public class Trigger : MonoBehaviour {
 			case ActionType.AudioPlayStopTrigger:
 				
 				if (actionObject.audio && !actionObject.audio.isPlaying) actionObject.audio.Play();
-				else actionObject.audio.Stop();
+				else if (actionObject.audio) actionObject.audio.Stop();
 				
 				break;
 
 			case ActionType.AudioPlayPauseTrigger:
 				
 				if (actionObject.audio && !actionObject.audio.isPlaying) actionObject.audio.Play();
-				else actionObject.audio.Pause();
+				else if (actionObject.audio) actionObject.audio.Pause();
 				
 				break;
 
@@ -437,7 +438,7 @@ public class Trigger : MonoBehaviour {
 			case ActionType.AnimationPlayStopTrigger:
 				
 				if (actionObject.animation && !actionObject.animation.isPlaying) actionObject.animation.Play();
-				else actionObject.animation.Stop();
+				else if (actionObject.animation) actionObject.animation.Stop();
 				
 				break;
 

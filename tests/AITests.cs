@@ -65,17 +65,17 @@ public class AITests : SceneTest
 			Waypoint(new Vector3(10f, 0f, 0f), 2f);
 			Waypoint(new Vector3(0f, 0f, 5f), 2f).groupName = "Other";
 			npc = Npc<EnemyAI>("Enemy", Vector3.zero);
-			npc.animation.AddClip(Clip("wave", 1f), "wave");
+			npc.animation.AddClip(Clip("wave", 0.3f), "wave");
 			AIIdle idle = npc.GetComponent<AIAnimation>().aiIdle;
-			idle.idleAnimations = new AnimationClip[] { npc.animation["wave"].clip };
+			idle.idleAnimations = new AnimationClip[] { npc.animation["wave"].clip, npc.animation["wave"].clip };
 			idle.idleSounds = new AudioClip[] { hum };
 			idle.idleTimeThreshold = 0.5f;
 		});
-		Host.Frames(40);
+		Host.Frames(80);
 		Assert.True(npc.GetComponent<LegAnimator>().startAutomatically);
 		Assert.True(npc.animation.IsPlaying("wave"));
 		Assert.True(npc.audio.isPlaying && npc.audio.clip == hum);
-		Host.Frames(150);
+		Host.Frames(110);
 		Assert.Equal(1.6f, Motor(npc).movement.maxForwardSpeed, 2);
 		Assert.InRange(Angle(npc.transform.forward, Vector3.right), 0f, 1f);
 		Assert.InRange(Angle(Motor(npc).inputMoveDirection, Vector3.right), 0f, 1f);
@@ -410,8 +410,13 @@ public class AITests : SceneTest
 			Level(new Vector3(0f, 0f, -100f));
 			animal = Animal("Enemy", Vector3.zero);
 			DamageClips(animal.gameObject, animal.animalDamage);
+			animal.animation.AddClip(Clip("sniff", 0.3f), "sniff");
+			animal.animalIdle.idleAnimations = new[] { animal.animation["sniff"].clip, animal.animation["sniff"].clip };
+			animal.animalIdle.idleSounds = new[] { new AudioClip("snort", 1f) };
+			animal.animalIdle.idleTimeThreshold = 0.5f;
 		});
-		Host.Frames(2);
+		Host.Frames(80);
+		Assert.True(animal.animation.IsPlaying("sniff") && animal.audio.isPlaying && animal.audio.clip.name == "snort");
 		animal.SendMessage("ApplyDamage", new DamageInfo(10, Vector3.forward, DamageType.Bullet, false));
 		Assert.True(animal.animation.IsPlaying("hitBack") && animal.busy);
 		Host.Frames(30);
@@ -509,6 +514,9 @@ public class AITests : SceneTest
 		Host.Frames(1);
 		Assert.All(wheels, w => Assert.Equal(0f, w.motorTorque));
 		Assert.False(ai.audio.isPlaying);
+		ai.transform.localEulerAngles = new Vector3(0f, 0f, -5f);
+		Host.Frames(1);
+		Assert.Equal(355f, ai.transform.localEulerAngles.z, 1);
 		NoExceptions();
 	}
 

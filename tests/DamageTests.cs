@@ -83,6 +83,7 @@ public class DamageTests : SceneTest
 			npc = Npc("Soldier", Vector3.zero);
 			npc.painLittle = little; npc.painBig = big; npc.gaspLittle = npc.gaspBig = gasp;
 			npc.maxUnderwaterTime = 1; npc.underwaterDamageSpeed = 50;
+			new GameObject("Sentry", typeof(AudioSource), typeof(CharacterDamage));
 		});
 		Host.Frames(1);
 		AudioSource sound = npc.audio;

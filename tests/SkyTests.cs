@@ -271,6 +271,9 @@ public class SkyTests : SceneTest
 		Assert.False(empty.enabled);
 		Host.Frames(50);
 		Assert.True(lamp.activeSelf);
+		LevelStatus.currCamera = null;
+		Host.Frames(50);
+		LevelStatus.currCamera = cam;
 		cam.position = new Vector3(0f, 0f, 200f);
 		Host.Frames(50);
 		Assert.False(lamp.activeSelf);
@@ -282,7 +285,7 @@ public class SkyTests : SceneTest
 	public void Renderer_collider_LOD_by_distance()
 	{
 		Transform cam = null;
-		GameObject house = null, crate = null;
+		GameObject house = null, crate = null, shed = null;
 		Load(() =>
 		{
 			cam = new GameObject("Main Camera", typeof(Camera)).transform;
@@ -293,11 +296,17 @@ public class SkyTests : SceneTest
 			crate = new GameObject("Crate", typeof(MeshRenderer), typeof(BoxCollider), typeof(Rigidbody), typeof(LevelOfDetail));
 			crate.transform.position = new Vector3(0f, 0f, 150f);
 			crate.GetComponent<LevelOfDetail>().checkOnEnable = true;
+			(shed = new GameObject("Shed", typeof(MeshRenderer))).SetActive(false);
+			shed.AddComponent<LevelOfDetail>().thisTransform = shed.transform;
+			shed.SetActive(true);
 		});
 		Assert.False(house.renderer.enabled || house.collider.enabled || crate.renderer.enabled);
 		Assert.True(crate.collider.enabled);
 		Host.Frames(50);
-		Assert.True(house.renderer.enabled && house.collider.enabled);
+		Assert.True(house.renderer.enabled && house.collider.enabled && shed.renderer.enabled);
+		LevelStatus.currCamera = null;
+		Host.Frames(50);
+		LevelStatus.currCamera = cam;
 		cam.position = new Vector3(0f, 0f, 200f);
 		Host.Frames(50);
 		Assert.False(house.renderer.enabled || house.collider.enabled);
@@ -399,18 +408,20 @@ public class SkyTests : SceneTest
 		GoSleep bed = Bedroom(0.9f, out player);
 		MobileSkySystem sky = LevelStatus.skySystem;
 		player.playerHealth.hitPoints = 20f;
-		Host.Frames(1);
+		Host.Frames(50);
 		LevelStatus.fight = true;
 		Host.Trigger(player.gameObject, bed.gameObject);
 		Assert.Equal("Enemies are near!", player.playerGUI.infoTextGUI.text);
 		LevelStatus.fight = false;
 		Host.Trigger(player.gameObject, bed.gameObject);
+		Host.Press("Action");
 		Host.Frames(100);
 		Assert.True(player.hidePlayer);
 		Assert.Equal(1.5f, Vector3.Distance(new Vector3(3f, 1f, 3f), player.transform.position), 1);
 		Assert.True(bed.audio.isPlaying);
 		Host.Frames(100);
 		Assert.True(GameStatus.fade);
+		Assert.Single(System.Array.FindAll(Object.FindObjectsOfType(typeof(GUITexture)), g => g.name == "Fade"));
 		Assert.Equal(1, sky.day);
 		Host.Frames(80);
 		Assert.False(GameStatus.fade);

@@ -303,7 +303,8 @@ public class TriggerTests : LevelScene
 		Trigger show = null, deathCam = null;
 		Level(l =>
 		{
-			show = Trig(TriggerType.OnCollide, new GameObject("Crane camera", typeof(Camera), typeof(Animation)));
+			show = Trig(TriggerType.ActionKey, new GameObject("Crane camera", typeof(Camera), typeof(Animation)));
+			show.transform.position = new Vector3(0, 0, 1.2f);
 			show.actionType = ActionType.AnimatedCamera;
 			show.actionObject.animation.clip = new AnimationClip { name = "pan", length = 2f };
 			show.animCameraHidesPlayer = true;
@@ -314,7 +315,8 @@ public class TriggerTests : LevelScene
 			deathCam.infoText = "";
 		});
 		Host.Frames(2);
-		Host.Trigger(show.gameObject, player.gameObject);
+		Host.Press("Action");
+		Host.Frames(1);
 		Assert.Same(show.actionObject.transform, LevelStatus.currCamera);
 		Assert.True(show.actionObject.animation.IsPlaying("pan"));
 		Assert.True(LevelStatus.pauseMenu.hideGUI && player.hidePlayer);
