@@ -115,6 +115,7 @@ public class GoSleep : MonoBehaviour
 
 	public virtual void CheckLOD()
 	{
+		if (LevelStatus.currCamera == null) return;
 		float playerDist = Vector3.Distance( touchObject.transform.position , LevelStatus.currCamera.position );
 		touchObject.SetActive( !busy && 
 		                      playerDist < activeDistance && 

@@ -38,6 +38,8 @@ public class RandomTree : MonoBehaviour
 	
 	public void CheckLOD ()
 	{
+		if(LevelStatus.currCamera == null)
+			return;
 		bool distance = Vector3.Distance(treeTransform.position, LevelStatus.currCamera.position) < activeDistance;
 		treeRenderer.enabled = distance;
 		if(treeCollider != null)

@@ -641,6 +641,8 @@ public class Shop : MonoBehaviour
 	
 	public virtual void CheckLOD()
 	{
+		if (LevelStatus.currCamera == null)
+			return;
 		float distance = Vector3.Distance(touchObject.transform.position, LevelStatus.currCamera.position);
 		
 		touchObject.SetActive(!LevelStatus.pauseMenu.showShop && distance < activeDistance);

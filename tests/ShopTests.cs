@@ -64,6 +64,9 @@ public class ShopTests : SceneTest
 		shop.enabled = false;
 		shop.touchObject = terminal;
 		shop.enabled = true;
+		LevelStatus.currCamera = null;
+		Host.Frames(60);
+		LevelStatus.currCamera = player.camTransform;
 		Host.Frames(60);
 		Assert.True(terminal.activeSelf);
 		Host.Press("Action");
@@ -75,6 +78,7 @@ public class ShopTests : SceneTest
 		player.transform.position = new Vector3(0, 0, -10);
 		Host.Frames(60);
 		Assert.False(LevelStatus.pauseMenu.showShop || terminal.activeSelf);
+		NoExceptions();
 	}
 
 	[Fact]

@@ -344,6 +344,9 @@ public class SkyTests : SceneTest
 		cam.position = new Vector3(0f, 0f, 50f);
 		Host.Frames(50);
 		Assert.True(tree.treeRenderer.enabled && tree.treeCollider.enabled);
+		LevelStatus.currCamera = null;
+		Host.Frames(50);
+		LevelStatus.currCamera = cam;
 		cam.position = new Vector3(0f, 0f, 200f);
 		Host.Frames(50);
 		Assert.False(tree.treeRenderer.enabled || tree.treeCollider.enabled);
@@ -445,6 +448,10 @@ public class SkyTests : SceneTest
 		PauseMenuGUI menu = LevelStatus.pauseMenu;
 		GameObject pillow = bed.touchObject;
 		bed.useDialog = true;
+		Transform cam = LevelStatus.currCamera;
+		LevelStatus.currCamera = null;
+		Host.Frames(60);
+		LevelStatus.currCamera = cam;
 		Host.Frames(60);
 		Host.Trigger(player.gameObject, bed.gameObject);
 		Host.Frames(2);
