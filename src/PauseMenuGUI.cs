@@ -180,7 +180,7 @@ public class PauseMenuGUI : MonoBehaviour
 		{
 			RaycastHit raycastHit = default(RaycastHit);
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-			if (Physics.Raycast(ray, out raycastHit, 100f, (int)LevelStatus.playerSpeech.commands.navmeshMask))
+			if (Physics.Raycast(ray, out raycastHit, 100f, LevelStatus.playerSpeech.commands.navmeshMask))
 			{
 				for (int i = 0; i < LevelStatus.recruitFriend.recruitedFriends.Count; i++)
 				{
@@ -227,7 +227,7 @@ public class PauseMenuGUI : MonoBehaviour
 			{
 				if (GameStatus.isTablet)
 				{
-					GUI.Label(new Rect(0f, (float)Screen.height / (float)GameStatus.guiMult * 0.01f, (float)Screen.width / (float)GameStatus.guiMult, (float)Screen.height / (float)GameStatus.guiMult * 0.15f), gameStatus.mainMenu.gameTitle, (GUIStyle)gameStatus.mainMenu.titlesGuiStyle);
+					GUI.Label(new Rect(0f, Screen.height / GameStatus.guiMult * 0.01f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult * 0.15f), gameStatus.mainMenu.gameTitle, (GUIStyle)gameStatus.mainMenu.titlesGuiStyle);
 				}
 			}
 			else if (IsGamePaused())
@@ -236,11 +236,11 @@ public class PauseMenuGUI : MonoBehaviour
 				{
 					GUIStyle gUIStyle = new GUIStyle();
 					gUIStyle.normal.background = gameStatus.mainMenu.alternateBackground;
-					GUI.Label(new Rect(0f, 0f, (float)Screen.width / (float)GameStatus.guiMult, (float)Screen.height / (float)GameStatus.guiMult), string.Empty, gUIStyle);
+					GUI.Label(new Rect(0f, 0f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult), string.Empty, gUIStyle);
 				}
 				if (GameStatus.isTablet)
 				{
-					GUI.Label(new Rect(0f, (float)Screen.height / (float)GameStatus.guiMult * 0.01f, (float)Screen.width / (float)GameStatus.guiMult, (float)Screen.height / (float)GameStatus.guiMult * 0.15f), (!gameOver) ? "Paused" : "Game Over", (GUIStyle)gameStatus.mainMenu.titlesGuiStyle);
+					GUI.Label(new Rect(0f, Screen.height / GameStatus.guiMult * 0.01f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult * 0.15f), (!gameOver) ? "Paused" : "Game Over", (GUIStyle)gameStatus.mainMenu.titlesGuiStyle);
 				}
 			}
 			else
@@ -259,7 +259,7 @@ public class PauseMenuGUI : MonoBehaviour
 				}
 				if (levelName)
 				{
-					GUI.Label(new Rect(0f, (float)Screen.height / (float)GameStatus.guiMult * 0.9f, (float)Screen.width / (float)GameStatus.guiMult, (float)Screen.height / (float)GameStatus.guiMult * 0.1f), GameStatus.currentLevelName, (GUIStyle)gameStatus.mainMenu.textGuiStyle);
+					GUI.Label(new Rect(0f, Screen.height / GameStatus.guiMult * 0.9f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult * 0.1f), GameStatus.currentLevelName, (GUIStyle)gameStatus.mainMenu.textGuiStyle);
 				}
 			}
 			if (IsGamePaused())
@@ -268,7 +268,7 @@ public class PauseMenuGUI : MonoBehaviour
 				{
 				case Page.Main:
 				{
-					if (isMainMenu && !GameStatus.isTablet && !IsBrowser() && GUI.Button(new Rect((float)Screen.width / (float)GameStatus.guiMult - (GUI.skin.customStyles[gameStatus.mainMenu.quitButtonStyleIndex].fixedWidth + 10f / (float)GameStatus.guiMult), 10f / (float)GameStatus.guiMult, GUI.skin.customStyles[gameStatus.mainMenu.quitButtonStyleIndex].fixedWidth, GUI.skin.customStyles[gameStatus.mainMenu.quitButtonStyleIndex].fixedHeight), string.Empty, GUI.skin.customStyles[gameStatus.mainMenu.quitButtonStyleIndex]))
+					if (isMainMenu && !GameStatus.isTablet && !IsBrowser() && GUI.Button(new Rect(Screen.width / GameStatus.guiMult - (GUI.skin.customStyles[gameStatus.mainMenu.quitButtonStyleIndex].fixedWidth + 10f / GameStatus.guiMult), 10f / GameStatus.guiMult, GUI.skin.customStyles[gameStatus.mainMenu.quitButtonStyleIndex].fixedWidth, GUI.skin.customStyles[gameStatus.mainMenu.quitButtonStyleIndex].fixedHeight), string.Empty, GUI.skin.customStyles[gameStatus.mainMenu.quitButtonStyleIndex]))
 					{
 						Application.Quit();
 					}
@@ -294,7 +294,7 @@ public class PauseMenuGUI : MonoBehaviour
 	{
 		if (Input.touchCount != 1)
 		{
-			if ((double)scrollVelocity != 0.0)
+			if (scrollVelocity != 0)
 			{
 				float num = (Time.time - timeTouchPhaseEnded) / inertiaDuration;
 				float num2 = Mathf.Lerp(scrollVelocity, 0f, num);
@@ -414,7 +414,7 @@ public class PauseMenuGUI : MonoBehaviour
 		{
 			return;
 		}
-		GUILayout.BeginArea(new Rect(0f, (float)Screen.height / (float)GameStatus.guiMult - gameStatus.shopGuiStyles.buttonHeight, (float)Screen.width / (float)GameStatus.guiMult, (float)Screen.height / (float)GameStatus.guiMult), string.Empty, (GUIStyle)gameStatus.shopGuiStyles.buttonGuiStyle);
+		GUILayout.BeginArea(new Rect(0f, Screen.height / GameStatus.guiMult - gameStatus.shopGuiStyles.buttonHeight, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult), string.Empty, (GUIStyle)gameStatus.shopGuiStyles.buttonGuiStyle);
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
 		GUILayout.FlexibleSpace();
 		if (LevelStatus.recruitFriend.recruitedFriends.Count > 1 && GUILayout.Button("All", (GUIStyle)gameStatus.shopGuiStyles.buttonGuiStyle, GUILayout.Width(gameStatus.shopGuiStyles.buttonWidth), GUILayout.Height(gameStatus.shopGuiStyles.buttonHeight)))
@@ -460,7 +460,7 @@ public class PauseMenuGUI : MonoBehaviour
 
 	public virtual void ShowInGameMenu()
 	{
-		GUILayout.BeginArea(new Rect((float)Screen.width / (float)(2 * GameStatus.guiMult) - gameStatus.ingameMenu.ingameWidth * 0.5f, (float)Screen.height / (float)GameStatus.guiMult * 0.05f, gameStatus.ingameMenu.ingameWidth, gameStatus.ingameMenu.ingameHeight), string.Empty, (GUIStyle)gameStatus.ingameMenu.backGuiStyle);
+		GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - gameStatus.ingameMenu.ingameWidth * 0.5f, Screen.height / GameStatus.guiMult * 0.05f, gameStatus.ingameMenu.ingameWidth, gameStatus.ingameMenu.ingameHeight), string.Empty, (GUIStyle)gameStatus.ingameMenu.backGuiStyle);
 		GUILayout.BeginVertical(new GUILayoutOption[0]);
 		GUILayout.FlexibleSpace();
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
@@ -688,16 +688,16 @@ public class PauseMenuGUI : MonoBehaviour
 		}
 		if (GameStatus.isTablet)
 		{
-			GUILayout.BeginArea(new Rect((float)Screen.width / (float)(2 * GameStatus.guiMult) - width * 0.5f, (float)Screen.height / (float)(2 * GameStatus.guiMult) - height * 0.5f, width, height), text, (GUIStyle)gameStatus.mainMenu.backGuiStyle);
+			GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - width * 0.5f, Screen.height / (2 * GameStatus.guiMult) - height * 0.5f, width, height), text, (GUIStyle)gameStatus.mainMenu.backGuiStyle);
 		}
 		else
 		{
-			bool flag = (float)Screen.height / (float)GameStatus.guiMult > height + (float)GUI.skin.window.padding.top * 2f;
-			if (!((float)Screen.height / (float)GameStatus.guiMult >= height + (float)GUI.skin.window.padding.top))
+			bool flag = Screen.height / GameStatus.guiMult > height + GUI.skin.window.padding.top * 2f;
+			if (!(Screen.height / GameStatus.guiMult >= height + GUI.skin.window.padding.top))
 			{
-				height = (float)Screen.height / (float)GameStatus.guiMult - (float)GUI.skin.window.padding.top;
+				height = Screen.height / GameStatus.guiMult - GUI.skin.window.padding.top;
 			}
-			GUILayout.BeginArea(new Rect((float)Screen.width / (float)(2 * GameStatus.guiMult) - width * 0.5f, (!flag) ? ((float)GUI.skin.window.padding.top) : ((float)Screen.height / (float)(2 * GameStatus.guiMult) - height * 0.5f), width, height), text, (GUIStyle)gameStatus.mainMenu.backGuiStyle);
+			GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - width * 0.5f, (!flag) ? (GUI.skin.window.padding.top) : (Screen.height / (2 * GameStatus.guiMult) - height * 0.5f), width, height), text, (GUIStyle)gameStatus.mainMenu.backGuiStyle);
 		}
 		if (gameStatus.mainMenu.backGuiStyle != "window")
 		{
@@ -1006,7 +1006,7 @@ public class PauseMenuGUI : MonoBehaviour
 		if (gameStatus.autoAim.autoAiming)
 		{
 			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-			GUILayout.Space((float)GUI.skin.toggle.fixedWidth * 0.75f);
+			GUILayout.Space(GUI.skin.toggle.fixedWidth * 0.75f);
 			GUILayout.BeginVertical(new GUILayoutOption[0]);
 			gameStatus.autoAim.isSelectable = GUILayout.Toggle(gameStatus.autoAim.isSelectable, "Selectable Mode");
 			gameStatus.autoAim.relativeToPlayer = GUILayout.Toggle(gameStatus.autoAim.relativeToPlayer, "Autoaiming relative to Player");
@@ -1019,7 +1019,7 @@ public class PauseMenuGUI : MonoBehaviour
 			if (GameStatus.showRadar)
 			{
 				GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-				GUILayout.Space((float)GUI.skin.toggle.fixedWidth * 0.75f);
+				GUILayout.Space(GUI.skin.toggle.fixedWidth * 0.75f);
 				GUILayout.BeginVertical(new GUILayoutOption[0]);
 				GameStatus.realMode = GUILayout.Toggle(GameStatus.realMode, "Hardcore Realistic Mode");
 				GUILayout.EndVertical();
@@ -1045,7 +1045,7 @@ public class PauseMenuGUI : MonoBehaviour
 		if (GameStatus.useGyro)
 		{
 			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-			GUILayout.Space((float)GUI.skin.toggle.fixedWidth * 0.75f);
+			GUILayout.Space(GUI.skin.toggle.fixedWidth * 0.75f);
 			GUILayout.BeginVertical(new GUILayoutOption[0]);
 			GameStatus.fullVR = GUILayout.Toggle(GameStatus.fullVR, "Virtual Reality Mode");
 			if (GameStatus.fullVR)
@@ -1275,7 +1275,7 @@ public class PauseMenuGUI : MonoBehaviour
 	{
 		if (!IsLegal())
 		{
-			GUI.Label(new Rect((float)Screen.width / (float)GameStatus.guiMult - 130f, (float)Screen.height / (float)GameStatus.guiMult - 30f, 130f, 30f), "gamesite.example");
+			GUI.Label(new Rect(Screen.width / GameStatus.guiMult - 130f, Screen.height / GameStatus.guiMult - 30f, 130f, 30f), "gamesite.example");
 		}
 	}
 
