@@ -227,7 +227,7 @@ public class PauseMenuGUI : MonoBehaviour
 			{
 				if (GameStatus.isTablet)
 				{
-					GUI.Label(new Rect(0f, Screen.height / GameStatus.guiMult * 0.01f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult * 0.15f), gameStatus.mainMenu.gameTitle, (GUIStyle)gameStatus.mainMenu.titlesGuiStyle);
+					GUI.Label(new Rect(0f, Screen.height / GameStatus.guiMult * 0.01f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult * 0.15f), gameStatus.mainMenu.gameTitle, gameStatus.mainMenu.titlesGuiStyle);
 				}
 			}
 			else if (IsGamePaused())
@@ -240,7 +240,7 @@ public class PauseMenuGUI : MonoBehaviour
 				}
 				if (GameStatus.isTablet)
 				{
-					GUI.Label(new Rect(0f, Screen.height / GameStatus.guiMult * 0.01f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult * 0.15f), (!gameOver) ? "Paused" : "Game Over", (GUIStyle)gameStatus.mainMenu.titlesGuiStyle);
+					GUI.Label(new Rect(0f, Screen.height / GameStatus.guiMult * 0.01f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult * 0.15f), (!gameOver) ? "Paused" : "Game Over", gameStatus.mainMenu.titlesGuiStyle);
 				}
 			}
 			else
@@ -259,7 +259,7 @@ public class PauseMenuGUI : MonoBehaviour
 				}
 				if (levelName)
 				{
-					GUI.Label(new Rect(0f, Screen.height / GameStatus.guiMult * 0.9f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult * 0.1f), GameStatus.currentLevelName, (GUIStyle)gameStatus.mainMenu.textGuiStyle);
+					GUI.Label(new Rect(0f, Screen.height / GameStatus.guiMult * 0.9f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult * 0.1f), GameStatus.currentLevelName, gameStatus.mainMenu.textGuiStyle);
 				}
 			}
 			if (IsGamePaused())
@@ -414,10 +414,10 @@ public class PauseMenuGUI : MonoBehaviour
 		{
 			return;
 		}
-		GUILayout.BeginArea(new Rect(0f, Screen.height / GameStatus.guiMult - gameStatus.shopGuiStyles.buttonHeight, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult), string.Empty, (GUIStyle)gameStatus.shopGuiStyles.buttonGuiStyle);
+		GUILayout.BeginArea(new Rect(0f, Screen.height / GameStatus.guiMult - gameStatus.shopGuiStyles.buttonHeight, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult), string.Empty, gameStatus.shopGuiStyles.buttonGuiStyle);
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
 		GUILayout.FlexibleSpace();
-		if (LevelStatus.recruitFriend.recruitedFriends.Count > 1 && GUILayout.Button("All", (GUIStyle)gameStatus.shopGuiStyles.buttonGuiStyle, GUILayout.Width(gameStatus.shopGuiStyles.buttonWidth), GUILayout.Height(gameStatus.shopGuiStyles.buttonHeight)))
+		if (LevelStatus.recruitFriend.recruitedFriends.Count > 1 && GUILayout.Button("All", gameStatus.shopGuiStyles.buttonGuiStyle, GUILayout.Width(gameStatus.shopGuiStyles.buttonWidth), GUILayout.Height(gameStatus.shopGuiStyles.buttonHeight)))
 		{
 			ShowCommandMenu(-1);
 		}
@@ -430,7 +430,7 @@ public class PauseMenuGUI : MonoBehaviour
 				{
 					GUILayout.Space(gameStatus.shopGuiStyles.buttonWidth * 0.5f);
 				}
-				if (GUILayout.Button((!(LevelStatus.recruitFriend.recruitedFriends[num].deactivatedAvatar != null) || LevelStatus.recruitFriend.recruitedFriends[num].gameObject.activeSelf) ? LevelStatus.recruitFriend.recruitedFriends[num].avatar : LevelStatus.recruitFriend.recruitedFriends[num].deactivatedAvatar, (GUIStyle)gameStatus.shopGuiStyles.buttonGuiStyle, GUILayout.Width(gameStatus.shopGuiStyles.buttonWidth), GUILayout.Height(gameStatus.shopGuiStyles.buttonHeight)))
+				if (GUILayout.Button((!(LevelStatus.recruitFriend.recruitedFriends[num].deactivatedAvatar != null) || LevelStatus.recruitFriend.recruitedFriends[num].gameObject.activeSelf) ? LevelStatus.recruitFriend.recruitedFriends[num].avatar : LevelStatus.recruitFriend.recruitedFriends[num].deactivatedAvatar, gameStatus.shopGuiStyles.buttonGuiStyle, GUILayout.Width(gameStatus.shopGuiStyles.buttonWidth), GUILayout.Height(gameStatus.shopGuiStyles.buttonHeight)))
 				{
 					ShowCommandMenu(num);
 				}
@@ -460,7 +460,7 @@ public class PauseMenuGUI : MonoBehaviour
 
 	public virtual void ShowInGameMenu()
 	{
-		GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - gameStatus.ingameMenu.ingameWidth * 0.5f, Screen.height / GameStatus.guiMult * 0.05f, gameStatus.ingameMenu.ingameWidth, gameStatus.ingameMenu.ingameHeight), string.Empty, (GUIStyle)gameStatus.ingameMenu.backGuiStyle);
+		GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - gameStatus.ingameMenu.ingameWidth * 0.5f, Screen.height / GameStatus.guiMult * 0.05f, gameStatus.ingameMenu.ingameWidth, gameStatus.ingameMenu.ingameHeight), string.Empty, gameStatus.ingameMenu.backGuiStyle);
 		GUILayout.BeginVertical(new GUILayoutOption[0]);
 		GUILayout.FlexibleSpace();
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
@@ -469,16 +469,16 @@ public class PauseMenuGUI : MonoBehaviour
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
 		if (player.tpsCam != null)
 		{
-			if (player.tpsCam.startThirdPerson && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.tpsView), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+			if (player.tpsCam.startThirdPerson && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.tpsView), gameStatus.ingameMenu.buttonsGuiStyle))
 			{
 				player.tpsCam.startThirdPerson = false;
 			}
-			else if (!player.tpsCam.startThirdPerson && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.fpsView), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+			else if (!player.tpsCam.startThirdPerson && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.fpsView), gameStatus.ingameMenu.buttonsGuiStyle))
 			{
 				player.tpsCam.startThirdPerson = true;
 			}
 		}
-		if (((player.tpsCam != null) ? !TPSCamera.downSight : !FPSCamera.downSight) && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.outOfSight), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+		if (((player.tpsCam != null) ? !TPSCamera.downSight : !FPSCamera.downSight) && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.outOfSight), gameStatus.ingameMenu.buttonsGuiStyle))
 		{
 			if (player.tpsCam != null)
 			{
@@ -489,7 +489,7 @@ public class PauseMenuGUI : MonoBehaviour
 				FPSCamera.downSight = true;
 			}
 		}
-		else if (((player.tpsCam != null) ? TPSCamera.downSight : FPSCamera.downSight) && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.inSight), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+		else if (((player.tpsCam != null) ? TPSCamera.downSight : FPSCamera.downSight) && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.inSight), gameStatus.ingameMenu.buttonsGuiStyle))
 		{
 			if (player.tpsCam != null)
 			{
@@ -500,7 +500,7 @@ public class PauseMenuGUI : MonoBehaviour
 				FPSCamera.downSight = false;
 			}
 		}
-		if (((player.tpsAnim != null) ? !player.tpsAnim.crouch : !player.fpsAnim.crouch) && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.standing), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+		if (((player.tpsAnim != null) ? !player.tpsAnim.crouch : !player.fpsAnim.crouch) && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.standing), gameStatus.ingameMenu.buttonsGuiStyle))
 		{
 			if (player.tpsAnim != null)
 			{
@@ -511,7 +511,7 @@ public class PauseMenuGUI : MonoBehaviour
 				player.fpsAnim.Crouch();
 			}
 		}
-		else if (((player.tpsAnim != null) ? player.tpsAnim.crouch : player.fpsAnim.crouch) && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.crouched), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+		else if (((player.tpsAnim != null) ? player.tpsAnim.crouch : player.fpsAnim.crouch) && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.crouched), gameStatus.ingameMenu.buttonsGuiStyle))
 		{
 			if (player.tpsAnim != null)
 			{
@@ -530,19 +530,19 @@ public class PauseMenuGUI : MonoBehaviour
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
 		if (player.weapons[player.currentWeapon].weapon != null)
 		{
-			if (player.weapons[player.currentWeapon].weapon.useSingleFire && player.weapons[player.currentWeapon].weapon.burstMode == BurstMode.Auto && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.autoFireMode), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+			if (player.weapons[player.currentWeapon].weapon.useSingleFire && player.weapons[player.currentWeapon].weapon.burstMode == BurstMode.Auto && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.autoFireMode), gameStatus.ingameMenu.buttonsGuiStyle))
 			{
 				player.weapons[player.currentWeapon].weapon.burstMode = BurstMode.Single;
 			}
-			else if (player.weapons[player.currentWeapon].weapon.useBurstFire && player.weapons[player.currentWeapon].weapon.burstMode == BurstMode.Single && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.singleFireMode), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+			else if (player.weapons[player.currentWeapon].weapon.useBurstFire && player.weapons[player.currentWeapon].weapon.burstMode == BurstMode.Single && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.singleFireMode), gameStatus.ingameMenu.buttonsGuiStyle))
 			{
 				player.weapons[player.currentWeapon].weapon.burstMode = BurstMode.Burst;
 			}
-			else if (player.weapons[player.currentWeapon].weapon.useAutoFire && player.weapons[player.currentWeapon].weapon.burstMode == BurstMode.Burst && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.burstFireMode), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+			else if (player.weapons[player.currentWeapon].weapon.useAutoFire && player.weapons[player.currentWeapon].weapon.burstMode == BurstMode.Burst && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.burstFireMode), gameStatus.ingameMenu.buttonsGuiStyle))
 			{
 				player.weapons[player.currentWeapon].weapon.burstMode = BurstMode.Auto;
 			}
-			if (!player.primary && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.secondaryMode), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+			if (!player.primary && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.secondaryMode), gameStatus.ingameMenu.buttonsGuiStyle))
 			{
 				int num = 0;
 				SwitchWeapons[] switchWeapons = player.switchWeapons;
@@ -551,7 +551,7 @@ public class PauseMenuGUI : MonoBehaviour
 					switchWeapons[num].PrimarySecondary();
 				}
 			}
-			else if (player.primary && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.primaryMode), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+			else if (player.primary && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.primaryMode), gameStatus.ingameMenu.buttonsGuiStyle))
 			{
 				int num2 = 0;
 				SwitchWeapons[] switchWeapons2 = player.switchWeapons;
@@ -561,15 +561,15 @@ public class PauseMenuGUI : MonoBehaviour
 				}
 			}
 		}
-		if (GUILayout.Button(new GUIContent(gameStatus.ingameMenu.previousWeapon), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+		if (GUILayout.Button(new GUIContent(gameStatus.ingameMenu.previousWeapon), gameStatus.ingameMenu.buttonsGuiStyle))
 		{
 			player.playerWeapons.PreviousWeapon();
 		}
-		if (GUILayout.Button(new GUIContent(gameStatus.ingameMenu.nextWeapon), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+		if (GUILayout.Button(new GUIContent(gameStatus.ingameMenu.nextWeapon), gameStatus.ingameMenu.buttonsGuiStyle))
 		{
 			player.playerWeapons.NextWeapon();
 		}
-		if (player.weapons[player.currentWeapon].hasWeapon && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.dropWeapon), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+		if (player.weapons[player.currentWeapon].hasWeapon && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.dropWeapon), gameStatus.ingameMenu.buttonsGuiStyle))
 		{
 			player.Drop(player.currentWeapon, true);
 		}
@@ -579,7 +579,7 @@ public class PauseMenuGUI : MonoBehaviour
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
 		GUILayout.Label("Go to pause menu:");
 		GUILayout.FlexibleSpace();
-		if (GUILayout.Button(new GUIContent(gameStatus.ingameMenu.pauseMenu), (GUIStyle)gameStatus.ingameMenu.buttonsGuiStyle))
+		if (GUILayout.Button(new GUIContent(gameStatus.ingameMenu.pauseMenu), gameStatus.ingameMenu.buttonsGuiStyle))
 		{
 			ingameMenu = false;
 			PauseGame();
@@ -688,7 +688,7 @@ public class PauseMenuGUI : MonoBehaviour
 		}
 		if (GameStatus.isTablet)
 		{
-			GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - width * 0.5f, Screen.height / (2 * GameStatus.guiMult) - height * 0.5f, width, height), text, (GUIStyle)gameStatus.mainMenu.backGuiStyle);
+			GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - width * 0.5f, Screen.height / (2 * GameStatus.guiMult) - height * 0.5f, width, height), text, gameStatus.mainMenu.backGuiStyle);
 		}
 		else
 		{
@@ -697,7 +697,7 @@ public class PauseMenuGUI : MonoBehaviour
 			{
 				height = Screen.height / GameStatus.guiMult - GUI.skin.window.padding.top;
 			}
-			GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - width * 0.5f, (!flag) ? (GUI.skin.window.padding.top) : (Screen.height / (2 * GameStatus.guiMult) - height * 0.5f), width, height), text, (GUIStyle)gameStatus.mainMenu.backGuiStyle);
+			GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - width * 0.5f, (!flag) ? (GUI.skin.window.padding.top) : (Screen.height / (2 * GameStatus.guiMult) - height * 0.5f), width, height), text, gameStatus.mainMenu.backGuiStyle);
 		}
 		if (gameStatus.mainMenu.backGuiStyle != "window")
 		{
