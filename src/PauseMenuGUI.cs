@@ -336,7 +336,7 @@ public class PauseMenuGUI : MonoBehaviour
 	public virtual void PauseMenu()
 	{
 		BeginPage(gameStatus.mainMenu.menuWidth * 0.75f, gameStatus.mainMenu.menuHeight);
-		GUILayout.BeginVertical(new GUILayoutOption[0]);
+		GUILayout.BeginVertical();
 		GUILayout.FlexibleSpace();
 		if (!gameOver)
 		{
@@ -415,7 +415,7 @@ public class PauseMenuGUI : MonoBehaviour
 			return;
 		}
 		GUILayout.BeginArea(new Rect(0f, Screen.height / GameStatus.guiMult - gameStatus.shopGuiStyles.buttonHeight, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult), string.Empty, gameStatus.shopGuiStyles.buttonGuiStyle);
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
 		if (LevelStatus.recruitFriend.recruitedFriends.Count > 1 && GUILayout.Button("All", gameStatus.shopGuiStyles.buttonGuiStyle, GUILayout.Width(gameStatus.shopGuiStyles.buttonWidth), GUILayout.Height(gameStatus.shopGuiStyles.buttonHeight)))
 		{
@@ -461,12 +461,12 @@ public class PauseMenuGUI : MonoBehaviour
 	public virtual void ShowInGameMenu()
 	{
 		GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - gameStatus.ingameMenu.ingameWidth * 0.5f, Screen.height / GameStatus.guiMult * 0.05f, gameStatus.ingameMenu.ingameWidth, gameStatus.ingameMenu.ingameHeight), string.Empty, gameStatus.ingameMenu.backGuiStyle);
-		GUILayout.BeginVertical(new GUILayoutOption[0]);
+		GUILayout.BeginVertical();
 		GUILayout.FlexibleSpace();
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-		GUILayout.BeginVertical(new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
+		GUILayout.BeginVertical();
 		GUILayout.Label("Player controls:");
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
 		if (player.tpsCam != null)
 		{
 			if (player.tpsCam.startThirdPerson && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.tpsView), gameStatus.ingameMenu.buttonsGuiStyle))
@@ -525,9 +525,9 @@ public class PauseMenuGUI : MonoBehaviour
 		GUILayout.EndHorizontal();
 		GUILayout.EndVertical();
 		GUILayout.FlexibleSpace();
-		GUILayout.BeginVertical(new GUILayoutOption[0]);
+		GUILayout.BeginVertical();
 		GUILayout.Label("Weapon controls:");
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
 		if (player.weapons[player.currentWeapon].weapon != null)
 		{
 			if (player.weapons[player.currentWeapon].weapon.useSingleFire && player.weapons[player.currentWeapon].weapon.burstMode == BurstMode.Auto && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.autoFireMode), gameStatus.ingameMenu.buttonsGuiStyle))
@@ -576,7 +576,7 @@ public class PauseMenuGUI : MonoBehaviour
 		GUILayout.EndHorizontal();
 		GUILayout.EndVertical();
 		GUILayout.EndHorizontal();
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
 		GUILayout.Label("Go to pause menu:");
 		GUILayout.FlexibleSpace();
 		if (GUILayout.Button(new GUIContent(gameStatus.ingameMenu.pauseMenu), gameStatus.ingameMenu.buttonsGuiStyle))
@@ -724,7 +724,7 @@ public class PauseMenuGUI : MonoBehaviour
 	{
 		if (currentPage == Page.Options)
 		{
-			if (GUILayout.Button("Save/Back", new GUILayoutOption[0]))
+			if (GUILayout.Button("Save/Back"))
 			{
 				SaveSettings();
 				currentPage = Page.Main;
@@ -738,7 +738,7 @@ public class PauseMenuGUI : MonoBehaviour
 
 	public virtual void ShowButtons()
 	{
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
 		if (dialogScript != null)
 		{
@@ -988,7 +988,7 @@ public class PauseMenuGUI : MonoBehaviour
 				GUILayout.Label(RuntimeServices.op_Addition("Quality: ", names[i]));
 			}
 		}
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
 		if (GUILayout.Button("Decrease"))
 		{
 			QualitySettings.DecreaseLevel();
@@ -1005,9 +1005,9 @@ public class PauseMenuGUI : MonoBehaviour
 		gameStatus.autoAim.autoAiming = GUILayout.Toggle(gameStatus.autoAim.autoAiming, "Autoaiming");
 		if (gameStatus.autoAim.autoAiming)
 		{
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+			GUILayout.BeginHorizontal();
 			GUILayout.Space(GUI.skin.toggle.fixedWidth * 0.75f);
-			GUILayout.BeginVertical(new GUILayoutOption[0]);
+			GUILayout.BeginVertical();
 			gameStatus.autoAim.isSelectable = GUILayout.Toggle(gameStatus.autoAim.isSelectable, "Selectable Mode");
 			gameStatus.autoAim.relativeToPlayer = GUILayout.Toggle(gameStatus.autoAim.relativeToPlayer, "Autoaiming relative to Player");
 			GUILayout.EndVertical();
@@ -1018,9 +1018,9 @@ public class PauseMenuGUI : MonoBehaviour
 			GameStatus.showRadar = GUILayout.Toggle(GameStatus.showRadar, "Show Radar");
 			if (GameStatus.showRadar)
 			{
-				GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+				GUILayout.BeginHorizontal();
 				GUILayout.Space(GUI.skin.toggle.fixedWidth * 0.75f);
-				GUILayout.BeginVertical(new GUILayoutOption[0]);
+				GUILayout.BeginVertical();
 				GameStatus.realMode = GUILayout.Toggle(GameStatus.realMode, "Hardcore Realistic Mode");
 				GUILayout.EndVertical();
 				GUILayout.EndHorizontal();
@@ -1044,9 +1044,9 @@ public class PauseMenuGUI : MonoBehaviour
 		GameStatus.useGyro = GUILayout.Toggle(GameStatus.useGyro, "Use Gyroscope");
 		if (GameStatus.useGyro)
 		{
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+			GUILayout.BeginHorizontal();
 			GUILayout.Space(GUI.skin.toggle.fixedWidth * 0.75f);
-			GUILayout.BeginVertical(new GUILayoutOption[0]);
+			GUILayout.BeginVertical();
 			GameStatus.fullVR = GUILayout.Toggle(GameStatus.fullVR, "Virtual Reality Mode");
 			if (GameStatus.fullVR)
 			{
@@ -1092,7 +1092,7 @@ public class PauseMenuGUI : MonoBehaviour
 		{
 			GUILayout.Label(credits[i]);
 		}
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
 		if (gameStatus.mainMenu.creditsUrl != string.Empty && GUILayout.Button(gameStatus.mainMenu.creditsButtonText))
 		{
@@ -1100,7 +1100,7 @@ public class PauseMenuGUI : MonoBehaviour
 		}
 		GUILayout.FlexibleSpace();
 		GUILayout.EndHorizontal();
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
 		int j = 0;
 		Texture[] creditIcons = gameStatus.mainMenu.creditIcons;
 		for (int length2 = creditIcons.Length; j < length2; j++)
