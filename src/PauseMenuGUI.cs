@@ -296,10 +296,10 @@ public class PauseMenuGUI : MonoBehaviour
 		{
 			if (scrollVelocity != 0)
 			{
-				float num = (Time.time - timeTouchPhaseEnded) / inertiaDuration;
-				float num2 = Mathf.Lerp(scrollVelocity, 0f, num);
-				scrollPosition.y = scrollPosition.y + num2 * Time.deltaTime;
-				if (!(num < inertiaDuration))
+				float t = (Time.time - timeTouchPhaseEnded) / inertiaDuration;
+				float frameVelocity = Mathf.Lerp(scrollVelocity, 0f, t);
+				scrollPosition.y = scrollPosition.y + frameVelocity * Time.deltaTime;
+				if (!(t < inertiaDuration))
 				{
 					scrollVelocity = 0;
 				}
