@@ -421,21 +421,21 @@ public class PauseMenuGUI : MonoBehaviour
 		{
 			ShowCommandMenu(-1);
 		}
-		int num = 0;
-		while (num < LevelStatus.recruitFriend.recruitedFriends.Count)
+		int i = 0;
+		while (i < LevelStatus.recruitFriend.recruitedFriends.Count)
 		{
-			if (LevelStatus.recruitFriend.recruitedFriends[num] != null)
+			if (LevelStatus.recruitFriend.recruitedFriends[i] != null)
 			{
 				if (LevelStatus.recruitFriend.recruitedFriends.Count > 1)
 				{
 					GUILayout.Space(gameStatus.shopGuiStyles.buttonWidth * 0.5f);
 				}
-				if (GUILayout.Button((!(LevelStatus.recruitFriend.recruitedFriends[num].deactivatedAvatar != null) || LevelStatus.recruitFriend.recruitedFriends[num].gameObject.activeSelf) ? LevelStatus.recruitFriend.recruitedFriends[num].avatar : LevelStatus.recruitFriend.recruitedFriends[num].deactivatedAvatar, gameStatus.shopGuiStyles.buttonGuiStyle, GUILayout.Width(gameStatus.shopGuiStyles.buttonWidth), GUILayout.Height(gameStatus.shopGuiStyles.buttonHeight)))
+				if (GUILayout.Button((!(LevelStatus.recruitFriend.recruitedFriends[i].deactivatedAvatar != null) || LevelStatus.recruitFriend.recruitedFriends[i].gameObject.activeSelf) ? LevelStatus.recruitFriend.recruitedFriends[i].avatar : LevelStatus.recruitFriend.recruitedFriends[i].deactivatedAvatar, gameStatus.shopGuiStyles.buttonGuiStyle, GUILayout.Width(gameStatus.shopGuiStyles.buttonWidth), GUILayout.Height(gameStatus.shopGuiStyles.buttonHeight)))
 				{
-					ShowCommandMenu(num);
+					ShowCommandMenu(i);
 				}
 			}
-			num++;
+			i++;
 		}
 		GUILayout.FlexibleSpace();
 		GUILayout.EndHorizontal();
@@ -544,20 +544,20 @@ public class PauseMenuGUI : MonoBehaviour
 			}
 			if (!player.primary && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.secondaryMode), gameStatus.ingameMenu.buttonsGuiStyle))
 			{
-				int num = 0;
+				int i = 0;
 				SwitchWeapons[] switchWeapons = player.switchWeapons;
-				for (int length = switchWeapons.Length; num < length; num++)
+				for (int length = switchWeapons.Length; i < length; i++)
 				{
-					switchWeapons[num].PrimarySecondary();
+					switchWeapons[i].PrimarySecondary();
 				}
 			}
 			else if (player.primary && GUILayout.Button(new GUIContent(gameStatus.ingameMenu.primaryMode), gameStatus.ingameMenu.buttonsGuiStyle))
 			{
-				int num2 = 0;
-				SwitchWeapons[] switchWeapons2 = player.switchWeapons;
-				for (int length2 = switchWeapons2.Length; num2 < length2; num2++)
+				int i = 0;
+				SwitchWeapons[] switchWeapons = player.switchWeapons;
+				for (int length = switchWeapons.Length; i < length; i++)
 				{
-					switchWeapons2[num2].PrimarySecondary();
+					switchWeapons[i].PrimarySecondary();
 				}
 			}
 		}
