@@ -778,34 +778,34 @@ public class PauseMenuGUI : MonoBehaviour
 	public virtual void ShowLevels()
 	{
 		BeginPage(gameStatus.mainMenu.menuWidth, gameStatus.mainMenu.menuHeight);
-		int i = 0;
-		int num = 0;
-		for (int i2 = 0; i2 < gameStatus.levels.Length - 1; i2++)
+		int lastDoneQuestNumber = 0;
+		int currentLevel = 0;
+		for (int i = 0; i < gameStatus.levels.Length - 1; i++)
 		{
-			if (gameStatus.levels[i2].levelDone)
+			if (gameStatus.levels[i].levelDone)
 			{
-				num = i2 + 1;
+				currentLevel = i + 1;
 			}
 		}
 		if (!gameStatus.arcadeMode)
 		{
 			int j = 0;
-			while (j < gameStatus.levels[num].quests.Length)
+			while (j < gameStatus.levels[currentLevel].quests.Length)
 			{
-				if (PlayerPrefs.GetInt(gameStatus.levels[num].quests[j].level) == 3 && gameStatus.levels[num].quests[j].number > i)
+				if (PlayerPrefs.GetInt(gameStatus.levels[currentLevel].quests[j].level) == 3 && gameStatus.levels[currentLevel].quests[j].number > lastDoneQuestNumber)
 				{
-					i = gameStatus.levels[num].quests[j].number;
+					lastDoneQuestNumber = gameStatus.levels[currentLevel].quests[j].number;
 				}
 				j++;
 			}
-			if (gameStatus.resumeLevelIndex >= num && gameStatus.resumeQuestIndex != -1 && ((gameStatus.resumeQuestNumber == i && i < gameStatus.levels[num].quests.Length) || (gameStatus.resumeQuestNumber > i && gameStatus.resumeQuestNumber <= gameStatus.levels[num].quests.Length)))
+			if (gameStatus.resumeLevelIndex >= currentLevel && gameStatus.resumeQuestIndex != -1 && ((gameStatus.resumeQuestNumber == lastDoneQuestNumber && lastDoneQuestNumber < gameStatus.levels[currentLevel].quests.Length) || (gameStatus.resumeQuestNumber > lastDoneQuestNumber && gameStatus.resumeQuestNumber <= gameStatus.levels[currentLevel].quests.Length)))
 			{
 				ShowHorizontal(gameStatus.resumeLevelIndex, gameStatus.resumeQuestIndex, true, "Load current");
 			}
 		}
-		else if (num > 1 && !gameStatus.levels[num].levelDone)
+		else if (currentLevel > 1 && !gameStatus.levels[currentLevel].levelDone)
 		{
-			ShowHorizontal(num, -1, false, "Load current");
+			ShowHorizontal(currentLevel, -1, false, "Load current");
 		}
 		scrollPosition = GUILayout.BeginScrollView(scrollPosition);
 		for (int k = 0; k < gameStatus.levels.Length; k++)
