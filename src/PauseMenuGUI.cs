@@ -792,7 +792,7 @@ public class PauseMenuGUI : MonoBehaviour
 			int j = 0;
 			while (j < gameStatus.levels[currentLevel].quests.Length)
 			{
-				if (PlayerPrefs.GetInt(gameStatus.levels[currentLevel].quests[j].level) == 3 && gameStatus.levels[currentLevel].quests[j].number > lastDoneQuestNumber)
+				if (PlayerPrefs.GetInt(gameStatus.levels[currentLevel].quests[j].level) == (int)QuestState.Done && gameStatus.levels[currentLevel].quests[j].number > lastDoneQuestNumber)
 				{
 					lastDoneQuestNumber = gameStatus.levels[currentLevel].quests[j].number;
 				}
@@ -816,7 +816,7 @@ public class PauseMenuGUI : MonoBehaviour
 				{
 					for (int m = 0; m < gameStatus.levels[k].quests.Length; m++)
 					{
-						if (gameStatus.levels[k].quests[m].number == l && PlayerPrefs.GetInt(gameStatus.levels[k].quests[m].level) == 3)
+						if (gameStatus.levels[k].quests[m].number == l && PlayerPrefs.GetInt(gameStatus.levels[k].quests[m].level) == (int)QuestState.Done)
 						{
 							ShowHorizontal(k, m, false, "Load");
 						}
