@@ -662,42 +662,42 @@ public class PauseMenuGUI : MonoBehaviour
 
 	public virtual void BeginPage(float width, float height)
 	{
-		string text = string.Empty;
+		string title = string.Empty;
 		if (gameStatus.mainMenu.backGuiStyle == "window")
 		{
 			if (currentPage == Page.Main)
 			{
-				text = ((!GameStatus.isTablet) ? ((!isMainMenu) ? ((!gameOver) ? "Pause" : "Game Over") : gameStatus.mainMenu.gameTitle) : ((isMainMenu) ? "Main Menu" : ((!gameOver) ? "Pause Menu" : "Game Over Menu")));
+				title = ((!GameStatus.isTablet) ? ((!isMainMenu) ? ((!gameOver) ? "Pause" : "Game Over") : gameStatus.mainMenu.gameTitle) : ((isMainMenu) ? "Main Menu" : ((!gameOver) ? "Pause Menu" : "Game Over Menu")));
 			}
 			else if (currentPage == Page.LoadLevels)
 			{
-				text = "Load Game";
+				title = "Load Game";
 			}
 			else if (currentPage == Page.Options)
 			{
-				text = "Options";
+				title = "Options";
 			}
 			else if (currentPage == Page.Credits)
 			{
-				text = "Credits";
+				title = "Credits";
 			}
 			else if (showDialog)
 			{
-				text = dialogTitle;
+				title = dialogTitle;
 			}
 		}
 		if (GameStatus.isTablet)
 		{
-			GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - width * 0.5f, Screen.height / (2 * GameStatus.guiMult) - height * 0.5f, width, height), text, gameStatus.mainMenu.backGuiStyle);
+			GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - width * 0.5f, Screen.height / (2 * GameStatus.guiMult) - height * 0.5f, width, height), title, gameStatus.mainMenu.backGuiStyle);
 		}
 		else
 		{
-			bool flag = Screen.height / GameStatus.guiMult > height + GUI.skin.window.padding.top * 2f;
+			bool fitsScreen = Screen.height / GameStatus.guiMult > height + GUI.skin.window.padding.top * 2f;
 			if (!(Screen.height / GameStatus.guiMult >= height + GUI.skin.window.padding.top))
 			{
 				height = Screen.height / GameStatus.guiMult - GUI.skin.window.padding.top;
 			}
-			GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - width * 0.5f, (!flag) ? (GUI.skin.window.padding.top) : (Screen.height / (2 * GameStatus.guiMult) - height * 0.5f), width, height), text, gameStatus.mainMenu.backGuiStyle);
+			GUILayout.BeginArea(new Rect(Screen.width / (2 * GameStatus.guiMult) - width * 0.5f, (!fitsScreen) ? (GUI.skin.window.padding.top) : (Screen.height / (2 * GameStatus.guiMult) - height * 0.5f), width, height), title, gameStatus.mainMenu.backGuiStyle);
 		}
 		if (gameStatus.mainMenu.backGuiStyle != "window")
 		{
