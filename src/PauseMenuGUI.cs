@@ -932,22 +932,21 @@ public class PauseMenuGUI : MonoBehaviour
 			}
 			scrollPosition2 = GUILayout.BeginScrollView(scrollPosition2, GUILayout.Width(0f), GUILayout.Height(gameStatus.mainMenu.menuHeight * 0.25f));
 			int i = 0;
-			Resolution[] array = resolutions;
-			for (int length = array.Length; i < length; i++)
+			for (int length = resolutions.Length; i < length; i++)
 			{
-				if (GUILayout.Button(RuntimeServices.op_Addition(RuntimeServices.op_Addition(array[i].width, "x"), array[i].height)))
+				if (GUILayout.Button(RuntimeServices.op_Addition(RuntimeServices.op_Addition(resolutions[i].width, "x"), resolutions[i].height)))
 				{
 					if (Screen.fullScreen || IsBrowser())
 					{
-						Screen.SetResolution(array[i].width, array[i].height, true);
+						Screen.SetResolution(resolutions[i].width, resolutions[i].height, true);
 						GameStatus.fullscreenMode = true;
 					}
 					else
 					{
-						Screen.SetResolution(array[i].width, array[i].height, false);
+						Screen.SetResolution(resolutions[i].width, resolutions[i].height, false);
 						GameStatus.fullscreenMode = false;
 					}
-					GameStatus.savedRes = array[i];
+					GameStatus.savedRes = resolutions[i];
 				}
 			}
 			GUILayout.EndScrollView();
@@ -1148,11 +1147,10 @@ public class PauseMenuGUI : MonoBehaviour
 		BeginPage(gameStatus.mainMenu.menuWidth * 0.75f, gameStatus.mainMenu.menuHeight * ((index != -2) ? 1f : 0.75f));
 		if (index == -2)
 		{
-			string[] array = dialogText;
 			int i = 0;
-			for (int length = array.Length; i < length; i++)
+			for (int length = dialogText.Length; i < length; i++)
 			{
-				GUILayout.Label(array[i]);
+				GUILayout.Label(dialogText[i]);
 			}
 		}
 		else
@@ -1257,10 +1255,9 @@ public class PauseMenuGUI : MonoBehaviour
 	public virtual void HideGUI(bool hide)
 	{
 		hideGUI = hide;
-		HideGuiWhenPaused[] array = hideScripts;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < hideScripts.Length; i++)
 		{
-			array[i].DidPause(hide);
+			hideScripts[i].DidPause(hide);
 		}
 	}
 
