@@ -57,7 +57,7 @@ public class PauseMenuGUI : MonoBehaviour
 
 	private bool wasLocked;
 
-	private bool levelName;
+	private bool showLevelName;
 
 	private bool showDestination;
 
@@ -257,7 +257,7 @@ public class PauseMenuGUI : MonoBehaviour
 						ShowDialog(recruitNumber);
 					}
 				}
-				if (levelName)
+				if (showLevelName)
 				{
 					GUI.Label(new Rect(0f, Screen.height / GameStatus.guiMult * 0.9f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult * 0.1f), GameStatus.currentLevelName, gameStatus.mainMenu.textGuiStyle);
 				}
@@ -1284,9 +1284,9 @@ public class PauseMenuGUI : MonoBehaviour
 			yield return null;
 		}
 		yield return new WaitForSeconds(1f);
-		levelName = true;
+		showLevelName = true;
 		yield return new WaitForSeconds(5f);
-		levelName = false;
+		showLevelName = false;
 	}
 
 	public virtual bool IsGamePaused()
