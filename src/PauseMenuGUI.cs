@@ -234,9 +234,9 @@ public class PauseMenuGUI : MonoBehaviour
 			{
 				if (gameStatus.mainMenu.alternateBackground != null && (LevelStatus.pauseEffect == null || !GameStatus.enableEffects))
 				{
-					GUIStyle gUIStyle = new GUIStyle();
-					gUIStyle.normal.background = gameStatus.mainMenu.alternateBackground;
-					GUI.Label(new Rect(0f, 0f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult), string.Empty, gUIStyle);
+					GUIStyle backgroundStyle = new GUIStyle();
+					backgroundStyle.normal.background = gameStatus.mainMenu.alternateBackground;
+					GUI.Label(new Rect(0f, 0f, Screen.width / GameStatus.guiMult, Screen.height / GameStatus.guiMult), string.Empty, backgroundStyle);
 				}
 				if (GameStatus.isTablet)
 				{
