@@ -9,7 +9,7 @@ public class LevelLoadFade : MonoBehaviour
 {
     public static string loadFadeLevel;
     public static float loadFadeLength;
-    public static bool loadFadeTexture;								//is fade object texture or just color
+    public static bool loadFadeIsColor;								//is fade object texture or just color
 
     private GameStatus gameStatus;
 	private LevelStatus levelStatus;
@@ -40,7 +40,7 @@ public class LevelLoadFade : MonoBehaviour
         fadeObj.guiTexture.texture = fadeTexture;
         LevelLoadFade.loadFadeLevel = level;
         LevelLoadFade.loadFadeLength = fadeLength;
-        LevelLoadFade.loadFadeTexture = false;
+        LevelLoadFade.loadFadeIsColor = false;
         fadeObj.GetComponent<LevelLoadFade>().SendMessage("DoFade");
     }
 
@@ -56,7 +56,7 @@ public class LevelLoadFade : MonoBehaviour
         fadeObj.guiTexture.texture = tempFade;
         LevelLoadFade.loadFadeLevel = level;
         LevelLoadFade.loadFadeLength = fadeLength;
-        LevelLoadFade.loadFadeTexture = true;
+        LevelLoadFade.loadFadeIsColor = true;
         DontDestroyOnLoad(tempFade);
         fadeObj.GetComponent<LevelLoadFade>().SendMessage("DoFade");
     }
@@ -138,7 +138,7 @@ public class LevelLoadFade : MonoBehaviour
         GameStatus.fade = false;
         Destroy(this.gameObject);
 
-        if (loadFadeTexture)
+        if (loadFadeIsColor)
             Destroy(this.guiTexture.texture);
     }
 
