@@ -9,7 +9,7 @@ public class FullscreenGUITexture : MonoBehaviour{
 	public Camera onlySpecificCamera;
 	
 	private GUITexture gui;
-	private float tK;
+	private float textureAspect;
 	
 	public virtual void Start (){
 		transform.position = new Vector3(0.5F,0.5F,-1);
@@ -23,7 +23,7 @@ public class FullscreenGUITexture : MonoBehaviour{
 			pixelInset.height = gui.texture.height;
 			gui.pixelInset = pixelInset;
 		}
-		tK = gui.pixelInset.width/gui.pixelInset.height;
+		textureAspect = gui.pixelInset.width/gui.pixelInset.height;
 		
 		SetTexture();
 	}
@@ -38,8 +38,8 @@ public class FullscreenGUITexture : MonoBehaviour{
 	public virtual void SetTexture (){
 		float tX = Screen.width;
 		float tY = Screen.height;
-		float tRes = tX/tY;
-		Vector2 size = (inscribed ? tRes > tK : tRes < tK) ? new Vector2(Screen.height * tK, Screen.height) : new Vector2(Screen.width, Screen.width / tK);
+		float screenAspect = tX/tY;
+		Vector2 size = (inscribed ? screenAspect > textureAspect : screenAspect < textureAspect) ? new Vector2(Screen.height * textureAspect, Screen.height) : new Vector2(Screen.width, Screen.width / textureAspect);
 		gui.pixelInset = new Rect(-size.x*0.5F,-size.y*0.5F, size.x, size.y);
 	}
 }
