@@ -25,7 +25,7 @@ public class TimedFadeText : MonoBehaviour {
 	public void Awake() {
 		gui = GetComponent<GUIText>();
 		//Requre valid material
-		if(!(bool)gui.material) {
+		if(!gui.material) {
 			Debug.Log("TimedFadeText script requires a material assigned to GUIText component!");
 			enabled = false;
 		}
