@@ -35,13 +35,10 @@ public class SlowMo : MonoBehaviour
             return;
         }
 
-        float val;
         AudioSource[] sources;
         if (adjusted)
         {
-            val = Mathf.SmoothDamp(Time.timeScale, timeMultiplier, ref tVelocity, smoothTime);
-
-            Time.timeScale = val;
+            Time.timeScale = Mathf.SmoothDamp(Time.timeScale, timeMultiplier, ref tVelocity, smoothTime);
 
             sources = FindObjectsOfType(typeof(AudioSource)) as AudioSource[];
             foreach (AudioSource src in sources)
