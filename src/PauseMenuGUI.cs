@@ -1102,7 +1102,7 @@ public class PauseMenuGUI : MonoBehaviour
 		GUILayout.BeginHorizontal();
 		int j = 0;
 		Texture[] creditIcons = gameStatus.mainMenu.creditIcons;
-		for (int length2 = creditIcons.Length; j < length2; j++)
+		for (int length = creditIcons.Length; j < length; j++)
 		{
 			GUILayout.FlexibleSpace();
 			GUILayout.Label(creditIcons[j]);
