@@ -69,7 +69,7 @@ public class QuestStatus : MonoBehaviour
 			// questGoal starts active only when the stored quest state's integer value is 2;
 			// otherwise it stays hidden until QuestCompleted turns it on.
 			int state = (int)LevelStatus.gameStatus.levels[GameStatus.currLevelIndex].quests[GameStatus.currQuestIndex].questState;
-			questGoal.SetActive(state == 2);
+			questGoal.SetActive(state == (int)QuestState.Completed);
 		}
 		
 		if (questIntro.introType != IntroType.NoIntro)
@@ -100,8 +100,7 @@ public class QuestStatus : MonoBehaviour
 
 			// A random first delay within one interval keeps several instances from running
 			// CheckState on the same frame.
-			float t = Random.Range(0f, updateInterval);
-			InvokeRepeating("CheckState", t, updateInterval);
+			InvokeRepeating("CheckState", Random.Range(0f, updateInterval), updateInterval);
 		}
 			
 		StartCoroutine(ShowQuestName());
@@ -118,9 +117,9 @@ public class QuestStatus : MonoBehaviour
 		// against the Start snapshot, uncounted ones fall back to CheckEnemies or CheckItems.
 		if (needToKillAllEnemies && ((questEnemies > 0 || questBosses > 0) ? GameStatus.enemiesKilled < wereEnemies + questEnemies || GameStatus.bossesKilled < wereBosses + questBosses : !CheckEnemies()))
 		{
-			string cl = "Not all enemies were killed yet";
-			player.InfoText(cl);
-			LevelStatus.buttonController.SendMessage("SetNewTaskDelayed", cl);
+			string info = "Not all enemies were killed yet";
+			player.InfoText(info);
+			LevelStatus.buttonController.SendMessage("SetNewTaskDelayed", info);
 		}
 		else if (needToFindAllItems && (itemsNeeded > 0 ? GameStatus.itemsFound < wereItems + itemsNeeded : !CheckItems()))
 		{
@@ -130,15 +129,15 @@ public class QuestStatus : MonoBehaviour
 		}
 		else if (needToOpenAllDoors && !(LevelStatus.player.firstKeyUsed && LevelStatus.player.secondKeyUsed && LevelStatus.player.thirdKeyUsed))
 		{
-			string ifo = "Not all doors were opened yet";
-			player.InfoText(ifo);
-			LevelStatus.buttonController.SendMessage("SetNewTaskDelayed", ifo);
+			string info = "Not all doors were opened yet";
+			player.InfoText(info);
+			LevelStatus.buttonController.SendMessage("SetNewTaskDelayed", info);
 		}
 		else if (needToDestroyObjects && !CheckObjects())
 		{
-			string inf = "Not all required objects were destroyed yet";
-			player.InfoText(inf);
-			LevelStatus.buttonController.SendMessage("SetNewTaskDelayed", inf);
+			string info = "Not all required objects were destroyed yet";
+			player.InfoText(info);
+			LevelStatus.buttonController.SendMessage("SetNewTaskDelayed", info);
 		}
 		else
 		{
