@@ -21,14 +21,14 @@ public class Shop : MonoBehaviour
 	public float touchDistance = 6f;
 	
 	private List<Goods> seller = new List<Goods>();
-	private List<Goods> player = new List<Goods>();
+	private List<Goods> playerGoods = new List<Goods>();
 	private List<Goods> buyer = new List<Goods>();
 	private ShopPage currentPage;
 	
 	private int typeToolbarInt;
 	private string[] typeToolbarStrings = new string[]{"Weapon", "Ammo", "Other"};
 	private Vector2 scrollPosition = new Vector2(0,0);
-	private Vector2 scrollPosition2 = new Vector2(0,0);
+	private Vector2 buyerScrollPosition = new Vector2(0,0);
 	private int[] prices;
 	private int amount;
 	private bool notEnough;
@@ -49,8 +49,7 @@ public class Shop : MonoBehaviour
 			touchObject.SetActive(false);
 			
 			// Set level of detail
-			float waitTime = UnityEngine.Random.Range(0f ,updateInterval);
-			InvokeRepeating("CheckLOD", waitTime, updateInterval);
+			InvokeRepeating("CheckLOD", UnityEngine.Random.Range(0f ,updateInterval), updateInterval);
 		}
 	}
 	
@@ -112,7 +111,7 @@ public class Shop : MonoBehaviour
 				BuyGoods(seller);
 				break;
 			case ShopPage.Sell:
-				BuyGoods(player);
+				BuyGoods(playerGoods);
 				break;
 			default:
 				currentPage = ShopPage.Start;
@@ -188,7 +187,7 @@ public class Shop : MonoBehaviour
 		bool areaEmpty = true;
 		int price;
 		
-		bool total;
+		bool onTab;
 		float buttonWidth;
 		GUIStyle marked = null;
 		
@@ -220,9 +219,9 @@ public class Shop : MonoBehaviour
 		
 		for(i=0; i<arr.Count; i++)
 		{
-			total = typeToolbarInt == 0 ? arr[i].goodsType == PickupType.Weapon && arr[i].index == LevelStatus.player.FindPrimary(arr[i].index)  : typeToolbarInt == 1 ? arr[i].goodsType == PickupType.Ammo : arr[i].goodsType != PickupType.Weapon && arr[i].goodsType != PickupType.Ammo;
+			onTab = typeToolbarInt == 0 ? arr[i].goodsType == PickupType.Weapon && arr[i].index == LevelStatus.player.FindPrimary(arr[i].index)  : typeToolbarInt == 1 ? arr[i].goodsType == PickupType.Ammo : arr[i].goodsType != PickupType.Weapon && arr[i].goodsType != PickupType.Ammo;
 			
-			if(total && arr[i].amount > 0)
+			if(onTab && arr[i].amount > 0)
 			{
 				areaEmpty = false;
 				price = currentPage == ShopPage.Sell && arr[i].goodsType == PickupType.Armor ? Mathf.RoundToInt(arr[i].price * (arr[i].points/arr[i].maxPoints) * finalComission) : Mathf.RoundToInt(arr[i].price * finalComission);
@@ -308,14 +307,14 @@ public class Shop : MonoBehaviour
         GUILayout.FlexibleSpace();
 		
 		areaEmpty = true;
-		scrollPosition2 = GUILayout.BeginScrollView(scrollPosition2);
+		buyerScrollPosition = GUILayout.BeginScrollView(buyerScrollPosition);
 		GUILayout.BeginHorizontal();
 		
 		for(i=0; i<buyer.Count; i++)
 		{
-			total = typeToolbarInt == 0 ? buyer[i].goodsType == PickupType.Weapon : typeToolbarInt == 1 ? buyer[i].goodsType == PickupType.Ammo : buyer[i].goodsType != PickupType.Weapon && buyer[i].goodsType != PickupType.Ammo;
+			onTab = typeToolbarInt == 0 ? buyer[i].goodsType == PickupType.Weapon : typeToolbarInt == 1 ? buyer[i].goodsType == PickupType.Ammo : buyer[i].goodsType != PickupType.Weapon && buyer[i].goodsType != PickupType.Ammo;
 			
-			if(total && buyer[i].amount > 0)
+			if(onTab && buyer[i].amount > 0)
 			{
 				areaEmpty = false;
 				prices[i] = currentPage == ShopPage.Sell && buyer[i].goodsType == PickupType.Armor ? Mathf.RoundToInt(buyer[i].price * (buyer[i].points/buyer[i].maxPoints) * finalComission) : Mathf.RoundToInt(buyer[i].price * finalComission);
@@ -424,7 +423,7 @@ public class Shop : MonoBehaviour
 		{
 			seller.Clear();
 			buyer.Clear();
-			player.Clear();
+			playerGoods.Clear();
 			goodsName = string.Empty;
 			currentPage = ShopPage.Start;
 		}
@@ -473,9 +472,9 @@ public class Shop : MonoBehaviour
 			for(i=0; i<LevelStatus.player.weapons.Length; i++)
 			{
 				if(LevelStatus.player.weapons[i].hasWeapon)
-					player.Add(new Goods(PickupType.Weapon, i, 1, LevelStatus.player.weapons[i].weaponPrice, 1, 1, LevelStatus.player.weapons[i].weaponName, LevelStatus.player.weapons[i].weaponTexture));
+					playerGoods.Add(new Goods(PickupType.Weapon, i, 1, LevelStatus.player.weapons[i].weaponPrice, 1, 1, LevelStatus.player.weapons[i].weaponName, LevelStatus.player.weapons[i].weaponTexture));
 				if(LevelStatus.player.weapons[i].weapon != null && LevelStatus.player.weapons[i].weapon.clips > 0)
-					player.Add(new Goods(PickupType.Ammo, i, LevelStatus.player.weapons[i].weapon.clips, LevelStatus.player.weapons[i].ammoPrice, 1, 1, LevelStatus.player.weapons[i].ammoName, LevelStatus.player.weapons[i].ammoTexture));
+					playerGoods.Add(new Goods(PickupType.Ammo, i, LevelStatus.player.weapons[i].weapon.clips, LevelStatus.player.weapons[i].ammoPrice, 1, 1, LevelStatus.player.weapons[i].ammoName, LevelStatus.player.weapons[i].ammoTexture));
 			}
 			
 			int amountForSale;
@@ -488,16 +487,16 @@ public class Shop : MonoBehaviour
 					amountForSale --;
 				
 				if(amountForSale > 0)
-					player.Add(new Goods(LevelStatus.player.inventory[i].inventoryType, i, amountForSale, LevelStatus.player.inventory[i].price, LevelStatus.player.inventory[i].points, LevelStatus.player.inventory[i].maxPoints, LevelStatus.player.inventory[i].inventoryName, LevelStatus.player.inventory[i].inventoryTexture));
+					playerGoods.Add(new Goods(LevelStatus.player.inventory[i].inventoryType, i, amountForSale, LevelStatus.player.inventory[i].price, LevelStatus.player.inventory[i].points, LevelStatus.player.inventory[i].maxPoints, LevelStatus.player.inventory[i].inventoryName, LevelStatus.player.inventory[i].inventoryTexture));
 			}
 			
 			if(LevelStatus.player.playerHealth.hasArmor)
-				player.Add(new Goods(PickupType.Armor, 0, 1, LevelStatus.player.playerHealth.armorPrice, (int)LevelStatus.player.playerHealth.armor, LevelStatus.player.playerHealth.maxArmor, "Armor", LevelStatus.player.playerHealth.armorTexture));
+				playerGoods.Add(new Goods(PickupType.Armor, 0, 1, LevelStatus.player.playerHealth.armorPrice, (int)LevelStatus.player.playerHealth.armor, LevelStatus.player.playerHealth.maxArmor, "Armor", LevelStatus.player.playerHealth.armorTexture));
 			
 			if(LevelStatus.player.playerHealth.lives > 1)
-				player.Add(new Goods(PickupType.Life, 0, LevelStatus.player.playerHealth.lives-1, LevelStatus.player.playerHealth.lifePrice, 1, 1, "Life", LevelStatus.player.playerHealth.lifeTexture));
+				playerGoods.Add(new Goods(PickupType.Life, 0, LevelStatus.player.playerHealth.lives-1, LevelStatus.player.playerHealth.lifePrice, 1, 1, "Life", LevelStatus.player.playerHealth.lifeTexture));
 			
-			foreach(Goods item in player)
+			foreach(Goods item in playerGoods)
 			{
 				if(item.amount > 0)
 				{	
