@@ -424,20 +424,20 @@ public class LevelStatus : MonoBehaviour
 		}
 		if (!unlocked)
 		{
-			bool flag;
+			bool killGoalMet;
 			if (needToKillAllEnemies)
 			{
-				flag = (GameStatus.enemiesKilled >= GameStatus.enemiesOnLevel);
-				if (flag)
+				killGoalMet = (GameStatus.enemiesKilled >= GameStatus.enemiesOnLevel);
+				if (killGoalMet)
 				{
-					flag = (GameStatus.bossesKilled >= GameStatus.bossesOnLevel);
+					killGoalMet = (GameStatus.bossesKilled >= GameStatus.bossesOnLevel);
 				}
 			}
 			else
 			{
-				flag = !needToKillAllEnemies;
+				killGoalMet = !needToKillAllEnemies;
 			}
-			if (flag && (!needToFindAllItems || GameStatus.itemsFound >= GameStatus.itemsOnLevel) && (!needToOpenAllDoors || (player.firstKeyUsed && player.secondKeyUsed && player.thirdKeyUsed)) && (!needToCompleteQuests || questsCompleted) && (!needToDestroyObjects || CheckObjects()))
+			if (killGoalMet && (!needToFindAllItems || GameStatus.itemsFound >= GameStatus.itemsOnLevel) && (!needToOpenAllDoors || (player.firstKeyUsed && player.secondKeyUsed && player.thirdKeyUsed)) && (!needToCompleteQuests || questsCompleted) && (!needToDestroyObjects || CheckObjects()))
 			{
 				StartCoroutine_Auto(UnlockLevelExit());
 				unlocked = true;
@@ -489,9 +489,8 @@ public class LevelStatus : MonoBehaviour
 		if (intro.progressBar != null)
 		{
 			intro.progressBarGUI.enabled = true;
-			float xMax = intro.originalPixelRect.xMin + streamProgressForLevel * intro.originalPixelRect.width;
 			Rect pixelInset = intro.progressBarGUI.pixelInset;
-			pixelInset.xMax = xMax;
+			pixelInset.xMax = intro.originalPixelRect.xMin + streamProgressForLevel * intro.originalPixelRect.width;
 			intro.progressBarGUI.pixelInset = pixelInset;
 		}
 		int percent = Mathf.RoundToInt(streamProgressForLevel * 100f);
@@ -786,13 +785,13 @@ public class LevelStatus : MonoBehaviour
 		newCamera.gameObject.SetActive(true);
 		if (gameStatus != null && pauseMenu != null)
 		{
-			Camera[] componentsInChildren = newCamera.GetComponentsInChildren<Camera>(true);
-			for (int cameraIndex = 0; cameraIndex < componentsInChildren.Length; cameraIndex++)
+			Camera[] cameras = newCamera.GetComponentsInChildren<Camera>(true);
+			for (int cameraIndex = 0; cameraIndex < cameras.Length; cameraIndex++)
 			{
-				Camera childCamera = componentsInChildren[cameraIndex];
+				Camera childCamera = cameras[cameraIndex];
 				if (childCamera.CompareTag("MainCamera"))
 				{
-					childCamera.rect = ((!(GameStatus.headsetMode && !pauseMenu.IsGamePaused() && componentsInChildren.Length == 2)) ? new Rect(0f, 0f, 1f, 1f) : new Rect(0.5f, 0f, 0.5f, 1f));
+					childCamera.rect = ((!(GameStatus.headsetMode && !pauseMenu.IsGamePaused() && cameras.Length == 2)) ? new Rect(0f, 0f, 1f, 1f) : new Rect(0.5f, 0f, 0.5f, 1f));
 				}
 				else
 				{
@@ -857,21 +856,20 @@ public class LevelStatus : MonoBehaviour
 
 	public virtual void CalculateGUIMult()
 	{
-		float num = Screen.width / intro.originalRes.x;
-		intro.guiMult = num;
+		intro.guiMult = Screen.width / intro.originalRes.x;
 	}
 
 	public static AudioSource PlayAudioClip(AudioClip clip, float audioMinDistance, float pitchMin, float pitchMax, Vector3 position)
 	{
-		GameObject gameObject = new GameObject("One shot audio");
-		gameObject.transform.position = position;
-		AudioSource audioSource = gameObject.AddComponent<AudioSource>();
+		GameObject audioObject = new GameObject("One shot audio");
+		audioObject.transform.position = position;
+		AudioSource audioSource = audioObject.AddComponent<AudioSource>();
 		audioSource.clip = clip;
 		audioSource.volume = 1f;
 		audioSource.minDistance = audioMinDistance;
 		audioSource.pitch = UnityEngine.Random.Range(pitchMin, pitchMax);
 		audioSource.Play();
-		Destroy(gameObject, clip.length);
+		Destroy(audioObject, clip.length);
 		return audioSource;
 	}
 }
