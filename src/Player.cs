@@ -138,12 +138,12 @@ public class Player : MonoBehaviour
             playerHealth.damageFXau.loop = true;
         }
 
-        foreach (Inventory inv1 in inventory)
+        foreach (Inventory inv in inventory)
         {
-            inv1.maxPoints = inv1.points;
-            if (inv1.inventoryType == PickupType.FirstKey) inv1.amount = (hasFirstKey == false) ? 0 : 1;
-            if (inv1.inventoryType == PickupType.SecondKey) inv1.amount = (hasSecondKey == false) ? 0 : 1;
-            if (inv1.inventoryType == PickupType.ThirdKey) inv1.amount = (hasThirdKey == false) ? 0 : 1;
+            inv.maxPoints = inv.points;
+            if (inv.inventoryType == PickupType.FirstKey) inv.amount = (hasFirstKey == false) ? 0 : 1;
+            if (inv.inventoryType == PickupType.SecondKey) inv.amount = (hasSecondKey == false) ? 0 : 1;
+            if (inv.inventoryType == PickupType.ThirdKey) inv.amount = (hasThirdKey == false) ? 0 : 1;
         }
 
         if (inventory.Length > 0) StartCoroutine(SelectInventory());
@@ -419,34 +419,33 @@ public class Player : MonoBehaviour
 
         if (playerHealth.deadReplacement)
         {
-            Transform go = null;
+            Transform deadBody = null;
 
             if (fpsAnim != null)
             {
-                go = Spawner.Spawn(playerHealth.deadReplacement.gameObject, t.position + Vector3.up * playerHealth.deadOffsetY, t.rotation).GetComponent<Transform>();
-                go.BroadcastMessage("SwitchView", false, SendMessageOptions.DontRequireReceiver);
+                deadBody = Spawner.Spawn(playerHealth.deadReplacement.gameObject, t.position + Vector3.up * playerHealth.deadOffsetY, t.rotation).GetComponent<Transform>();
+                deadBody.BroadcastMessage("SwitchView", false, SendMessageOptions.DontRequireReceiver);
             }
             else
             {
-                go = Spawner.Spawn(playerHealth.deadReplacement.gameObject, t.position, t.rotation).GetComponent<Transform>();
-                go.BroadcastMessage("SwitchView", tpsCam.startThirdPerson, SendMessageOptions.DontRequireReceiver);
-                CopyTransformsRecurse(t, go);
+                deadBody = Spawner.Spawn(playerHealth.deadReplacement.gameObject, t.position, t.rotation).GetComponent<Transform>();
+                deadBody.BroadcastMessage("SwitchView", tpsCam.startThirdPerson, SendMessageOptions.DontRequireReceiver);
+                CopyTransformsRecurse(t, deadBody);
             }
 
-            go.BroadcastMessage("SelectWeapon", currentWeapon, SendMessageOptions.DontRequireReceiver);
-            levelStateMachine.ChangeCamera(go.GetComponentInChildren<TPSCamera>().transform);
-            GameObject armorObj = (playerHealth.armorObject != null) ? GameObject.Find(go.name + "/" + playerHealth.armorObject.name) : null;
+            deadBody.BroadcastMessage("SelectWeapon", currentWeapon, SendMessageOptions.DontRequireReceiver);
+            levelStateMachine.ChangeCamera(deadBody.GetComponentInChildren<TPSCamera>().transform);
+            GameObject armorObj = (playerHealth.armorObject != null) ? GameObject.Find(deadBody.name + "/" + playerHealth.armorObject.name) : null;
             if (armorObj != null) armorObj.SetActive(playerHealth.hasArmor);
-            if (playerHealth.lives <= 0 && go.GetComponent<TimedObjectDestructor>() != null) Destroy(go.GetComponent<TimedObjectDestructor>());
+            if (playerHealth.lives <= 0 && deadBody.GetComponent<TimedObjectDestructor>() != null) Destroy(deadBody.GetComponent<TimedObjectDestructor>());
         }
 
         LevelStatus.pauseMenu.HideGUI(true);
         if (playerHealth.deathSlowsTime) timeScaler.timeMultiplier = 0.25f;
         t.position = Respawn.currentRespawn.transform.position;
-        float y = Respawn.currentRespawn.transform.rotation.eulerAngles.y;
         Quaternion rot = t.rotation;
         Vector3 eul = rot.eulerAngles;
-        eul.y = y;
+        eul.y = Respawn.currentRespawn.transform.rotation.eulerAngles.y;
         rot.eulerAngles = eul;
         t.rotation = rot;
 
@@ -487,8 +486,8 @@ public class Player : MonoBehaviour
             if ((fpsAnim != null) ? fpsAnim.shoot : tpsAnim.shoot)
             {
                 Transform sightTarget = weapons[currentWeapon].weapon.sightTarget;
-                Vector3 aimMax = sightTarget.TransformDirection(Vector3.forward);
-                playerGUI.scopeGUI.transform.position = Camera.main.WorldToViewportPoint(sightTarget.position + aimMax * 0.3f);
+                Vector3 sightForward = sightTarget.TransformDirection(Vector3.forward);
+                playerGUI.scopeGUI.transform.position = Camera.main.WorldToViewportPoint(sightTarget.position + sightForward * 0.3f);
                 Vector3 scopePos = playerGUI.scopeGUI.transform.position;
                 scopePos.x = Mathf.Clamp(scopePos.x, 0.45f, 0.55f);
                 scopePos.y = Mathf.Clamp(scopePos.y, 0.45f, 0.55f);
@@ -703,15 +702,15 @@ public class Player : MonoBehaviour
 
     public virtual int GetInventoryCount(PickupType invType)
     {
-        int num = 0;
+        int count = 0;
 
-        foreach (Inventory inv1 in inventory)
+        foreach (Inventory inv in inventory)
         {
-            if (inv1.inventoryType == invType)
-                num += inv1.amount;
+            if (inv.inventoryType == invType)
+                count += inv.amount;
         }
 
-        return num;
+        return count;
     }
 
     public virtual void NextInventory() { if (inventoryShown) nextInventory = true; }
@@ -720,20 +719,20 @@ public class Player : MonoBehaviour
 
     public virtual int GetWeaponsCount()
     {
-        int num = 0;
+        int count = 0;
 
         for (int i = 0; i < weapons.Length; i++)
             if (weapons[i].hasWeapon && weapons[i].droppableWeapon != null)
-                num += 1;
+                count += 1;
 
         foreach (SwitchWeapons sw in switchWeapons)
         {
             if (sw.primaryWeapon != null && weapons[sw.primaryIndex].hasWeapon &&
                 sw.secondaryWeapon != null && weapons[sw.secondaryIndex].hasWeapon)
-                num -= 1;
+                count -= 1;
         }
 
-        return num;
+        return count;
     }
 
     public virtual bool IsSameWeapon(int index, int otherIndex)
@@ -782,10 +781,10 @@ public class Player : MonoBehaviour
     {
         if (weapons[index].droppableWeapon == null || doSelect && GetWeaponsCount() < 2) return;
         ActivateWeapon(index, false, false);
-        Rigidbody go = Spawner.Spawn(weapons[index].droppableWeapon.gameObject, weapons[index].dropPosition.position, weapons[index].dropPosition.rotation).GetComponent<Rigidbody>();
-        go.velocity = controller.velocity + t.forward * Random.Range(0.8f, 1.25f) * weapons[index].dropSpeed;
-        go.BroadcastMessage("SetAmount", 0, SendMessageOptions.DontRequireReceiver);
-        StartCoroutine(HandleCollisions(go.gameObject));
+        Rigidbody droppedWeapon = Spawner.Spawn(weapons[index].droppableWeapon.gameObject, weapons[index].dropPosition.position, weapons[index].dropPosition.rotation).GetComponent<Rigidbody>();
+        droppedWeapon.velocity = controller.velocity + t.forward * Random.Range(0.8f, 1.25f) * weapons[index].dropSpeed;
+        droppedWeapon.BroadcastMessage("SetAmount", 0, SendMessageOptions.DontRequireReceiver);
+        StartCoroutine(HandleCollisions(droppedWeapon.gameObject));
 
         if (!doSelect) return;
         for (int i = 0; i < weapons.Length; i++) if (weapons[i].hasWeapon) currentWeapon = i;
