@@ -389,7 +389,7 @@ public virtual IEnumerator FireOneShot()
               else
               {
               //Bullet without rigidbody handles itself:
-              GameObject projectile = Spawner.Spawn(bullet[i], t.position, t.rotation);
+              Spawner.Spawn(bullet[i], t.position, t.rotation);
               }
 
           //Set back full accuracy for next shot
