@@ -433,7 +433,7 @@ public class WaterInteractions  : MonoBehaviour {
 		// Improve position accuracy
 		hitBelow.y += 0.01f;
 		
-		GameObject drop = Spawner.Spawn(jumpParticle,hitBelow,Quaternion.identity) as GameObject;
+		GameObject drop = Spawner.Spawn(jumpParticle,hitBelow,Quaternion.identity);
 		
 		// Play sound
 		if (drop.audio != null) {
