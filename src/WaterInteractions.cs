@@ -429,15 +429,15 @@ public class WaterInteractions  : MonoBehaviour {
 	}
 	
 	// Splash particles for jumping over the water and for falling down in water
-	public void EmitJumpParticles (bool b, Vector3 hitBelow) {
+	public void EmitJumpParticles (bool impact, Vector3 splashPos) {
 		// Improve position accuracy
-		hitBelow.y += 0.01f;
+		splashPos.y += 0.01f;
 		
-		GameObject drop = Spawner.Spawn(jumpParticle,hitBelow,Quaternion.identity);
+		GameObject drop = Spawner.Spawn(jumpParticle,splashPos,Quaternion.identity);
 		
 		// Play sound
 		if (drop.audio != null) {
-			if (b)
+			if (impact)
 				drop.audio.PlayOneShot(waterImpactSound,0.5f * AudioListener.volume);
 			else
 				drop.audio.PlayOneShot(waterJumpingSound,1 * AudioListener.volume);
@@ -463,31 +463,31 @@ public class WaterInteractions  : MonoBehaviour {
 	}
 	
 	// Functions for emitting particles based on player movement/standing state
-	public void ChangeMovementState(bool b) {
+	public void ChangeMovementState(bool emit) {
 		// Check if it's already set
-		if (b == emitMovement)
+		if (emit == emitMovement)
 			return;
 		
 		// Set new emitter state
-		emitMovement = b;
+		emitMovement = emit;
 		
 		// Change emitters states
 		for (int i = 0; i<movementEmitters.Length; i++) {
-			movementEmitters[i].emit = b;
+			movementEmitters[i].emit = emit;
 		}
 	}
 	
-	public void ChangeStandingState(bool b) {
+	public void ChangeStandingState(bool emit) {
 		// Check if it's already set
-		if (b == emitStand)
+		if (emit == emitStand)
 			return;
 		
 		// Set new emitter state
-		emitStand = b;
+		emitStand = emit;
 		
 		// Change emitters states
 		for (int i = 0; i<standingEmitters.Length; i++) {
-			standingEmitters[i].emit = b;
+			standingEmitters[i].emit = emit;
 		}
 	}
 	
