@@ -119,8 +119,8 @@ public class TPSCamera : MonoBehaviour {
 		
 		fovMultiplier = Mathf.Abs(currentFOV - cameraR.fieldOfView) <= 0.1f ? 1f : cameraR.fieldOfView / currentFOV;
 		
-		bool a = zoomWhenAim && (zoomWhenAutoAim || !player.gameStatus.autoAim.autoAiming);
-		zoom = (startThirdPerson && a && tpsAnim.aim && !TPSAnimation.busy || (!startThirdPerson || !a) && Input.GetButton("Fire3")) && !downSight && !TPSAnimation.busy && !ragdollCamera;
+		bool aimZoom = zoomWhenAim && (zoomWhenAutoAim || !player.gameStatus.autoAim.autoAiming);
+		zoom = (startThirdPerson && aimZoom && tpsAnim.aim && !TPSAnimation.busy || (!startThirdPerson || !aimZoom) && Input.GetButton("Fire3")) && !downSight && !TPSAnimation.busy && !ragdollCamera;
 
 		if(zoom){
 			cameraR.fieldOfView = Mathf.Lerp(cameraR.fieldOfView, zoomFOV, Time.deltaTime * smoothSpeed);
@@ -197,9 +197,9 @@ public class TPSCamera : MonoBehaviour {
 						rotateTransform.rotation = target.rotation;
                         float xRotation = rotateTransform.rotation.eulerAngles.x + tpsAnim.inputY;
 						Quaternion targetRotation = rotateTransform.rotation;
-						Vector3 i = targetRotation.eulerAngles;
-						i.x = xRotation;
-						targetRotation.eulerAngles = i;
+						Vector3 euler = targetRotation.eulerAngles;
+						euler.x = xRotation;
+						targetRotation.eulerAngles = euler;
                         rotateTransform.rotation = targetRotation;
 
 						direction = rotateTransform.rotation * -Vector3.forward;
@@ -214,9 +214,9 @@ public class TPSCamera : MonoBehaviour {
 					rotateTransform.rotation = target.rotation;
 					float xRotation = rotateTransform.rotation.eulerAngles.x + tpsAnim.inputY;
 					Quaternion targetRotation = rotateTransform.rotation;
-					Vector3 i = targetRotation.eulerAngles;
-					i.x = xRotation;
-					targetRotation.eulerAngles = i;
+					Vector3 euler = targetRotation.eulerAngles;
+					euler.x = xRotation;
+					targetRotation.eulerAngles = euler;
                     rotateTransform.rotation = targetRotation;
 
 					direction = rotateTransform.rotation * -Vector3.forward;
@@ -239,17 +239,17 @@ public class TPSCamera : MonoBehaviour {
 			smoothTargetPos.x = thdTarget.position.x;
 			smoothTargetPos.z = thdTarget.position.z;
 
-            cameraOffset = (a && zoom) ? Vector3.Lerp(cameraOffset, zoomOffset, Time.deltaTime * smoothSpeed) : Vector3.Lerp(cameraOffset, camOffset, Time.deltaTime * smoothSpeed);
+            cameraOffset = (aimZoom && zoom) ? Vector3.Lerp(cameraOffset, zoomOffset, Time.deltaTime * smoothSpeed) : Vector3.Lerp(cameraOffset, camOffset, Time.deltaTime * smoothSpeed);
 
 			Vector3 position = smoothTargetPos + rotation * cameraOffset;
 
 			Vector3 closePosition = thdTarget.position + camYRotation * closeOffset;
 			RaycastHit hit = new RaycastHit();
 
-			float distance = Vector3.Distance(closePosition, thdTarget.position);
-			Vector3 closeDirection = (closePosition - thdTarget.position) / distance;
+			float closeDistance = Vector3.Distance(closePosition, thdTarget.position);
+			Vector3 closeDirection = (closePosition - thdTarget.position) / closeDistance;
 
-			if(Physics.Raycast(thdTarget.position, closeDirection, out hit, distance + closerRadius, lineOfSightMask.value))
+			if(Physics.Raycast(thdTarget.position, closeDirection, out hit, closeDistance + closerRadius, lineOfSightMask.value))
 				closePosition = hit.point + hit.normal * 0.1f;
 			
 			Debug.DrawLine(thdTarget.position, closePosition, Color.white);
@@ -257,7 +257,7 @@ public class TPSCamera : MonoBehaviour {
 			this.distance = Vector3.Distance(position, closePosition);
 
             if (zoom)
-                currentDistance = !a ? scrollMinLimit : Mathf.Lerp(currentDistance, this.distance, Time.deltaTime * smoothSpeed);
+                currentDistance = !aimZoom ? scrollMinLimit : Mathf.Lerp(currentDistance, this.distance, Time.deltaTime * smoothSpeed);
             else if(!GameStatus.scrollSelectsWeapons){
                 scrollDistance -= Input.GetAxis("Mouse ScrollWheel") * smoothSpeed;
                 scrollDistance = Mathf.Clamp(scrollDistance, scrollMinLimit, scrollMaxLimit);
@@ -269,7 +269,7 @@ public class TPSCamera : MonoBehaviour {
 
             direction = (position - closePosition) / this.distance;
 
-			if(Physics.Raycast(closePosition, direction, out hit2, (!zoom ? GameStatus.scrollSelectsWeapons ? this.distance : scrollDistance : !a ? scrollMinLimit : this.distance) + closerRadius, lineOfSightMask.value))
+			if(Physics.Raycast(closePosition, direction, out hit2, (!zoom ? GameStatus.scrollSelectsWeapons ? this.distance : scrollDistance : !aimZoom ? scrollMinLimit : this.distance) + closerRadius, lineOfSightMask.value))
 				currentDistance = hit2.distance - closerRadius;
 
 			rotateTransform.position = closePosition + direction * currentDistance;
