@@ -62,12 +62,12 @@ public class AimWeapons : MonoBehaviour {
 			target = customTargetSettings.customTarget.position;
 			
 			// Calculate angle from current position to target position
-			var angle = customTargetSettings.angleFrom.TransformDirection(Vector3.forward);
+			var forward = customTargetSettings.angleFrom.TransformDirection(Vector3.forward);
 			// Direction
 			var targetDirection = target - customTargetSettings.angleFrom.position;
 			
 			// Set the aim variable with respect to max angle between rotation and target positions
-			aimed = Vector3.Angle(angle, targetDirection) < customTargetSettings.maxAimAngle && Vector3.Distance(customTargetSettings.distanceFrom.position,target) > customTargetSettings.minAimDistance;
+			aimed = Vector3.Angle(forward, targetDirection) < customTargetSettings.maxAimAngle && Vector3.Distance(customTargetSettings.distanceFrom.position,target) > customTargetSettings.minAimDistance;
 			
 			
 			// We need it in Update() to avoid weapon fall in 3rd person
@@ -98,12 +98,12 @@ public class AimWeapons : MonoBehaviour {
 			//	Assign the target
 			target = customTargetSettings.customTarget.position;
 			// Calculate angle from current position to target position
-			var angle = customTargetSettings.angleFrom.TransformDirection(Vector3.forward);
+			var forward = customTargetSettings.angleFrom.TransformDirection(Vector3.forward);
 			// Direction
 			var targetDirection = target - customTargetSettings.angleFrom.position;
 			
 			// Set the aim variable with respect to max angle between rotation and target positions
-			aimed = Vector3.Angle(angle, targetDirection) < customTargetSettings.maxAimAngle && Vector3.Distance(customTargetSettings.distanceFrom.position,target) > customTargetSettings.minAimDistance;
+			aimed = Vector3.Angle(forward, targetDirection) < customTargetSettings.maxAimAngle && Vector3.Distance(customTargetSettings.distanceFrom.position,target) > customTargetSettings.minAimDistance;
 		}
 		// If sript is placed to the enemy, it updates every frame in Update()
 		else if (targetType == Target.EnemyWeapon) {
