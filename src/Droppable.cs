@@ -33,9 +33,9 @@ public class Droppable : MonoBehaviour {
 			// bounces with strength 0.2 to 1.2.
 			if(dir.y < 0) dir.y = -dir.y;
 			Vector3 pos = transform.TransformPoint(Vector3.up * initialOffsetY) + dir * 0.5f;
-			DroppableMover temp = null;
-			temp = Spawner.Spawn(dropPrefab[UnityEngine.Random.Range(0, dropPrefab.Length)].gameObject, pos, Quaternion.identity).GetComponent<DroppableMover>();
-			temp.Bounce(dir * (UnityEngine.Random.value + 0.2f));
+			DroppableMover pickup = null;
+			pickup = Spawner.Spawn(dropPrefab[UnityEngine.Random.Range(0, dropPrefab.Length)].gameObject, pos, Quaternion.identity).GetComponent<DroppableMover>();
+			pickup.Bounce(dir * (UnityEngine.Random.value + 0.2f));
 		}
 	}
 }
