@@ -51,7 +51,7 @@ public class AIAnimation : MonoBehaviour
     private Vector3 localVelocity = default(Vector3);
     private float velocityMagnitude = default(float);
     private float speedDampTime = 0.2f;
-    private float random = default(float);
+    private float randomWaiting = default(float);
     private float crouchValue = default(float);
     private bool grounded = true;
     private bool waiting = default(bool);
@@ -77,7 +77,7 @@ public class AIAnimation : MonoBehaviour
         if (aiDamage.impactBack.Length == 0 || aiDamage.impactLeft.Length == 0 || aiDamage.impactRight.Length == 0) aiDamage.impactFront = new AnimationClip[0];
         if (aiDamage.impactHeavyBack.Length == 0 || aiDamage.impactHeavyLeft.Length == 0 || aiDamage.impactHeavyRight.Length == 0) aiDamage.impactHeavyFront = new AnimationClip[0];
         if (aiDamage.deathBack.Length == 0 || aiDamage.deathLeft.Length == 0 || aiDamage.deathRight.Length == 0) aiDamage.deathFront = new AnimationClip[0];
-        var i = new int();
+        int i = 0;
         if (a != null)
         {
             if (aiDamage.impactFront.Length != 0)
@@ -172,11 +172,11 @@ public class AIAnimation : MonoBehaviour
 
     public virtual void SetupAnimations(AnimationClip[] damageAnimations, bool additive)
     {
-        foreach (AnimationClip uaa in damageAnimations)
+        foreach (AnimationClip clip in damageAnimations)
         {
-            a[uaa.name].wrapMode = WrapMode.Loop;
-            if (additive) a[uaa.name].blendMode = AnimationBlendMode.Additive;
-            if (aiNoLocomotion.hasNoLocomotion) a[uaa.name].layer = 100;
+            a[clip.name].wrapMode = WrapMode.Loop;
+            if (additive) a[clip.name].blendMode = AnimationBlendMode.Additive;
+            if (aiNoLocomotion.hasNoLocomotion) a[clip.name].layer = 100;
         }
     }
 
@@ -264,7 +264,7 @@ public class AIAnimation : MonoBehaviour
             if (((!waiting && Time.time > aiIdle.idleTimer + aiIdle.idleTimeThreshold) || (waiting && (a != null ? a[aiIdle.waitingAnimation.name].time >= aiIdle.waitingAnimation.length : Time.time >= aiIdle.idleLengthTimer))))
             {
                 rand = UnityEngine.Random.Range(0, aiIdle.idleAnimations.Length);
-                random = (float)rand;
+                randomWaiting = rand;
                 if (a != null && aiIdle.idleAnimSpine != null) aiIdle.waitingAnimation = a["idleAnimation" + rand].clip;
                 else aiIdle.waitingAnimation = aiIdle.idleAnimations[rand];
                 if (a != null)
@@ -387,7 +387,7 @@ public class AIAnimation : MonoBehaviour
                 if (aiNoLocomotion.hasNoLocomotion) avatar.SetFloat("backwards", localVelocity.z >= 0 ? 0 : 1f);
                 avatar.SetFloat("fire", (!aim ? 0 : (aiWeapons.universalWeapons[aiWeapons.weaponIndex] != null && aiWeapons.universalWeapons[aiWeapons.weaponIndex].shoot ? 1f : 0.5f)));
             }
-            avatar.SetFloat("waiting", random, speedDampTime, Time.deltaTime);
+            avatar.SetFloat("waiting", randomWaiting, speedDampTime, Time.deltaTime);
             if (useCrouchLayer)
             {
                 crouchValue = Mathf.SmoothStep(crouchValue, (!crouch ? 0 : 1f), 20f * Time.deltaTime);
@@ -456,14 +456,14 @@ public class AIAnimation : MonoBehaviour
         if (facingDirection.magnitude > 1) facingDirection = facingDirection.normalized;
         if (aiMovement.minMovementSpeed > 0)
         {
-            Vector3 cmr = t.TransformDirection(Vector3.forward);
-            float cmd = Vector3.Dot(cmr, direction.normalized);
-            cmd = Mathf.Clamp01(cmd);
-            cm.movement.maxForwardSpeed = cm.movement.maxForwardSpeed * cmd;
+            Vector3 forward = t.TransformDirection(Vector3.forward);
+            float alignment = Vector3.Dot(forward, direction.normalized);
+            alignment = Mathf.Clamp01(alignment);
+            cm.movement.maxForwardSpeed = cm.movement.maxForwardSpeed * alignment;
         }
-        Vector3 cme = Vector3.forward;
-        if (cme.magnitude > 1) cme = cme.normalized;
-        if (cm.movement.maxForwardSpeed >= aiMovement.minMovementSpeed) cm.inputMoveDirection = t.TransformDirection(cme);
+        Vector3 directionVector = Vector3.forward;
+        if (directionVector.magnitude > 1) directionVector = directionVector.normalized;
+        if (cm.movement.maxForwardSpeed >= aiMovement.minMovementSpeed) cm.inputMoveDirection = t.TransformDirection(directionVector);
         else cm.inputMoveDirection = Vector3.zero;
     }
 
