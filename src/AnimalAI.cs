@@ -1109,25 +1109,25 @@ public class AnimalAI : MonoBehaviour
 
     public virtual GameObject FindClosest()
     {
-        List<GameObject> tmp = new List<GameObject>();
+        List<GameObject> candidates = new List<GameObject>();
         if (!friendly)
         {
             if (LevelStatus.playerObject != null)
-                tmp.Add(LevelStatus.playerObject);
+                candidates.Add(LevelStatus.playerObject);
             GameObject[] allies = GameObject.FindGameObjectsWithTag("Friend");
             foreach (GameObject ally in allies)
-                tmp.Add(ally);
+                candidates.Add(ally);
         }
         else
         {
             GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
             foreach (GameObject enemy in enemies)
-                tmp.Add(enemy);
+                candidates.Add(enemy);
         }
         GameObject closest = null;
         float distance = Mathf.Infinity;
         Vector3 position = t.position;
-        foreach (GameObject go in tmp)
+        foreach (GameObject go in candidates)
         {
             Vector3 diff = go.transform.position - position;
             float curDistance = diff.sqrMagnitude;
