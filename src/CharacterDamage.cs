@@ -74,8 +74,8 @@ public class CharacterDamage : MonoBehaviour
 	
 		//return audio sources which were paused
 		if (player != null)
-		foreach (AudioSource uaa in aus)
-			uaa.pitch = 1;
+		foreach (AudioSource source in aus)
+			source.pitch = 1;
 		
 		StartCoroutine("CheckCollisions");
 		
@@ -352,11 +352,11 @@ public class CharacterDamage : MonoBehaviour
 		
 		//move to random respawn point and reset hit points, copy controller
 		t.position = Respawn.currentRespawn.transform.position;
-		float pos = Respawn.currentRespawn.transform.rotation.eulerAngles.y;
+		float yaw = Respawn.currentRespawn.transform.rotation.eulerAngles.y;
 		
 		Quaternion rotate = t.rotation;
 		Vector3 euler = rotate.eulerAngles;
-      	euler.y = pos;
+      	euler.y = yaw;
       	rotate.eulerAngles = euler;
       	
       	//apply the changed rotation to the transform
@@ -423,17 +423,17 @@ public class CharacterDamage : MonoBehaviour
 	public IEnumerator CheckCollisions()
  	{
     	List<Transform> gos = new List<Transform>();
-    	List<Transform> cos = new List<Transform>();
+    	List<Transform> closeOnes = new List<Transform>();
 
 	    if (LevelStatus.playerObject != null)
 	    	gos.Add(LevelStatus.playerObject.transform.root);
 	    
-	    GameObject[] gofs = GameObject.FindGameObjectsWithTag("Friend");
-	    foreach(GameObject go in gofs)
+	    GameObject[] friends = GameObject.FindGameObjectsWithTag("Friend");
+	    foreach(GameObject go in friends)
 	    	gos.Add(go.transform.root);
 	    
-	    GameObject[] goes = GameObject.FindGameObjectsWithTag("Enemy");
-		foreach(GameObject go in goes)
+	    GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
+		foreach(GameObject go in enemies)
 			gos.Add(go.transform.root);
 	    
 	    if (gos.Count == 0)
@@ -444,39 +444,39 @@ public class CharacterDamage : MonoBehaviour
     		if (go != t)
     		if (go.collider != null)
     		{
-    			Vector3 diff  = go.position;
-    			diff.y = t.position.y;
+    			Vector3 flatPosition  = go.position;
+    			flatPosition.y = t.position.y;
 				
-    			if (Vector3.Distance(t.position, diff) <= 1.0f)
+    			if (Vector3.Distance(t.position, flatPosition) <= 1.0f)
     			{
 					Physics.IgnoreCollision(go.collider, col, true);	
-    				cos.Add(go);
+    				closeOnes.Add(go);
     			}
     		}
     	}
     	
-    	if (cos.Count == 0)
+    	if (closeOnes.Count == 0)
     		yield break;
     		
-    	while (cos.Count > 0)
+    	while (closeOnes.Count > 0)
     	{
-    		for (int i = 0; i < cos.Count; i++)
+    		for (int i = 0; i < closeOnes.Count; i++)
     		{
-    			if (cos[i] != null)
+    			if (closeOnes[i] != null)
 	    		{
-	    			Vector3 dir = cos[i].position;
-					dir.y = t.position.y;
+	    			Vector3 flatPosition = closeOnes[i].position;
+					flatPosition.y = t.position.y;
 	    			
-	    			if (Vector3.Distance(t.position, dir) > 1.0f)
+	    			if (Vector3.Distance(t.position, flatPosition) > 1.0f)
 	    			{
-	    				if (cos[i].gameObject.activeSelf) 
-	    					Physics.IgnoreCollision(cos[i].collider, col, false);
-	    				cos.RemoveAt(i);
+	    				if (closeOnes[i].gameObject.activeSelf) 
+	    					Physics.IgnoreCollision(closeOnes[i].collider, col, false);
+	    				closeOnes.RemoveAt(i);
 	    			}
 	    			
 	    		}
 	    		else //otherwise remove
-	    			cos.RemoveAt(i);
+	    			closeOnes.RemoveAt(i);
     		}
     		
     		yield return new WaitForSeconds(0.3f);
@@ -496,9 +496,9 @@ public class CharacterDamage : MonoBehaviour
 			t.GetChild(i).gameObject.SetActive(!hide);
 		
 		//for each component which is not this script	
-		foreach(Behaviour uaa in coms)
-			if (uaa != this)
-				uaa.enabled = !hide;
+		foreach(Behaviour component in coms)
+			if (component != this)
+				component.enabled = !hide;
 	}
 	
 	//recursive method to copy all transforms on the chains
