@@ -50,8 +50,8 @@ public class DamageReceiver : MonoBehaviour
 	
 		//return audio sources which were paused
 		if (t != null)
-		foreach (AudioSource uaa in aus)
-			uaa.pitch = 1;
+		foreach (AudioSource source in aus)
+			source.pitch = 1;
 	}
 	
 	//-------
@@ -120,7 +120,7 @@ public class DamageReceiver : MonoBehaviour
 					if ((isEnemy || isBoss) ? (LevelStatus.maxEnemies <= 0 || LevelStatus.enemyAliveCount < LevelStatus.maxEnemies) :
 						(LevelStatus.maxFriends <= 0 || LevelStatus.friendAliveCount < LevelStatus.maxFriends))
 					{
-						GameObject enemy = (GameObject)Spawner.Spawn(crewPrefabs[i].gameObject, t.TransformPoint(crewSpawnPoints[i]), Quaternion.identity);
+						GameObject enemy = Spawner.Spawn(crewPrefabs[i].gameObject, t.TransformPoint(crewSpawnPoints[i]), Quaternion.identity);
 						if (respawnObject != null)
 							respawnObject.SendMessage("SetParams", enemy, SendMessageOptions.DontRequireReceiver);
 					}
