@@ -8,12 +8,6 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 
 
-using UnityEngine;
-
-using System.Collections;
-
-using System.Collections.Generic;
-
 [Serializable]
 [AddComponentMenu("Shooter Engine/Player/Player Speech")]
 public class PlayerSpeech : MonoBehaviour
