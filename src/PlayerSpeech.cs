@@ -234,7 +234,7 @@ public class PlayerSpeech : MonoBehaviour
 
 	public virtual void Update()
 	{
-		if ((bool)wasDetected && ((enemy == null || enemy.gameObject.activeSelf == false)))
+		if (wasDetected && ((enemy == null || enemy.gameObject.activeSelf == false)))
 		{
 			if (currEnemyDeadSound.Length != 0 && enemy == currentEnemy && !(Time.time <= currEnemyDeadTimer))
 			{
@@ -248,7 +248,7 @@ public class PlayerSpeech : MonoBehaviour
 			}
 			wasDetected = false;
 		}
-		if ((bool)friendDetected && ((friend == null || friend.gameObject.activeSelf == false)))
+		if (friendDetected && ((friend == null || friend.gameObject.activeSelf == false)))
 		{
 			if (friendDeadSound.Length != 0 && !(friendDistance >= seekRange) && !(Time.time <= friendlyShootTimer))
 			{
@@ -266,7 +266,7 @@ public class PlayerSpeech : MonoBehaviour
 		{
 			friend = FindClosestFriend().transform;
 		}
-		downSight = (bool)player.gameStatus.autoAim.autoAiming && ((player.fpsCam != null && (bool)FPSCamera.downSight) || (player.tpsCam != null && (bool)TPSCamera.downSight));
+		downSight = player.gameStatus.autoAim.autoAiming && ((player.fpsCam != null && FPSCamera.downSight) || (player.tpsCam != null && TPSCamera.downSight));
 		fpsView = player.fpsCam != null || !player.gameStatus.autoAim.relativeToPlayer || (player.tpsCam != null && (!player.tpsCam.startThirdPerson || TPSCamera.downSight));
 		tpsView = player.tpsCam != null && player.tpsCam.startThirdPerson && !TPSCamera.downSight;
 		if (enemy != null)
@@ -280,7 +280,7 @@ public class PlayerSpeech : MonoBehaviour
 		bool canSeeFriend = CanSeeTarget(friend, friendLostDistance);
 		bool aiming = (((!(fpsAnim != null)) ? tpsAnim.aim : fpsAnim.aim));
 		bool busy = (((!(fpsAnim != null)) ? TPSAnimation.busy : FPSAnimation.busy));
-		bool aimAssist = (bool)player.gameStatus.autoAim.autoAiming && (player.weapons[player.currentWeapon].enableAutoAiming && canSeeEnemy && aiming && !busy && (bool)CameraAimTargets.aimed);
+		bool aimAssist = player.gameStatus.autoAim.autoAiming && (player.weapons[player.currentWeapon].enableAutoAiming && canSeeEnemy && aiming && !busy && CameraAimTargets.aimed);
 		autoAim = aimAssist;
 		seekRange = ((!(tpsView && player.gameStatus.autoAim.autoAiming && !autoAim && aiming && !enemyVisible)) ? origSeekRange : (origSeekRange - 2f));
 		if (enemy != null)
@@ -349,7 +349,7 @@ public class PlayerSpeech : MonoBehaviour
 				friendSearchingTimer = 0f;
 				friendDetected = true;
 			}
-			else if ((bool)friendDetected)
+			else if (friendDetected)
 			{
 				friendSearchTimer += Time.deltaTime;
 				friendSearchingTimer += Time.deltaTime;
@@ -370,7 +370,7 @@ public class PlayerSpeech : MonoBehaviour
 			Vector3 direction = t.TransformDirection(Vector3.forward);
 			Ray ray = new Ray(t.position, direction);
 			RaycastHit hitInfo = default(RaycastHit);
-			if ((((!(fpsAnim != null)) ? (aiming && (bool)TPSCamera.downSight) : (aiming && (bool)FPSCamera.downSight))) && !canSeeEnemy && Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, layerMask.value) && hitInfo.transform.tag == "Enemy" && inSightSound.Length != 0 && !(Time.time <= inSightTimer))
+			if ((((!(fpsAnim != null)) ? (aiming && TPSCamera.downSight) : (aiming && FPSCamera.downSight))) && !canSeeEnemy && Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, layerMask.value) && hitInfo.transform.tag == "Enemy" && inSightSound.Length != 0 && !(Time.time <= inSightTimer))
 			{
 				StartCoroutine_Auto(MaySpeak(inSightSound, 0.3f));
 				inSightTimer = Time.time + UnityEngine.Random.Range(0.75f, 1.25f) * inSightInterval;
@@ -407,7 +407,7 @@ public class PlayerSpeech : MonoBehaviour
 				tpsAnim.stopWaiting = true;
 				if ((bool)headLookControl)
 				{
-					headLookControl.targetTransform = ((!(player.tpsCam.startThirdPerson && ((tpsAnim.lookAtEnemies && !aiming) || (bool)autoAim))) ? originalHeadLookTarget : enemy);
+					headLookControl.targetTransform = ((!(player.tpsCam.startThirdPerson && ((tpsAnim.lookAtEnemies && !aiming) || autoAim))) ? originalHeadLookTarget : enemy);
 				}
 			}
 			else
@@ -418,7 +418,7 @@ public class PlayerSpeech : MonoBehaviour
 			{
 				StartCoroutine_Auto(MaySpeak(enemyDetectionSound, 0.5f));
 			}
-			if (enemyTalkSound.Length != 0 && (bool)wasDetected && !(Time.time <= enemyTalkTimer))
+			if (enemyTalkSound.Length != 0 && wasDetected && !(Time.time <= enemyTalkTimer))
 			{
 				StartCoroutine_Auto(MaySpeak(enemyTalkSound, 0.5f));
 				SendEnemy(enemy);
