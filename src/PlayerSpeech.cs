@@ -280,8 +280,7 @@ public class PlayerSpeech : MonoBehaviour
 		bool canSeeFriend = CanSeeTarget(friend, friendLostDistance);
 		bool aiming = (((!(fpsAnim != null)) ? tpsAnim.aim : fpsAnim.aim));
 		bool busy = (((!(fpsAnim != null)) ? TPSAnimation.busy : FPSAnimation.busy));
-		bool aimAssist = player.gameStatus.autoAim.autoAiming && (player.weapons[player.currentWeapon].enableAutoAiming && canSeeEnemy && aiming && !busy && CameraAimTargets.aimed);
-		autoAim = aimAssist;
+		autoAim = player.gameStatus.autoAim.autoAiming && (player.weapons[player.currentWeapon].enableAutoAiming && canSeeEnemy && aiming && !busy && CameraAimTargets.aimed);
 		seekRange = ((!(tpsView && player.gameStatus.autoAim.autoAiming && !autoAim && aiming && !enemyVisible)) ? origSeekRange : (origSeekRange - 2f));
 		if (enemy != null)
 		{
