@@ -111,26 +111,26 @@ public class EnemyRespawn : MonoBehaviour
                 enabled = false;
                 return;
             }
-            int test2 = 0;
+            int damageableCount = 0;
             for (var i = 0; i < enemyPrefab.Length; i++)
             {
                 if (enemyPrefab[i] != null)
                 {
-                    CharacterDamage test = enemyPrefab[i].GetComponent<CharacterDamage>();
-                    DamageReceiver test1 = enemyPrefab[i].GetComponent<DamageReceiver>();
+                    CharacterDamage characterDamage = enemyPrefab[i].GetComponent<CharacterDamage>();
+                    DamageReceiver damageReceiver = enemyPrefab[i].GetComponent<DamageReceiver>();
 
-                    if (test != null)
+                    if (characterDamage != null)
                     {
-                        test2++;
-                        if (test.isEnemy || test.isBoss)
+                        damageableCount++;
+                        if (characterDamage.isEnemy || characterDamage.isBoss)
                             counter++;
                         else
                             counter--;
                     }
-                    else if (test1 != null)
+                    else if (damageReceiver != null)
                     {
-                        test2++;
-                        if (test1.isEnemy || test1.isBoss)
+                        damageableCount++;
+                        if (damageReceiver.isEnemy || damageReceiver.isBoss)
                             counter++;
                         else
                             counter--;
@@ -143,7 +143,7 @@ public class EnemyRespawn : MonoBehaviour
                     return;
                 }
             }
-            if ((counter == 0 && test2 != 0) || ((counter != 0) && (Mathf.Abs(counter) != enemyPrefab.Length)))
+            if ((counter == 0 && damageableCount != 0) || ((counter != 0) && (Mathf.Abs(counter) != enemyPrefab.Length)))
             {
                 Debug.LogError("Use only one of three variants of prefabs - enemies, friends, or without CharacterDamage or DamageReciever scripts", transform);
                 enabled = false;
@@ -235,8 +235,8 @@ public class EnemyRespawn : MonoBehaviour
                     // Calculate distance to player
                     var dist = Vector3.Distance(arr[i].transform.position, LevelStatus.currCamera.position);
                     //check for enemy
-                    var enemydamage = arr[i].GetComponent<CharacterDamage>();
-                    var enemydamage1 = arr[i].GetComponent<DamageReceiver>();
+                    var characterDamage = arr[i].GetComponent<CharacterDamage>();
+                    var damageReceiver = arr[i].GetComponent<DamageReceiver>();
 
                     bool ok = true;
 
@@ -255,7 +255,7 @@ public class EnemyRespawn : MonoBehaviour
                     }
                     else if ((dist < disableRange) && !arr[i].activeSelf)
                     {
-                        if (enemydamage != null || enemydamage1 != null)
+                        if (characterDamage != null || damageReceiver != null)
                         {
                             if (ok)
                             {
@@ -274,7 +274,7 @@ public class EnemyRespawn : MonoBehaviour
                     }
                     if (dist > disableRange && !timeToRespawn && !IsRecruit(arr[i]))
                     { Spawner.Destroy(arr[i]); arr[i] = null; }
-                    if ((enemydamage != null && enemydamage.hitPoints <= 0) || (enemydamage1 != null && enemydamage1.hitPoints <= 0))
+                    if ((characterDamage != null && characterDamage.hitPoints <= 0) || (damageReceiver != null && damageReceiver.hitPoints <= 0))
                         arr.RemoveAt(i--);
 
                 }
@@ -297,14 +297,14 @@ public class EnemyRespawn : MonoBehaviour
     {
         yield return new WaitForSeconds(Random.Range(respawnDelayMin, respawnDelayMax));
 
-        var s = false;
+        var overLimit = false;
 
         if (counter > 0)
-            s = LevelStatus.maxEnemies > 0 && LevelStatus.enemyAliveCount + (spawnInGrid ? gridX * gridY : numberOfEnemies) > LevelStatus.maxEnemies;
+            overLimit = LevelStatus.maxEnemies > 0 && LevelStatus.enemyAliveCount + (spawnInGrid ? gridX * gridY : numberOfEnemies) > LevelStatus.maxEnemies;
         else if (counter < 0)
-            s = LevelStatus.maxFriends > 0 && LevelStatus.friendAliveCount + (spawnInGrid ? gridX * gridY : numberOfEnemies) > LevelStatus.maxFriends;
+            overLimit = LevelStatus.maxFriends > 0 && LevelStatus.friendAliveCount + (spawnInGrid ? gridX * gridY : numberOfEnemies) > LevelStatus.maxFriends;
 
-        if (wasOutside && !s)
+        if (wasOutside && !overLimit)
         {
             if ((respawnPoint.transform.position - target.position).magnitude >= minSpawnRange)
             {
@@ -313,8 +313,8 @@ public class EnemyRespawn : MonoBehaviour
                     for (var i = 0; i < numberOfEnemies; i++)
                     {
                         float ang = i * Mathf.PI * 2 / numberOfEnemies;
-                        var vector3 = (new Vector3(Mathf.Cos(ang), 0, Mathf.Sin(ang))) * radius;
-                        var pos = vector3 + respawnPoint.transform.position;
+                        var offset = (new Vector3(Mathf.Cos(ang), 0, Mathf.Sin(ang))) * radius;
+                        var pos = offset + respawnPoint.transform.position;
                         var newEnemy = (Spawner.Spawn(enemyPrefab[Random.Range(0, enemyPrefab.Length)], pos, respawnPoint.transform.rotation));
 
                         SetParams(newEnemy);
@@ -334,12 +334,12 @@ public class EnemyRespawn : MonoBehaviour
                 }
                 else
                 {
-                    for (var ii = 0; ii < gridY; ii++)
+                    for (var row = 0; row < gridY; row++)
                     {
                         for (var i = 0; i < gridX; i++)
                         {
-                            var vector3 = new Vector3(i, 0, ii) * spacing;
-                            var pos = vector3 + respawnPoint.transform.position;
+                            var offset = new Vector3(i, 0, row) * spacing;
+                            var pos = offset + respawnPoint.transform.position;
                             var newEnemy = (Spawner.Spawn(enemyPrefab[Random.Range(0, enemyPrefab.Length)], pos, Quaternion.AngleAxis(Random.Range(0, 360), Vector3.up)));
 
                             SetParams(newEnemy);
@@ -466,8 +466,8 @@ public class EnemyRespawn : MonoBehaviour
 
     public virtual bool IsRecruit(GameObject enemy)
     {
-        FriendlyAI isRecruit = enemy.GetComponent<FriendlyAI>();
-        return (isRecruit != null && isRecruit.isRecruit);
+        FriendlyAI friendlyAI = enemy.GetComponent<FriendlyAI>();
+        return (friendlyAI != null && friendlyAI.isRecruit);
     }
 
     public virtual void RemoveEnemy(GameObject enemy)
