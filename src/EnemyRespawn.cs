@@ -172,13 +172,11 @@ public class EnemyRespawn : MonoBehaviour
 
         randomNumber = Random.Range(0, waypointsGroupName.Length);
 
-        var f = Random.Range(0, updateInterval);
-        InvokeRepeating("CheckEnemies", f, updateInterval);
+        InvokeRepeating("CheckEnemies", Random.Range(0, updateInterval), updateInterval);
     }
 
     public virtual void CheckEnemies()
     {
-        bool s = true;
         var distToPlayer = Vector3.Distance(t.position, target.position);
 
         if (respawnType == RespawnIf.SpecificTime)
@@ -192,27 +190,27 @@ public class EnemyRespawn : MonoBehaviour
                     StartCoroutine(Respawn());
                     break;
                 case RespawnIf.PlayerHasFirstKey:
-                    if (LevelStatus.player.hasFirstKey == s)
+                    if (LevelStatus.player.hasFirstKey)
                         StartCoroutine(Respawn());
                     break;
                 case RespawnIf.PlayerUsedFirstKey:
-                    if (LevelStatus.player.firstKeyUsed == s)
+                    if (LevelStatus.player.firstKeyUsed)
                         StartCoroutine(Respawn());
                     break;
                 case RespawnIf.PlayerHasSecondKey:
-                    if (LevelStatus.player.hasSecondKey == s)
+                    if (LevelStatus.player.hasSecondKey)
                         StartCoroutine(Respawn());
                     break;
                 case RespawnIf.PlayerUsedSecondKey:
-                    if (LevelStatus.player.secondKeyUsed == s)
+                    if (LevelStatus.player.secondKeyUsed)
                         StartCoroutine(Respawn());
                     break;
                 case RespawnIf.PlayerHasThirdKey:
-                    if (LevelStatus.player.hasThirdKey == s)
+                    if (LevelStatus.player.hasThirdKey)
                         StartCoroutine(Respawn());
                     break;
                 case RespawnIf.PlayerUsedThirdKey:
-                    if (LevelStatus.player.thirdKeyUsed == s)
+                    if (LevelStatus.player.thirdKeyUsed)
                         StartCoroutine(Respawn());
                     break;
                 case RespawnIf.ItemFound:
