@@ -186,14 +186,12 @@ public class EnemyMassRespawn : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The random first delay, up to updateInterval, spreads the checks of several spawners; this
-	/// local t is a delay and not the transform field.
+	/// The random first delay, up to updateInterval, spreads the checks of several spawners.
 	/// </summary>
 	public virtual void RunAgain() {
 		if(checkPlayerOnStart) CheckEnemies();
 		randomNumber = Random.Range(0, waypointsGroupName.Length);
-		float t = Random.Range(0.0f, updateInterval);
-		InvokeRepeating("CheckEnemies", t, updateInterval);
+		InvokeRepeating("CheckEnemies", Random.Range(0.0f, updateInterval), updateInterval);
 	}
 		
 	/// <summary>
@@ -201,7 +199,6 @@ public class EnemyMassRespawn : MonoBehaviour {
 	/// spawner once its wave is over.
 	/// </summary>
 	public virtual void CheckEnemies() {
-		bool stateSwitch = true;
 		float dist = Vector3.Distance(t.position, target.position);
 
 		// timeToRespawn changes only for SpecificTime; for other types it stays true, which also
@@ -213,29 +210,28 @@ public class EnemyMassRespawn : MonoBehaviour {
 												LevelStatus.skySystem.time < timeTo;
 		}
 
-		// stateSwitch is always true, so the key conditions require the player flag to be set.
 		if(wasOutside && dist < spawnRange) {
 			switch (respawnType) {
 				case SpawnIf.AllCases :
 					StartCoroutine(Respawn());
 				break;
 				case SpawnIf.PlayerHasFirstKey :
-					if(LevelStatus.player.hasFirstKey == stateSwitch) StartCoroutine(Respawn());
+					if(LevelStatus.player.hasFirstKey) StartCoroutine(Respawn());
 				break;
 				case SpawnIf.PlayerUsedFirstKey :
-					if(LevelStatus.player.firstKeyUsed == stateSwitch) StartCoroutine(Respawn());
+					if(LevelStatus.player.firstKeyUsed) StartCoroutine(Respawn());
 				break;
 				case SpawnIf.PlayerHasSecondKey :
-					if(LevelStatus.player.hasSecondKey == stateSwitch) StartCoroutine(Respawn());
+					if(LevelStatus.player.hasSecondKey) StartCoroutine(Respawn());
 				break;
 				case SpawnIf.PlayerUsedSecondKey :
-					if(LevelStatus.player.secondKeyUsed == stateSwitch) StartCoroutine(Respawn());
+					if(LevelStatus.player.secondKeyUsed) StartCoroutine(Respawn());
 				break;
 				case SpawnIf.PlayerHasThirdKey :
-					if(LevelStatus.player.hasThirdKey == stateSwitch) StartCoroutine(Respawn());
+					if(LevelStatus.player.hasThirdKey) StartCoroutine(Respawn());
 				break;
 				case SpawnIf.PlayerUsedThirdKey :
-					if(LevelStatus.player.thirdKeyUsed == stateSwitch) StartCoroutine(Respawn());
+					if(LevelStatus.player.thirdKeyUsed) StartCoroutine(Respawn());
 				break;
 				case SpawnIf.ItemFound :
 					if(GameStatus.itemsFound == foundItemNumber) StartCoroutine(Respawn());
