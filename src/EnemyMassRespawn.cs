@@ -250,20 +250,20 @@ public class EnemyMassRespawn : MonoBehaviour {
 					CharacterDamage cd = arr[i].GetComponent<CharacterDamage>();
 					DamageReceiver dr = arr[i].GetComponent<DamageReceiver>();
 					
-					bool state = true;
+					bool mayReactivate = true;
 					
 					// Reactivation needs the cap unreached (zero or less means no cap) and the
 					// unit farther than enableMinRange from the camera; recruited friends skip the
 					// distance part.
 					if(counter > 0) {
-						state = (LevelStatus.maxEnemies <= 0 || LevelStatus.enemyAliveCount < LevelStatus.maxEnemies) && cameraDistance > enableMinRange;
+						mayReactivate = (LevelStatus.maxEnemies <= 0 || LevelStatus.enemyAliveCount < LevelStatus.maxEnemies) && cameraDistance > enableMinRange;
 					} else if(counter < 0) {
-						state = (LevelStatus.maxFriends <= 0 || LevelStatus.friendAliveCount < LevelStatus.maxFriends) && 
+						mayReactivate = (LevelStatus.maxFriends <= 0 || LevelStatus.friendAliveCount < LevelStatus.maxFriends) && 
 								(cameraDistance > enableMinRange || IsRecruit(arr[i]));
 					}
 					
 					// Units beyond disableRange are turned off and uncounted; inside it they come
-					// back only when state allows.
+					// back only when mayReactivate allows.
 					if(cameraDistance > disableRange && arr[i].activeSelf) {
 						arr[i].SetActive(false);
 						if(counter > 0) LevelStatus.enemyAliveCount--;
@@ -272,7 +272,7 @@ public class EnemyMassRespawn : MonoBehaviour {
 						// Units without damage scripts are turned back on unconditionally and
 						// never counted.
 						if(cd != null || dr != null) {
-							if(state) {
+							if(mayReactivate) {
 								arr[i].SetActive(true);
 								if(selectEnemyWeapon) arr[i].BroadcastMessage("SelectWeapon", 
 																		weaponIndex, SendMessageOptions.DontRequireReceiver);
@@ -295,9 +295,9 @@ public class EnemyMassRespawn : MonoBehaviour {
 			// re-arms once the player leaves spawnRange; with both flags, SpecificTime re-arms
 			// when the window closes and other types when the sky day differs from the stored day;
 			// with oneTimeRespawn alone it stays off.
-			bool state = oneTimeRespawn ? (oneTimeEveryDay ? respawnType == SpawnIf.SpecificTime ? 
+			bool rearm = oneTimeRespawn ? (oneTimeEveryDay ? respawnType == SpawnIf.SpecificTime ? 
 					  				  !timeToRespawn : day != LevelStatus.skySystem.day : false) : dist > spawnRange;
-			if(state) {
+			if(rearm) {
 				day = LevelStatus.skySystem.day;
 				wasOutside = true;
 			}
@@ -310,31 +310,31 @@ public class EnemyMassRespawn : MonoBehaviour {
 	public virtual IEnumerator Respawn() {
 		if(respawnedEnemies == 0) yield return new WaitForSeconds(Random.Range(respawnDelayMin, respawnDelayMax));
 		
-		bool state = false;
+		bool capReached = false;
 		
-		// state is true when the side's cap is set and reached, which skips spawning this run.
+		// capReached is true when the side's cap is set and reached, which skips spawning this run.
 		if (counter > 0) {
-			state = LevelStatus.maxEnemies > 0 && LevelStatus.enemyAliveCount >= LevelStatus.maxEnemies;
+			capReached = LevelStatus.maxEnemies > 0 && LevelStatus.enemyAliveCount >= LevelStatus.maxEnemies;
 		}
 		else if(counter < 0) {
-			state = LevelStatus.maxFriends > 0 && LevelStatus.friendAliveCount >= LevelStatus.maxFriends;
+			capReached = LevelStatus.maxFriends > 0 && LevelStatus.friendAliveCount >= LevelStatus.maxFriends;
 		}
 
-		if(wasOutside && doRespawn && !state) {
+		if(wasOutside && doRespawn && !capReached) {
 			if(numberOfEnemies > respawnedEnemies) {
-				List<GameObject> list = new List<GameObject>();
+				List<GameObject> points = new List<GameObject>();
 						
 				// A point qualifies if it is farther than minSpawnRange from the player and within
 				// disableRange of the camera; with none, nothing spawns and doRespawn stays true.
 				for(int i = 0; i < respawnPoint.Length; i++) {
-					bool st1 = (Vector3.Distance(respawnPoint[i].transform.position, target.position) > minSpawnRange);
-					bool st2 = (Vector3.Distance(respawnPoint[i].transform.position, LevelStatus.currCamera.position) < disableRange);
+					bool farFromPlayer = (Vector3.Distance(respawnPoint[i].transform.position, target.position) > minSpawnRange);
+					bool nearCamera = (Vector3.Distance(respawnPoint[i].transform.position, LevelStatus.currCamera.position) < disableRange);
 						
-					if(st1 && st2) list.Add(respawnPoint[i]);
+					if(farFromPlayer && nearCamera) points.Add(respawnPoint[i]);
 				}
 					
-				if(list.Count > 0) {
-					GameObject point = list[Random.Range(0, list.Count)];
+				if(points.Count > 0) {
+					GameObject point = points[Random.Range(0, points.Count)];
 				
 					GameObject clone;
      				clone = Spawner.Spawn(enemyPrefab[Random.Range(0, enemyPrefab.Length)], point.transform.position, point.transform.rotation);
@@ -450,7 +450,7 @@ public class EnemyMassRespawn : MonoBehaviour {
 	
 	public virtual bool IsRecruit(GameObject enemy) {
 		FriendlyAI ai = enemy.GetComponent<FriendlyAI>();
-		return (ai != null && ai.isRecruit) ? true : false;
+		return (ai != null && ai.isRecruit);
 	}
 	
 	/// <summary>
