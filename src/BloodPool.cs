@@ -23,8 +23,6 @@ public class BloodPool : UnityEngine.MonoBehaviour
 
     public virtual void Update()
     {
-        float orthographicSize;
-
         if (bloodPoolOrigin != null)
         {
             if (bloodPoolOrigin.velocity.magnitude <= 0.14f)
@@ -35,8 +33,7 @@ public class BloodPool : UnityEngine.MonoBehaviour
                 }
                 else if ((projector != null) && !moved)
                 {
-                    orthographicSize = UnityEngine.Mathf.SmoothDamp(projector.orthographicSize, finalSize, ref bVelocity, bleedingTime);
-                    projector.orthographicSize = orthographicSize;
+                    projector.orthographicSize = UnityEngine.Mathf.SmoothDamp(projector.orthographicSize, finalSize, ref bVelocity, bleedingTime);
                 }
                 return;
             }
