@@ -152,7 +152,7 @@ public class Radar : MonoBehaviour {
 
 			//Draw path from actor to objective
 			if(routePathfinding != PathType.None && target != null && Time.time > repathTimer) {
-				//Standart Unity's PathPloating component
+				//Standart Unity's NavMeshAgent component
 				if(routePathfinding == PathType.Internal) {
 					// Corners are flattened to the line renderer's height so the route lies on the
 					// radar plane.
