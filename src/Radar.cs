@@ -247,8 +247,8 @@ public class Radar : MonoBehaviour {
 				// A positive z means the target is in front of the main camera, so points behind
 				// it are not drawn; when hideRadar is set the zero vector fails this test and
 				// nothing is drawn.
-				Vector3 pos2 = (radarCam.enabled || hideRadar) ? Vector3.zero : Camera.main.transform.InverseTransformPoint(target.position);
-				if(radarCam.enabled || pos2.z > 0)
+				Vector3 camLocalPos = (radarCam.enabled || hideRadar) ? Vector3.zero : Camera.main.transform.InverseTransformPoint(target.position);
+				if(radarCam.enabled || camLocalPos.z > 0)
 					GUI.DrawTexture(new Rect(pos.x - targetTexture.width * 0.5f, Screen.height - pos.y - targetTexture.height, targetTexture.width, targetTexture.height), targetTexture);
 			}
 		}
