@@ -215,12 +215,11 @@ public class SimpleCar : MonoBehaviour {
 		lookFrom.position = lookPosition.position;
 		// Roll beyond 45° either way is zeroed while pitch and yaw are kept.
 		if(Mathf.Abs(Mathf.DeltaAngle(0, t.localRotation.eulerAngles.z))>45 ){
-			var newRot = 0;
-			var yeah = t.localRotation;
-			var heh = yeah.eulerAngles;
-			heh.z = newRot;
-			yeah.eulerAngles = heh;
-			t.localRotation = yeah;
+			var rot = t.localRotation;
+			var euler = rot.eulerAngles;
+			euler.z = 0;
+			rot.eulerAngles = euler;
+			t.localRotation = rot;
 		}
 		}
 
