@@ -94,8 +94,8 @@ public class SentryGun : MonoBehaviour {
 				}
 			// This only pulls the y angle back, which undoes the sideways scatter from bursts;
 			// tilt is left as aimed.
-			var originalRotXAngle = Mathf.LerpAngle(vRotationObject.localRotation.eulerAngles.y, vOriginalAngle, Time.deltaTime * tiltSpeed);//slowly return to its original angle
-			vRotationObject.localRotation = Quaternion.Euler(vRotationObject.localRotation.eulerAngles.x, originalRotXAngle, vRotationObject.localRotation.eulerAngles.z);
+			var originalRotYAngle = Mathf.LerpAngle(vRotationObject.localRotation.eulerAngles.y, vOriginalAngle, Time.deltaTime * tiltSpeed);//slowly return to its original angle
+			vRotationObject.localRotation = Quaternion.Euler(vRotationObject.localRotation.eulerAngles.x, originalRotYAngle, vRotationObject.localRotation.eulerAngles.z);
 			}
 		else if(!oneTimeDetection)
 			wasDetected = false;
