@@ -133,8 +133,8 @@ public class SentryGun : MonoBehaviour {
 		var targets = new List<GameObject>();
 		if(LevelStatus.playerObject!=null)
 			targets.Add(LevelStatus.playerObject);
-		var friendTag = GameObject.FindGameObjectsWithTag("Friend");
-		foreach(var go in friendTag )
+		var friends = GameObject.FindGameObjectsWithTag("Friend");
+		foreach(var go in friends )
 			targets.Add(go);
 		GameObject found = null;
 		var closestDistanceSqr = Mathf.Infinity;
