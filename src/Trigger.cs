@@ -93,7 +93,6 @@ public class Trigger : MonoBehaviour {
 	//Update
 	public void Update (){
 		
-		bool check;
 				
 		switch (triggerType) {
 
@@ -105,43 +104,37 @@ public class Trigger : MonoBehaviour {
 
 		case TriggerType.PlayerHasFirstKey:
 
-			check = true;
-			if (LevelStatus.player.hasFirstKey == check) StartCoroutine(Action());
+			if (LevelStatus.player.hasFirstKey) StartCoroutine(Action());
 
 			break;
 
 		case TriggerType.PlayerUsedFirstKey:
 			
-			check = true;
-			if (LevelStatus.player.firstKeyUsed == check) StartCoroutine(Action());
+			if (LevelStatus.player.firstKeyUsed) StartCoroutine(Action());
 			
 			break;
 			
 		case TriggerType.PlayerHasSecondKey:
 			
-			check = true;
-			if (LevelStatus.player.hasSecondKey == check) StartCoroutine(Action());
+			if (LevelStatus.player.hasSecondKey) StartCoroutine(Action());
 
 			break;
 
 		case TriggerType.PlayerUsedSecondKey:
 
-			check = true;
-			if (LevelStatus.player.secondKeyUsed == check) StartCoroutine(Action());
+			if (LevelStatus.player.secondKeyUsed) StartCoroutine(Action());
 			
 			break;
 			
 		case TriggerType.PlayerHasThirdKey:
 			
-			check = true;
-			if (LevelStatus.player.hasThirdKey == check) StartCoroutine(Action());
+			if (LevelStatus.player.hasThirdKey) StartCoroutine(Action());
 			
 			break;
 			
 		case TriggerType.PlayerUsedThirdKey:
 			
-			check = true;
-			if (LevelStatus.player.thirdKeyUsed == check) StartCoroutine(Action());
+			if (LevelStatus.player.thirdKeyUsed) StartCoroutine(Action());
 			
 			break;
 
