@@ -38,7 +38,7 @@ public class Trigger : MonoBehaviour {
 	private bool 	triggered 			= false;			//Is trigger was activated...
 	private bool 	used 				= false;			//Is trigger was used...
 	private bool	busy				= false;			//Is trigger busy
-	private int getDamageFrom;										//For damage client
+	private int damageObjectCount;										//For damage client
 
 	private float 	timeout;										//For animated camera client
 	private float 	endTime;										//For animated camera client
@@ -272,11 +272,11 @@ public class Trigger : MonoBehaviour {
 			
 			GameObject[] objs = GameObject.FindGameObjectsWithTag("Damage");
 			
-			if (getDamageFrom < objs.Length){
+			if (damageObjectCount < objs.Length){
 				
-				getDamageFrom = objs.Length;
+				damageObjectCount = objs.Length;
 				
-			} else if (getDamageFrom > objs.Length){
+			} else if (damageObjectCount > objs.Length){
 				
 				StartCoroutine(Action());
 				used = true;
