@@ -56,10 +56,10 @@ public class LevelOfDetail : MonoBehaviour
 		if(LevelStatus.currCamera == null)
 			return;
 		//check distance
-		bool distance = Vector3.Distance(thisTransform.position, LevelStatus.currCamera.position) < activeDistance;
-		thisRenderer.enabled = distance;
+		bool inRange = Vector3.Distance(thisTransform.position, LevelStatus.currCamera.position) < activeDistance;
+		thisRenderer.enabled = inRange;
 		if(thisCollider != null)
-			thisCollider.enabled = distance;
+			thisCollider.enabled = inRange;
 	}
 
 	public void OnDisable ()
