@@ -40,10 +40,10 @@ public class RandomTree : MonoBehaviour
 	{
 		if(LevelStatus.currCamera == null)
 			return;
-		bool distance = Vector3.Distance(treeTransform.position, LevelStatus.currCamera.position) < activeDistance;
-		treeRenderer.enabled = distance;
+		bool inRange = Vector3.Distance(treeTransform.position, LevelStatus.currCamera.position) < activeDistance;
+		treeRenderer.enabled = inRange;
 		if(treeCollider != null)
-			treeCollider.enabled = distance;
+			treeCollider.enabled = inRange;
 	}
 
 	public void OnDisable ()
