@@ -14,15 +14,13 @@ public class DeactivateOnDistance : UnityEngine.MonoBehaviour
 
     public virtual void OnEnable()
     {
-        float t;
         if(checkOnEnable) {
             StartCoroutine(CheckOnEnable());
         }
         else { 
             objectToDeactivate.SetActive(false);
         }
-        t = UnityEngine.Random.Range(0, updateInterval);
-        InvokeRepeating("CheckLOD", t, updateInterval);
+        InvokeRepeating("CheckLOD", UnityEngine.Random.Range(0, updateInterval), updateInterval);
     }
 
     public virtual System.Collections.IEnumerator CheckOnEnable()
