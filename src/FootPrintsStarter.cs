@@ -10,8 +10,6 @@ public class FootPrintsStarter : UnityEngine.MonoBehaviour
 
     public virtual bool StartFootPrints(FootPrints character)
     {
-        bool StartFootPrintsReturn;
-
         switch (footprintsType)
         {
             case FootprintsType.Blood:
@@ -24,8 +22,7 @@ public class FootPrintsStarter : UnityEngine.MonoBehaviour
                 StartCoroutine(character.PrintsTrigger("water"));
                 break;
         }
-        StartFootPrintsReturn = true;
-        return StartFootPrintsReturn;
+        return true;
     }
 
     public virtual void OnTriggerExit(UnityEngine.Collider col)
