@@ -146,7 +146,7 @@ public class FootPrints : UnityEngine.MonoBehaviour
 
     public virtual UnityEngine.AudioClip GetAudio()
     {
-        UnityEngine.AudioClip GetAudioReturn = null;
+        UnityEngine.AudioClip clip = null;
         UnityEngine.RaycastHit rh;
 
         if (UnityEngine.Physics.Raycast(this.transform.position + new UnityEngine.Vector3(0, 0.5f, 0), -UnityEngine.Vector3.up, out rh, float.PositiveInfinity, soundLayers))
@@ -155,29 +155,29 @@ public class FootPrints : UnityEngine.MonoBehaviour
         }
         if ((UnityScript.Lang.Extensions.get_length(metalSteps) != 0) && (cTag == "Metal"))
         {
-            GetAudioReturn = metalSteps[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(metalSteps))];
+            clip = metalSteps[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(metalSteps))];
         }
         else if ((UnityScript.Lang.Extensions.get_length(woodSteps) != 0) && (cTag == "Wood"))
         {
-            GetAudioReturn = woodSteps[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(woodSteps))];
+            clip = woodSteps[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(woodSteps))];
         }
         else if ((UnityScript.Lang.Extensions.get_length(concreteSteps) != 0) && (cTag == "Concrete"))
         {
-            GetAudioReturn = concreteSteps[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(concreteSteps))];
+            clip = concreteSteps[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(concreteSteps))];
         }
         else if ((UnityScript.Lang.Extensions.get_length(dirtSteps) != 0) && (cTag == "Dirt"))
         {
-            GetAudioReturn = dirtSteps[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(dirtSteps))];
+            clip = dirtSteps[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(dirtSteps))];
         }
         else if ((UnityScript.Lang.Extensions.get_length(dirtSteps) != 0) && (cTag == "Sand"))
         {
-            GetAudioReturn = dirtSteps[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(dirtSteps))];
+            clip = dirtSteps[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(dirtSteps))];
         }
         else if (UnityScript.Lang.Extensions.get_length(dirtSteps) != 0)
         {
-            GetAudioReturn = dirtSteps[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(dirtSteps))];
+            clip = dirtSteps[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(dirtSteps))];
         }
-        return GetAudioReturn;
+        return clip;
     }
 
     public virtual System.Collections.IEnumerator PrintsTrigger(string com)
