@@ -228,12 +228,10 @@ public class FootPrints : UnityEngine.MonoBehaviour
         {
             return;
         }
-        footPos = new UnityEngine.Vector3();
         footPos = (from == leftFoot ? leftFoot.position + footprintLOffset : rightFoot.position + footprintROffset);
         if (UnityEngine.Physics.Raycast(footPos, -UnityEngine.Vector3.up, out hit, distance, footprintLayers.value))
         {
             rotation = UnityEngine.Quaternion.FromToRotation(UnityEngine.Vector3.up, hit.normal);
-            footDir = new UnityEngine.Vector3();
             if (from == leftFoot)
             {
                 footDir = leftFoot.TransformDirection(UnityEngine.Vector3.up);
