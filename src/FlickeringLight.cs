@@ -38,11 +38,11 @@ public class FlickeringLight : UnityEngine.MonoBehaviour
 
     public virtual float EvalWave()
     {
-        float EvalWaveReturn;
+        float wave;
 
         if (UnityEngine.Random.value > flickeringProbability)
         {
-            EvalWaveReturn = 1;
+            wave = 1;
         }
         else
         {
@@ -62,13 +62,13 @@ public class FlickeringLight : UnityEngine.MonoBehaviour
             {
                 float value;
                 value = 1 - (UnityEngine.Random.value * 2);
-                EvalWaveReturn = (value * amplitude) + @base;
+                wave = (value * amplitude) + @base;
             }
             else
             {
-                EvalWaveReturn = 1;
+                wave = 1;
             }
         }
-        return EvalWaveReturn;
+        return wave;
     }
 }
