@@ -148,11 +148,11 @@ public class GoSleep : MonoBehaviour
 		LevelStatus.player.InfoText(LevelStatus.skySystem.GetTime(-1, false));
 		yield return new WaitForSeconds(2);
 		float desiredYrot = transform.rotation.eulerAngles.y;
-		Quaternion temprot = LevelStatus.player.transform.rotation;
-		Vector3 tempeulr = temprot.eulerAngles;
-		tempeulr.y = desiredYrot;
-		temprot.eulerAngles = tempeulr;
-		LevelStatus.player.transform.rotation = temprot;
+		Quaternion rot = LevelStatus.player.transform.rotation;
+		Vector3 eul = rot.eulerAngles;
+		eul.y = desiredYrot;
+		rot.eulerAngles = eul;
+		LevelStatus.player.transform.rotation = rot;
 		LevelStatus.player.tpsCam.ragdollCamera = false;
 		LevelStatus.player.tpsCam.switchViews = true;
 		if (audio && playerUnhideSound != null)
